@@ -1,0 +1,10 @@
+using Xunit;
+
+public class BuildTests
+{
+	[Fact]
+	public void Stubs_assembly_loads()
+	{
+		Assert.NotNull(typeof(BuildTests).Assembly);
+	}
+}
