@@ -2,13 +2,8 @@ using UnityEngine;
 using UnityEngine.Advertisements;
 
 
-using proto;
-
 public partial class gameSystem{
 
-public float[] layer_zoom;
-public GameLib gameLibWork;
-SHARED_DATA shared_data;
 short[] sys00_ptn;
 short[] sys01_ptn;
 short[] sys05_ptn;
@@ -17,10 +12,8 @@ short[] sys08_ptn;
 short[] kumo00_ptn;
 short[] kumo01_ptn;
 short[] kumo02_ptn;
-short[][] chr_ptn_idx_tbl;
 int[][] win_col_tbl;
 int[] win_col_ptn_tbl;
-short[][] top_obj_make_area_tbl;
 
 //----------------------------------------+
 // 自分キャラの表示
@@ -232,7 +225,7 @@ int win_col_ofs_get(int wait, int time) {
 //----------------------------------------+
 // ウィンドウの描画
 
-void window_draw(GameLib app, int x, int y, int wh, int ht, int mode, int col_num, int rgb_alpha) {
+void window_draw(GameLib app, int x, int y, int wh, int ht, int mode, int col_num = 0, int rgb_alpha = 100) {
 	int alpha = 100;
 	int col_top = 0;
 	int col_btm = 0;

@@ -20,9 +20,9 @@ public partial class gameSystem
         {
             this.menu_ok_wait--;
         }
-        if (this.sys_key_clr_time > 0)
+        if (gameSystem.sys_key_clr_time > 0)
         {
-            this.sys_key_clr_time--;
+            gameSystem.sys_key_clr_time--;
         }
         this.l_code_escape_on = false;
         bool flag = false;
@@ -197,10 +197,10 @@ public partial class gameSystem
             num19 = this.check_key_dim_tbl[this.check_dim_key_csr_x][this.check_dim_key_csr_y];
             if (num19 != -1)
             {
-                int num20 = (int)this.sys_button_key[num19, 2];
+                int num20 = (int)gameSystem.sys_button_key[num19, 2];
                 if (num20 == 2)
                 {
-                    int num21 = (int)this.sys_button_key[num19, 11];
+                    int num21 = (int)gameSystem.sys_button_key[num19, 11];
                     this.icade_opt_chg_num = num21;
                     this.icade_opt_chg_btn = this.icade_btn_num;
                     this.sys_key_flg = 0;
@@ -211,14 +211,14 @@ public partial class gameSystem
         // goes back to 0.
         if (this.sys_menu_csr_select == 1)
         {
-            this.sys_key_clr_time = 2;
+            gameSystem.sys_key_clr_time = 2;
             this.sys_key_flg = 0;
             this.sys_menu_csr_select = 2;
             if (num != 0)
             {
                 this.sys_menu_csr_select_idx = (num19 = this.check_key_dim_tbl[this.check_dim_key_csr_x][this.check_dim_key_csr_y]);
                 // Simulates a press at the stored top-left corner of the button under the cursor.
-                this.sys_key_chk((int)this.sys_button_key[num19, 0], (int)this.sys_button_key[num19, 1], 1);
+                this.sys_key_chk((int)gameSystem.sys_button_key[num19, 0], (int)gameSystem.sys_button_key[num19, 1], 1);
             }
             else
             {
@@ -240,7 +240,7 @@ public partial class gameSystem
             this.sys_menu_csr_select = 0;
             if (num != 0)
             {
-                this.sys_key_chk((int)this.sys_button_key[this.sys_menu_csr_select_idx, 0], (int)this.sys_button_key[this.sys_menu_csr_select_idx, 1], 2);
+                this.sys_key_chk((int)gameSystem.sys_button_key[this.sys_menu_csr_select_idx, 0], (int)gameSystem.sys_button_key[this.sys_menu_csr_select_idx, 1], 2);
             }
             this.sys_menu_csr_add_x = (this.sys_menu_csr_add_y = 0);
         }
@@ -646,8 +646,8 @@ public partial class gameSystem
             }
             else if (num2 != -1)
             {
-                int num3 = (int)this.sys_button_key[num2, 0] / 4;
-                int num4 = (int)this.sys_button_key[num2, 1] / 4;
+                int num3 = (int)gameSystem.sys_button_key[num2, 0] / 4;
+                int num4 = (int)gameSystem.sys_button_key[num2, 1] / 4;
                 if (num4 > this.check_key_dim_min_y)
                 {
                     // Pads the rest of the finished row with -1 so that cursor skips see it as
@@ -673,8 +673,8 @@ public partial class gameSystem
             if (num == 0 && this.check_key_dim_min_idx != -1)
             {
                 this.check_key_dim_tbl[this.check_key_dim_x][this.check_key_dim_y] = this.check_key_dim_min_idx;
-                this.check_key_dim_min_x = (int)this.sys_button_key[this.check_key_dim_min_idx, 0] / 4;
-                this.check_key_dim_min_y = (int)this.sys_button_key[this.check_key_dim_min_idx, 1] / 4;
+                this.check_key_dim_min_x = (int)gameSystem.sys_button_key[this.check_key_dim_min_idx, 0] / 4;
+                this.check_key_dim_min_y = (int)gameSystem.sys_button_key[this.check_key_dim_min_idx, 1] / 4;
                 this.check_key_dim_x++;
             }
         }
@@ -714,7 +714,7 @@ public partial class gameSystem
                             this.check_key_dim_min_idx = this.check_key_dim_tbl[l][k];
                             if (this.check_key_dim_min_idx != -1)
                             {
-                                int num8 = (int)this.sys_button_key[this.check_key_dim_min_idx, 11];
+                                int num8 = (int)gameSystem.sys_button_key[this.check_key_dim_min_idx, 11];
                                 if (num8 == this.check_dim_key_csr_num)
                                 {
                                     num6 = l;
@@ -761,20 +761,20 @@ public partial class gameSystem
         int num5 = -1;
         if (idx != -1)
         {
-            num3 = (int)this.sys_button_key[idx, 0] / 4;
-            num4 = (int)this.sys_button_key[idx, 1] / 4;
+            num3 = (int)gameSystem.sys_button_key[idx, 0] / 4;
+            num4 = (int)gameSystem.sys_button_key[idx, 1] / 4;
             idx = num4 * 40 + num3;
         }
         for (int i = 0; i < 300; i++)
         {
-            if (this.sys_button_key[i, 11] != -1L)
+            if (gameSystem.sys_button_key[i, 11] != -1L)
             {
-                int num6 = (int)this.sys_button_key[i, 11];
+                int num6 = (int)gameSystem.sys_button_key[i, 11];
                 // Only buttons whose [11] is 10 or 14-44 go into the grid.
                 if (num6 == 10 || (num6 >= 14 && num6 <= 44))
                 {
-                    num3 = (int)this.sys_button_key[i, 0] / 4;
-                    num4 = (int)this.sys_button_key[i, 1] / 4;
+                    num3 = (int)gameSystem.sys_button_key[i, 0] / 4;
+                    num4 = (int)gameSystem.sys_button_key[i, 1] / 4;
                     int num7 = num4 * 40 + num3;
                     // The comparison is strict, so a button with the same key as an earlier index
                     // is never returned. Keys also sort by row only while x/4 stays under 40.
@@ -798,28 +798,28 @@ public partial class gameSystem
     {
         for (int i = 0; i < 300; i++)
         {
-            int num = (int)this.sys_button_key[i, 10];
+            int num = (int)gameSystem.sys_button_key[i, 10];
             if (num != -1)
             {
-                this.sys_button_key[i, 0] = this.sys_button_key[i, 4];
-                this.sys_button_key[i, 1] = this.sys_button_key[i, 5];
-                this.sys_button_key[i, 2] = this.sys_button_key[i, 6];
-                this.sys_button_key[i, 3] = this.sys_button_key[i, 7];
+                gameSystem.sys_button_key[i, 0] = gameSystem.sys_button_key[i, 4];
+                gameSystem.sys_button_key[i, 1] = gameSystem.sys_button_key[i, 5];
+                gameSystem.sys_button_key[i, 2] = gameSystem.sys_button_key[i, 6];
+                gameSystem.sys_button_key[i, 3] = gameSystem.sys_button_key[i, 7];
             }
         }
         for (int j = 0; j < 8; j++)
         {
             for (int k = 0; k < 300; k++)
             {
-                int num2 = (int)this.sys_button_key[k, 10];
+                int num2 = (int)gameSystem.sys_button_key[k, 10];
                 if (num2 != -1)
                 {
                     for (int l = 0; l < 4; l++)
                     {
-                        int num3 = (int)this.sys_button_key[k, 0];
-                        int num4 = (int)this.sys_button_key[k, 1];
-                        int num5 = (int)this.sys_button_key[k, 0] + (int)this.sys_button_key[k, 2];
-                        int num6 = (int)this.sys_button_key[k, 1] + (int)this.sys_button_key[k, 3];
+                        int num3 = (int)gameSystem.sys_button_key[k, 0];
+                        int num4 = (int)gameSystem.sys_button_key[k, 1];
+                        int num5 = (int)gameSystem.sys_button_key[k, 0] + (int)gameSystem.sys_button_key[k, 2];
+                        int num6 = (int)gameSystem.sys_button_key[k, 1] + (int)gameSystem.sys_button_key[k, 3];
                         bool flag = false;
                         switch (l)
                         {
@@ -838,16 +838,16 @@ public partial class gameSystem
                         }
                         for (int m = 0; m < 300; m++)
                         {
-                            int num7 = (int)this.sys_button_key[m, 10];
-                            int num8 = (int)this.sys_button_key[m, 2];
+                            int num7 = (int)gameSystem.sys_button_key[m, 10];
+                            int num8 = (int)gameSystem.sys_button_key[m, 2];
                             // Type-5 buttons are left out of the overlap test, so other buttons
                             // may grow over them.
                             if (num7 != -1 && k != m && num8 != 5)
                             {
-                                int num9 = (int)this.sys_button_key[m, 0];
-                                int num10 = (int)this.sys_button_key[m, 1];
-                                int num11 = (int)this.sys_button_key[m, 0] + (int)this.sys_button_key[m, 2];
-                                int num12 = (int)this.sys_button_key[m, 1] + (int)this.sys_button_key[m, 3];
+                                int num9 = (int)gameSystem.sys_button_key[m, 0];
+                                int num10 = (int)gameSystem.sys_button_key[m, 1];
+                                int num11 = (int)gameSystem.sys_button_key[m, 0] + (int)gameSystem.sys_button_key[m, 2];
+                                int num12 = (int)gameSystem.sys_button_key[m, 1] + (int)gameSystem.sys_button_key[m, 3];
                                 if (num3 < num11 && num5 > num9 && num4 < num12 && num6 > num10)
                                 {
                                     flag = true;
@@ -857,10 +857,10 @@ public partial class gameSystem
                         }
                         if (!flag)
                         {
-                            this.sys_button_key[k, 0] = (long)num3;
-                            this.sys_button_key[k, 1] = (long)num4;
-                            this.sys_button_key[k, 2] = (long)(num5 - num3);
-                            this.sys_button_key[k, 3] = (long)(num6 - num4);
+                            gameSystem.sys_button_key[k, 0] = (long)num3;
+                            gameSystem.sys_button_key[k, 1] = (long)num4;
+                            gameSystem.sys_button_key[k, 2] = (long)(num5 - num3);
+                            gameSystem.sys_button_key[k, 3] = (long)(num6 - num4);
                         }
                     }
                 }
@@ -884,13 +884,13 @@ public partial class gameSystem
         this.sys_key_resize();
         for (int i = 0; i < 300; i++)
         {
-            int num2 = (int)this.sys_button_key[i, 10];
+            int num2 = (int)gameSystem.sys_button_key[i, 10];
             if (num2 != -1)
             {
-                if (x >= (int)this.sys_button_key[i, 0] && x < (int)this.sys_button_key[i, 0] + (int)this.sys_button_key[i, 2] && y >= (int)this.sys_button_key[i, 1] && y < (int)this.sys_button_key[i, 1] + (int)this.sys_button_key[i, 3] && (action == 1 || action == 3))
+                if (x >= (int)gameSystem.sys_button_key[i, 0] && x < (int)gameSystem.sys_button_key[i, 0] + (int)gameSystem.sys_button_key[i, 2] && y >= (int)gameSystem.sys_button_key[i, 1] && y < (int)gameSystem.sys_button_key[i, 1] + (int)gameSystem.sys_button_key[i, 3] && (action == 1 || action == 3))
                 {
                     bool flag = false;
-                    int num3 = (int)this.sys_button_key[i, 2];
+                    int num3 = (int)gameSystem.sys_button_key[i, 2];
                     if (num3 == 1)
                     {
                         gameLib.selNum = (shared_data._selNum = num2);
@@ -898,7 +898,7 @@ public partial class gameSystem
                     flag = true;
                     // After one counted hit, a type-5 button stops the scan, so it does not add
                     // its bit as well.
-                    if (num > 0 && this.sys_button_key[i, 2] == 5L)
+                    if (num > 0 && gameSystem.sys_button_key[i, 2] == 5L)
                     {
                         break;
                     }
@@ -906,7 +906,7 @@ public partial class gameSystem
                     {
                         // C# masks a long shift count to 6 bits, so [11] must be in 0..63 to give
                         // a distinct bit.
-                        long num4 = 1L << (int)this.sys_button_key[i, 11];
+                        long num4 = 1L << (int)gameSystem.sys_button_key[i, 11];
                         if (this.icade_btn_on_cnt > 0)
                         {
                             this.gameLibWork.joy |= num4;
@@ -934,13 +934,13 @@ public partial class gameSystem
     {
         for (int i = 0; i < 300; i++)
         {
-            int num = (int)this.sys_button_key[i, 10];
+            int num = (int)gameSystem.sys_button_key[i, 10];
             if (num != -1)
             {
-                this.sys_button_key[i, 14] -= 1L;
-                if (this.sys_button_key[i, 14] <= 0L)
+                gameSystem.sys_button_key[i, 14] -= 1L;
+                if (gameSystem.sys_button_key[i, 14] <= 0L)
                 {
-                    this.sys_button_key[i, 10] = -1L;
+                    gameSystem.sys_button_key[i, 10] = -1L;
                 }
             }
         }
@@ -1157,7 +1157,7 @@ public partial class gameSystem
         int result = -1;
         for (int i = 0; i < 300; i++)
         {
-            if (this.sys_button_key[i, 11] != -1L && (int)this.sys_button_key[i, typ] == dat)
+            if (gameSystem.sys_button_key[i, 11] != -1L && (int)gameSystem.sys_button_key[i, typ] == dat)
             {
                 result = i;
                 break;
@@ -1178,7 +1178,7 @@ public partial class gameSystem
             int num2 = this.sys_button_key_idx_get(2, tag);
             if (num2 != -1)
             {
-                int num3 = (int)this.sys_button_key[num2, 11];
+                int num3 = (int)gameSystem.sys_button_key[num2, 11];
                 if (num3 != 0)
                 {
                     num = 1L << num3;
@@ -1225,7 +1225,7 @@ public partial class gameSystem
         int result = -1;
         if (num != -1)
         {
-            result = (int)this.sys_button_key[num, 10];
+            result = (int)gameSystem.sys_button_key[num, 10];
         }
         return result;
     }

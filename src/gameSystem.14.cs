@@ -2,18 +2,6 @@ using UnityEngine;
 
 public partial class gameSystem {
 
-	public float[] layer_zoom;
-
-	SHARED_DATA shared_data;
-
-	int[] col_tbl;
-
-	short[] item_base_tbl;
-
-	public static bool japan;
-	static string[] item_nam_tbl;
-	static string[] e_item_nam_tbl;
-
 	//---------------------------------------------------
 	//  èAùpîªíË
 	//  Ç«Ç§Ç∂ÇÂéùÇø

@@ -7,9 +7,6 @@ using UnityEngine.Advertisements;
 
 
 public partial class gameSystem {
-	public float[] layer_zoom;
-
-	private SHARED_DATA shared_data;
 
 
 //隠し通路フラグチェックに使用
@@ -107,6 +104,9 @@ private short[][] quest_narabi_tbl =	{
 	}
 };
 
+/// <summary>
+/// Per-slot base offsets into scr_hensu, indexed by slot 3..8.
+/// </summary>
 private int[] soubi_idx_tbl =	{
 	600,	//武器ヘンスウ
 	813,	//武器特性ヘンスウ

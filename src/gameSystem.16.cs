@@ -2,17 +2,10 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public partial class gameSystem {
-   private gameSystem.SHARED_DATA shared_data;
    private sbyte[,] chr_soubi_job_tbl;
-   private int[] soubi_idx_tbl;
-   private int[] soubi_type_tbl;
-   private int[] item_type_tbl;
    private int[] stat_darw_list;
    private short[] stat_darw_icon_tbl;
-   private int[][] item_dat_tbl;
-   private int[] soubi_item_narabi_chg_tbl;
    public static int party_stat_draw_disable;
-   public static bool japan;
 
    private void vol_gage_draw(gameSystem.GameLib app, int num, int num_max, int x, int y, int wid) {
       int[] color = new int[]{16777143, 16630018, 16477186, 9437194};

@@ -8,14 +8,8 @@ public partial class gameSystem
 
 	short[] item_base_tbl;
 
-	int[][] item_dat_tbl;
-	int[] soubi_item_narabi_chg_tbl;
-
 	static int all_kaifuku_chk;
 	static int last_encount_idx;
-	static int screen_shot_timer;
-	static int screen_shot_timer2;
-	public static bool japan;
 
 	private static readonly string[] quest_map_str = new string[] {
 		"幻影城跡",

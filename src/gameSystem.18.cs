@@ -3,18 +3,11 @@ using UnityEngine;
 partial class gameSystem
 {
 
-	SHARED_DATA shared_data;
-    
 
-    short[][] map_bit_tbl;
     short[][] map_pos_tbl;
 
-    int[] stat_darw_list;
-
-    static int mini_map_write_flg;
     static int screen_shot_timer;
     static int screen_shot_timer2;
-    public static bool japan;
 
 
 

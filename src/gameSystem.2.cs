@@ -12,15 +12,9 @@ using System.Xml.Schema;
 
 public partial class gameSystem
 {
-	public int[] e_pos;
-	
-	public float[] layer_zoom;
-	sbyte[] img_load_type;
-	gameSystem.SHARED_DATA shared_data;
 	
 	private static string[] chr_name_tbl;
 	private static string[] e_chr_name_tbl;
-	public static bool japan;
 	
 	
 	private void drawTexHalf(gameSystem.GameLib app, UnityEngine.Texture tex, int x, int y, int z, int w, int h, int tx, int ty, int tw, int th, int ang, int hanten)

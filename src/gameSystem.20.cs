@@ -1,10 +1,6 @@
 public partial class gameSystem
 {
-    private short[][] chr_ptn_tbl;
     private sbyte[][] chr_soubi_wep_tbl;
-    private short[][] skill_data_tbl;
-    private short[] wep_str_tbl, amr_def_tbl;
-    public static bool japan = false;
     /// <summary>
     /// Returns the SP cost of a skill after gear effects and job passives. Passing sp as -1 reads
     /// the base value: in battle from the battle unit, otherwise from the stored value of the

@@ -7,7 +7,6 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	private short[] item_base_tbl;
 
 	private void scr_msg_clr(GameLib app)
 	{

@@ -976,15 +976,15 @@ public partial class gameSystem
             // analytics value defaults to 1 and is reset after sending.
             if (arg1 == 3998)
             {
-              this.code_analytics_value = arg2;
+              gameSystem.code_analytics_value = arg2;
               arg1 = -1;
             }
             else if (arg1 == 3999)
             {
-              if (this.code_analytics_value == 0)
-                this.code_analytics_value = 1;
-              this.analytics_send_idx(app, arg2, (long) this.code_analytics_value);
-              this.code_analytics_value = 0;
+              if (gameSystem.code_analytics_value == 0)
+                gameSystem.code_analytics_value = 1;
+              this.analytics_send_idx(app, arg2, (long) gameSystem.code_analytics_value);
+              gameSystem.code_analytics_value = 0;
               arg1 = -1;
             }
             else if (arg1 == 3996)
@@ -1461,7 +1461,7 @@ public partial class gameSystem
                 app.scr_flg[2] = 2;
               app.item_col_idx2 = 531;
               app.item_col_idx = 10;
-              if (this.japan)
+              if (gameSystem.japan)
                 app.code_put_work_str[0] = this.GetBoardName(boardType, itemNo) + "の成長盤";
               else
                 app.code_put_work_str[0] = this.GetBoardName(boardType, itemNo) + " Plate";
@@ -1495,7 +1495,7 @@ public partial class gameSystem
               }
               app.item_col_idx2 = 467;
               app.item_col_idx = 10;
-              if (this.japan)
+              if (gameSystem.japan)
                 app.code_put_work_str[0] = string.Format("{0} GOLD", (object) itemCnt);
               else
                 app.code_put_work_str[0] = string.Format("{0} gold", (object) itemCnt);
@@ -1509,10 +1509,10 @@ public partial class gameSystem
               app.item_col_idx = 10 + this.item_dat_tbl[itemNo][0];
               app.item_chk_cnt = itemCnt;
               this.item_chk(app, resultNo, 3);
-              if (this.japan)
-                app.code_put_work_str[0] = this.item_nam_tbl[resultNo];
+              if (gameSystem.japan)
+                app.code_put_work_str[0] = gameSystem.item_nam_tbl[resultNo];
               else
-                app.code_put_work_str[0] = this.e_item_nam_tbl[resultNo];
+                app.code_put_work_str[0] = gameSystem.e_item_nam_tbl[resultNo];
               app.code_put_work[0] = itemCnt;
               tboxOfs = this.get_item_group(app, itemNo);
             }

@@ -9,7 +9,6 @@ using UnityEngine.SocialPlatforms;
 using System.Xml.Serialization;
 
 public partial class gameSystem {
-	SHARED_DATA shared_data;
 
 	int[] chr_name_col = {
 		0xc00000, //カフェデュール
@@ -66,7 +65,6 @@ public partial class gameSystem {
 	};
 
 	static int code_analytics_value;
-	public static bool japan;
 
 	void scr_name_draw(GameLib app){
 		int x,y;
@@ -141,7 +139,6 @@ public partial class gameSystem {
 	}
 
 
-	static int mini_map_write_flg_cnt;//毎回ミニマップ用書き込み禁止
 	static int rireki_enable_flg; //For the disabling of reproduction of the voice in the log mode when details are pushed and it becomes
 
 	void scr_msg_draw(GameLib app){

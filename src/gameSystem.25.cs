@@ -66,7 +66,7 @@ public partial class gameSystem
 			// Centres the string on x by moving left by half its pixel width; a width of 200 at x
 			// 320 starts drawing at 220. The width is taken over all of menustr, command text
 			// included.
-			x -= gameSystem.get_str_width(menustr) >> 1;
+			x -= this.get_str_width(menustr) >> 1;
 		}
 		int length = menustr.Length;
 		string str = menustr;
@@ -123,7 +123,7 @@ public partial class gameSystem
 					{
 						ofsY = 0;
 						int posIdx = (app.uin_cnt & 1) * 2;
-						app.uin_posi[app.uin_cnt / 2][posIdx] = (short)(gameSystem.get_str_width(text) + x);
+						app.uin_posi[app.uin_cnt / 2][posIdx] = (short)(this.get_str_width(text) + x);
 						app.uin_posi[app.uin_cnt / 2][posIdx + 1] = (short)y;
 						if (app.uin_cnt % 2 == 0 && app.sel_idx == app.uin_cnt / 2)
 						{
@@ -230,7 +230,7 @@ public partial class gameSystem
 					stringBuilder.Length = 0;
 					if (work == 0)
 					{
-						x -= gameSystem.get_str_width(text) >> 1;
+						x -= this.get_str_width(text) >> 1;
 					}
 					if (app.scr_hensu[318] != 0 && put_cnt != 65534)
 					{
@@ -259,7 +259,7 @@ public partial class gameSystem
 									// / 2 - cur_msg_len. The two halves of cur_msg_len add up to
 									// the full length. Row {100,200,220}, second choice and length
 									// 80 give 100 + 220 + 100 - 80 = 340.
-									x = gameSystem.sel_btn_pos_tbl[work, 0] + app.uin_cnt / 2 * gameSystem.sel_btn_pos_tbl[work, 2] + gameSystem.sel_btn_pos_tbl[work, 1] / 2 - app.cur_msg_len / 2 - app.cur_msg_len / 2;
+									x = this.sel_btn_pos_tbl[work, 0] + app.uin_cnt / 2 * this.sel_btn_pos_tbl[work, 2] + this.sel_btn_pos_tbl[work, 1] / 2 - app.cur_msg_len / 2 - app.cur_msg_len / 2;
 								}
 							}
 							// cur_msg_len is spent by this centring and is cleared so that a later
@@ -282,7 +282,7 @@ public partial class gameSystem
 						// The pending run is drawn in the old colour before the new one takes
 						// effect, and x moves past it.
 						this.code_string_draw(app, text, x, y + ofsY, colorIdx, centerFlg, edgeType);
-						x += gameSystem.get_str_width(text);
+						x += this.get_str_width(text);
 						text = string.Empty;
 					}
 					// Digit 7 means the colour of the last item named by %i or %I. When drawing
@@ -339,7 +339,7 @@ public partial class gameSystem
 					if (put_cnt != 65534 && put_flg == 0 && text.Length > 0)
 					{
 						this.code_string_draw(app, text, x, y + ofsY, colorIdx, centerFlg, edgeType);
-						x += gameSystem.get_str_width(text);
+						x += this.get_str_width(text);
 						text = string.Empty;
 					}
 					edgeType = val;
@@ -667,14 +667,14 @@ public partial class gameSystem
 						idx = app.str_num_idx - 1;
 						if (put_cnt >= 65534 && (app.item_set_flg & 1 << (app.item_set_cnt & 31)) == 0)
 						{
-							app.item_col_idx2 = this.item_icon_ptn_get(app, gameSystem.item_base_tbl[val3] + val);
+							app.item_col_idx2 = this.item_icon_ptn_get(app, this.item_base_tbl[val3] + val);
 							app.item_col_idx = 10 + val3;
-							if (gameSystem.item_base_tbl[val3] + val >= 100 && gameSystem.item_base_tbl[val3] + val < 200)
+							if (this.item_base_tbl[val3] + val >= 100 && this.item_base_tbl[val3] + val < 200)
 							{
 								app.item_col_idx = 11;
 							}
 							app.item_chk_cnt = val2;
-							app.scr_flg[1] = (sbyte)this.item_chk(app, gameSystem.item_base_tbl[val3] + val, 1);
+							app.scr_flg[1] = (sbyte)this.item_chk(app, this.item_base_tbl[val3] + val, 1);
 							app.item_set_flg |= 1 << (app.item_set_cnt & 31);
 							app.item_set_cnt++;
 						}
@@ -705,10 +705,10 @@ public partial class gameSystem
 						idx = app.str_num_idx - 1;
 						if (put_cnt >= 65534 && (app.item_clr_flg & 1 << (app.item_clr_cnt & 31)) == 0)
 						{
-							app.item_col_idx2 = this.item_icon_ptn_get(app, gameSystem.item_base_tbl[val3] + val);
+							app.item_col_idx2 = this.item_icon_ptn_get(app, this.item_base_tbl[val3] + val);
 							app.item_col_idx = 10 + val3;
 							app.item_chk_cnt = val2;
-							app.scr_flg[1] = (sbyte)this.item_chk(app, gameSystem.item_base_tbl[val3] + val, 0);
+							app.scr_flg[1] = (sbyte)this.item_chk(app, this.item_base_tbl[val3] + val, 0);
 							app.item_clr_flg |= 1 << (app.item_clr_cnt & 31);
 							app.item_clr_cnt++;
 						}
@@ -833,7 +833,7 @@ public partial class gameSystem
 									else if (app.msg_cmd_str == "IEQ2")
 									{
 										work = app.msg_num[0];
-										val6 = gameSystem.item_base_tbl[work] + app.msg_num[1];
+										val6 = this.item_base_tbl[work] + app.msg_num[1];
 										if ((int)gameSystem.get_have_item_num(app, (short)val6, 0, 0) != app.msg_num[2])
 										{
 											val = 1;
@@ -842,7 +842,7 @@ public partial class gameSystem
 									else if (app.msg_cmd_str == "IDE2")
 									{
 										work = app.msg_num[0];
-										val6 = gameSystem.item_base_tbl[work] + app.msg_num[1];
+										val6 = this.item_base_tbl[work] + app.msg_num[1];
 										if ((int)gameSystem.get_have_item_num(app, (short)val6, 0, 0) < app.msg_num[2])
 										{
 											val = 1;
@@ -851,7 +851,7 @@ public partial class gameSystem
 									else if (app.msg_cmd_str == "ISE2")
 									{
 										work = app.msg_num[0];
-										val6 = gameSystem.item_base_tbl[work] + app.msg_num[1];
+										val6 = this.item_base_tbl[work] + app.msg_num[1];
 										if ((int)gameSystem.get_have_item_num(app, (short)val6, 0, 0) > app.msg_num[2])
 										{
 											val = 1;
@@ -860,7 +860,7 @@ public partial class gameSystem
 									else if (app.msg_cmd_str == "IEQ")
 									{
 										work = app.msg_num[0];
-										if (this.item_get(app, gameSystem.item_base_tbl[work] + app.msg_num[1]) != app.msg_num[2])
+										if (this.item_get(app, this.item_base_tbl[work] + app.msg_num[1]) != app.msg_num[2])
 										{
 											val = 1;
 										}
@@ -868,7 +868,7 @@ public partial class gameSystem
 									else if (app.msg_cmd_str == "IDE")
 									{
 										work = app.msg_num[0];
-										if (this.item_get(app, gameSystem.item_base_tbl[work] + app.msg_num[1]) < app.msg_num[2])
+										if (this.item_get(app, this.item_base_tbl[work] + app.msg_num[1]) < app.msg_num[2])
 										{
 											val = 1;
 										}
@@ -876,7 +876,7 @@ public partial class gameSystem
 									else if (app.msg_cmd_str == "ISE")
 									{
 										work = app.msg_num[0];
-										if (this.item_get(app, gameSystem.item_base_tbl[work] + app.msg_num[1]) > app.msg_num[2])
+										if (this.item_get(app, this.item_base_tbl[work] + app.msg_num[1]) > app.msg_num[2])
 										{
 											val = 1;
 										}
@@ -1421,7 +1421,7 @@ public partial class gameSystem
 											{
 												for (int m = oldLv; m < newLv; m++)
 												{
-													this.SetEnergy(app, app.msg_num[0], this.GetEnergy(app, app.msg_num[0]) + gameSystem.job_point_tbl[m]);
+													this.SetEnergy(app, app.msg_num[0], this.GetEnergy(app, app.msg_num[0]) + this.job_point_tbl[m]);
 												}
 											}
 										}
@@ -1548,7 +1548,7 @@ public partial class gameSystem
 										{
 											if (itemNo != 9999)
 											{
-												itemNo = gameSystem.item_base_tbl[kind] + app.msg_num[2];
+												itemNo = this.item_base_tbl[kind] + app.msg_num[2];
 												this.item_soubi(app, equipSlot, -1, chrNo, itemNo, 0);
 											}
 											else
@@ -2039,7 +2039,7 @@ public partial class gameSystem
 								if (app.tefe_lock_tbl[val5 - 1] >= 0)
 								{
 									gameSystem.efe_kill(app.tefe_lock_tbl[val5 - 1]);
-									gameSystem.shared_data.back_shake = 0;
+									this.shared_data.back_shake = 0;
 									app.tefe_lock_tbl[val5 - 1] = -1;
 									app.tefe_lock_cnt--;
 								}
@@ -2132,15 +2132,15 @@ public partial class gameSystem
 						// shifted left by two, while the 0x map is used as written.
 						if (app.scr_flg[KEY_DIR_ANA_ALL4] == 1)
 						{
-							if (gameSystem.map_escape_tbl[(int)app.scr_hensu[260]][0] == 9999)
+							if (this.map_escape_tbl[(int)app.scr_hensu[260]][0] == 9999)
 							{
-								int escIdx = gameSystem.map_escape_tbl[(int)app.scr_hensu[260]][1];
+								int escIdx = this.map_escape_tbl[(int)app.scr_hensu[260]][1];
 								int escCnt = 0;
-								while (escCnt < gameSystem.map_escape_tbl[(int)app.scr_hensu[260]][2] && (int)(gameSystem.map_escape_ex_idx_tbl[escIdx + escCnt] + 1) != (int)app.scr_hensu[268])
+								while (escCnt < this.map_escape_tbl[(int)app.scr_hensu[260]][2] && (int)(gameSystem.map_escape_ex_idx_tbl[escIdx + escCnt] + 1) != (int)app.scr_hensu[268])
 								{
 									escCnt++;
 								}
-								if (escCnt < gameSystem.map_escape_tbl[(int)app.scr_hensu[260]][2])
+								if (escCnt < this.map_escape_tbl[(int)app.scr_hensu[260]][2])
 								{
 									app.worpMap = (int)(gameSystem.map_escape_ex_tbl[escIdx + escCnt][0] << 2);
 									app.worpPosX = gameSystem.map_escape_ex_tbl[escIdx + escCnt][1] * USER_KEY_BUTTON_MAX;
@@ -2164,12 +2164,12 @@ public partial class gameSystem
 							}
 							else
 							{
-								app.worpMap = (int)(gameSystem.map_escape_tbl[(int)app.scr_hensu[260]][0] << 2);
-								app.worpPosX = gameSystem.map_escape_tbl[(int)app.scr_hensu[260]][1] * USER_KEY_BUTTON_MAX;
-								app.worpPosY = gameSystem.map_escape_tbl[(int)app.scr_hensu[260]][2] * USER_KEY_BUTTON_MAX;
-								if (gameSystem.map_escape_tbl[(int)app.scr_hensu[260]][3] >= 0)
+								app.worpMap = (int)(this.map_escape_tbl[(int)app.scr_hensu[260]][0] << 2);
+								app.worpPosX = this.map_escape_tbl[(int)app.scr_hensu[260]][1] * USER_KEY_BUTTON_MAX;
+								app.worpPosY = this.map_escape_tbl[(int)app.scr_hensu[260]][2] * USER_KEY_BUTTON_MAX;
+								if (this.map_escape_tbl[(int)app.scr_hensu[260]][3] >= 0)
 								{
-									app.scr_hensu[260] = (short)gameSystem.map_escape_tbl[(int)app.scr_hensu[260]][3];
+									app.scr_hensu[260] = (short)this.map_escape_tbl[(int)app.scr_hensu[260]][3];
 									if ((int)app.scr_hensu[260] <= 1 && (int)app.scr_hensu[260] > 0)
 									{
 										app.scr_hensu[1114] = app.scr_hensu[260];
@@ -2229,7 +2229,7 @@ public partial class gameSystem
 							{
 								app.gchr_old_z[chrNo] = KEY_DIR_19;
 								int spdIdx = app.gchr_old_z[chrNo] / 10;
-								app.gchr_object_z[chrNo] = (app.gchr_make_z[chrNo] = gameSystem.pyon_spd_tbl[spdIdx][0]);
+								app.gchr_object_z[chrNo] = (app.gchr_make_z[chrNo] = this.pyon_spd_tbl[spdIdx][0]);
 								app.gchr_bef_z[chrNo] = 0;
 								app.gchr_rot_add_frame[chrNo] = 1;
 								app.gchr_rot_add_frame_add[chrNo] = 0;
@@ -3136,7 +3136,7 @@ public partial class gameSystem
 						val = this.str_num_get(app, menustr, app.str_num_idx, ",)", 0);
 						if (put_cnt >= 65534 && app.scr_voice_req_flg == 0)
 						{
-							gameSystem.voice_req_trans("evoi", val);
+							this.voice_req_trans("evoi", val);
 							app.scr_voice_req_flg = 1;
 						}
 						idx = app.str_num_idx - 1;
@@ -3156,7 +3156,7 @@ public partial class gameSystem
 				// Only the run not yet drawn is measured.
 				if (strW > 0)
 				{
-					int width = gameSystem.get_str_width(text) + gameSystem.font_size;
+					int width = this.get_str_width(text) + this.font_size;
 					if (width >= strW)
 					{
 						wrapFlg = true;
@@ -3174,7 +3174,7 @@ public partial class gameSystem
 					if (put_cnt == 65535 || putNum <= put_cnt)
 					{
 						this.code_string_draw(app, text, x, y + ofsY, colorIdx, centerFlg, edgeType);
-						x += gameSystem.get_str_width(text);
+						x += this.get_str_width(text);
 						text = string.Empty;
 						if (put_cnt != 65535 && putNum == put_cnt)
 						{

@@ -1,19 +1,10 @@
 public partial class gameSystem {
     private int[] itemNumTbxTbl;
-    private gameSystem.SHARED_DATA shared_data;
-    private int[] tbl_make_base;
-    private int[] tbl_make_makFlg;
     private int[] col_tbl;
-    private short[] tbox_data;
     /// <summary>
     /// Static, so the once-only box build is shared by every gameSystem instance.
     /// </summary>
     private static int gchr_tbox_flg;
-    private static int sys_ana_touch_on_flg;
-    private static int sys_ana_touch_on_time;
-    private static int sys_ana_touch_set_flg;
-    private static int sys_ana_touch_set_x;
-    private static int sys_ana_touch_set_y;
     private void flg_hen_rnd_set(gameSystem.GameLib app, int typ, int ridx, int rmax, int rnot) {
         int value;
         int invalid = 0;

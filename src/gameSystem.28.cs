@@ -3,15 +3,6 @@ using UnityEngine;
 
 public partial class gameSystem {
 
-    private byte touch_mode;			// タッチモード(1==利用する)
-    private int[] item_price_tbl;
-    private int[] item_coin_price_tbl;
-    private int[] soubi_item_narabi_chg_tbl;
-    public static bool japan;
-    private static short[,] kakin_item_para;
-    private static string[] item_nam_tbl;
-    private static string[] e_item_nam_tbl;
-
 
     // ショップアイテム
     private void select_shop_item(gameSystem.GameLib app, int mode)

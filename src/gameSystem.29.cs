@@ -1,14 +1,10 @@
 using System;
 using UnityEngine;
 using Velroren;
-using Prj;
-using Prj.Regulations;
 
 // システム共有変数の定義
 public partial class gameSystem
 {
-	// 共有データの定義
-	private SHARED_DATA shared_data;
 	
 	// メモリ確保用関数
 	private void app_mem_init(GameLib app)

@@ -1588,9 +1588,9 @@ public partial class gameSystem
 			int corrected = 0;
 			for (int i = 0; i < optIdxTbl.Length; i++)
 			{
-				if (gameSystem.sys_sav_tbl[(int)optIdxTbl[i]] != -1 && (int)app.sys_save[(int)gameSystem.sys_sav_tbl[(int)optIdxTbl[i]]] >= (int)gameSystem.opt_idx_cnt[(int)optIdxTbl[i]])
+				if (gameSystem.sys_sav_tbl[(int)optIdxTbl[i]] != -1 && (int)app.sys_save[(int)gameSystem.sys_sav_tbl[(int)optIdxTbl[i]]] >= (int)this.opt_idx_cnt[(int)optIdxTbl[i]])
 				{
-					app.sys_save[(int)gameSystem.sys_sav_tbl[(int)optIdxTbl[i]]] = (sbyte)(gameSystem.opt_idx_cnt[(int)optIdxTbl[i]] - 1);
+					app.sys_save[(int)gameSystem.sys_sav_tbl[(int)optIdxTbl[i]]] = (sbyte)(this.opt_idx_cnt[(int)optIdxTbl[i]] - 1);
 					corrected = 1;
 				}
 			}
@@ -2457,7 +2457,7 @@ public partial class gameSystem
 				app.now_loading_type = 0;
 				// Equipment effect 166 halves the cells per move from 4 to 2.
 				cel_move_cnt = 4;
-				nuru_chk_tbl = gameSystem.nuru_chk_tbl_base;
+				nuru_chk_tbl = this.nuru_chk_tbl_base;
 				if (soubi_kouka_chk(app, -1, 166) != 0)
 				{
 					cel_move_cnt = 2;
@@ -2495,9 +2495,9 @@ public partial class gameSystem
 			{
 				btl_ad_show_type = 1;
 			}
-			for (int i = 0; i < gameSystem.ad_cancel_btl_tbl.Length; i++)
+			for (int i = 0; i < this.ad_cancel_btl_tbl.Length; i++)
 			{
-				if (app.scr_hensu[317] == gameSystem.ad_cancel_btl_tbl[i])
+				if (app.scr_hensu[317] == this.ad_cancel_btl_tbl[i])
 				{
 					btl_ad_show_type = 0;
 					break;

@@ -9,37 +9,8 @@ using System.Xml.Serialization;
 
 public partial class gameSystem
 {
-	private int gchr_rinsetu_idx;
-
-	public GameLib gameLibWork;
-
-	private SHARED_DATA shared_data;
-
-	private int[] touch_pos_x;
-
-	private string[] num_str_large;
-
-	private string[] e_num_str_large;
-
-	private string[][] menu_sel_str_tbl;
-
-	private string[][] e_menu_sel_str_tbl;
-
-	private string[][] menu_sel_ans_str_tbl;
-
-	private string[][] e_menu_sel_ans_str_tbl;
-
-	private static int rireki_enable_flg;
-
-	private static long[] key_idx_flg_tbl;
-
-	private static int sys_ana_touch_set_flg;
 
 	private static int sys_ana_touch_set_x;
-
-	private static int sys_ana_touch_set_y;
-
-	public static bool japan;
 
 	private static string[] ask_str;
 

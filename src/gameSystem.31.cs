@@ -4,11 +4,6 @@ using UnityEngine.UI;
 using UnityEngine.Advertisements;
 public partial class gameSystem
 {
-	private gameSystem.SHARED_DATA shared_data;
-
-	private int[] last_touch_pos_x;
-
-	private int[] last_touch_pos_y;
 
 	private short[] st_bup00_ptn;
 
@@ -22,17 +17,9 @@ public partial class gameSystem
 
 	private int[] monster_image_size;
 
-	private short[][] skill_data_tbl;
-
 	private int[] image_file_size;
 
-	private int[] skl_start_tbl;
-
-	private int[] skl_max_tbl;
-
 	private static long[] sc_key_tbl;
-
-	private static long[] key_idx_flg_tbl;
 
 	public static string[] sftKeyTbl;
 
@@ -596,7 +583,7 @@ public partial class gameSystem
 	{
 	}
 
-	private void draw_menu_icon_button(gameSystem.GameLib app, int ptn, int x, int y, int scale, int key_req, int alpha, int rgb_alpha, int ofx, int ofy, int ofw, int ofh)
+	private void draw_menu_icon_button(gameSystem.GameLib app, int ptn, int x, int y, int scale, int key_req, int alpha = 100, int rgb_alpha = 100, int ofx = 0, int ofy = 0, int ofw = 0, int ofh = 0)
 	{
 		if (rgb_alpha <= 100)
 		{

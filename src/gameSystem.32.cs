@@ -5,20 +5,6 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
-    /// <summary>
-    /// layer_zoom[1] divides map touches, so 1 leaves them unchanged.
-    /// </summary>
-    public float[] layer_zoom;
-    private SHARED_DATA shared_data;
-    /// <summary>
-    /// In these arrays -1 in slot 0 means no flick, touch or drag; only slot 0 is read here.
-    /// </summary>
-    private int[] flick_start_x;
-    private int[] touch_pos_x;
-    private int[] touch_pos_y;
-    private int[] last_touch_pos_x;
-    private int[] last_touch_pos_y;
-    private int[] drag_start_y;
 
     private void touch_pos_chg_key(GameLib app, ref int mjoy, int spd)
     {
@@ -866,10 +852,4 @@ public partial class gameSystem
         this.sel_ctrl_init(app, 0, (int)sel, selMax);
     }
     
-	#region Japanese chk
-	
-	// 日本語環境なのか
-	public static bool japan;
-	
-	#endregion
 }

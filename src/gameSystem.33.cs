@@ -429,9 +429,9 @@ public partial class gameSystem
 						// the upper button shows entry 1. The key ids 14 + ask follow screen
 						// order, not string order.
 						if (japan)
-							this.drawString_sub(app, this.ask_str[1 - ask], 480, 398 + ask * 90, 9);
+							this.drawString_sub(app, gameSystem.ask_str[1 - ask], 480, 398 + ask * 90, 9);
 						else
-							this.drawString_sub(app, this.e_ask_str[1 - ask], 480, 398 + ask * 90, 9);
+							this.drawString_sub(app, gameSystem.e_ask_str[1 - ask], 480, 398 + ask * 90, 9);
 						++ask;
 					}
 				}
@@ -655,9 +655,9 @@ public partial class gameSystem
 									for (item = 0; item < (int) app.shop_price_list[price_row * 4 + rare]; ++item)
 									{
 										if (japan)
-											this.drawString_sub(app, this.item_nam_tbl[(int) app.have_item_list[item_ofs * 7 + item * 7]], x1 + KEY_DIR_SC_UP + 88 + line % 2 * 240, y1 + base_y + 170 - KEY_DIR_16 + line / 2 * KEY_DIR_16, 8);
+											this.drawString_sub(app, gameSystem.item_nam_tbl[(int) app.have_item_list[item_ofs * 7 + item * 7]], x1 + KEY_DIR_SC_UP + 88 + line % 2 * 240, y1 + base_y + 170 - KEY_DIR_16 + line / 2 * KEY_DIR_16, 8);
 										else
-											this.drawString_sub(app, this.e_item_nam_tbl[(int) app.have_item_list[item_ofs * 7 + item * 7]], x1 + KEY_DIR_SC_UP + 88 + line % 2 * 240, y1 + base_y + 170 - KEY_DIR_16 + line / 2 * KEY_DIR_16, 8);
+											this.drawString_sub(app, gameSystem.e_item_nam_tbl[(int) app.have_item_list[item_ofs * 7 + item * 7]], x1 + KEY_DIR_SC_UP + 88 + line % 2 * 240, y1 + base_y + 170 - KEY_DIR_16 + line / 2 * KEY_DIR_16, 8);
 										++line;
 									}
 									item_ofs += item;
@@ -714,9 +714,9 @@ public partial class gameSystem
 												this.drawString_sub(app, this.GetBoardName((int) app.have_item_list[item_ofs * 7 + item * 7] & 4095, 1) + " Plate", x1 + KEY_DIR_SC_UP + 88 - KEY_DIR_8 + line % 2 * 242, y1 + base_y + 170 + line / 2 * KEY_DIR_16, 8);
 										}
 										else if (japan)
-											this.drawString_sub(app, this.item_nam_tbl[(int) app.have_item_list[item_ofs * 7 + item * 7]], x1 + KEY_DIR_SC_UP + 88 - KEY_DIR_8 + line % 2 * 242, y1 + base_y + 170 - KEY_DIR_16 + line / 2 * KEY_DIR_16, 8);
+											this.drawString_sub(app, gameSystem.item_nam_tbl[(int) app.have_item_list[item_ofs * 7 + item * 7]], x1 + KEY_DIR_SC_UP + 88 - KEY_DIR_8 + line % 2 * 242, y1 + base_y + 170 - KEY_DIR_16 + line / 2 * KEY_DIR_16, 8);
 										else
-											this.drawString_sub(app, this.e_item_nam_tbl[(int) app.have_item_list[item_ofs * 7 + item * 7]], x1 + KEY_DIR_SC_UP + 88 - KEY_DIR_8 + line % 2 * 242, y1 + base_y + 170 - KEY_DIR_16 + line / 2 * KEY_DIR_16, 8);
+											this.drawString_sub(app, gameSystem.e_item_nam_tbl[(int) app.have_item_list[item_ofs * 7 + item * 7]], x1 + KEY_DIR_SC_UP + 88 - KEY_DIR_8 + line % 2 * 242, y1 + base_y + 170 - KEY_DIR_16 + line / 2 * KEY_DIR_16, 8);
 										++line;
 									}
 									item_ofs += item;
@@ -1249,9 +1249,9 @@ public partial class gameSystem
 					// reversed from ask_str, as in the item-shop save prompt.
 					this.draw_win_cur_area(app, KEY_DIR_24, base_y + 314 + ask * 80, 562, KEY_DIR_ANA_ALL3, win_flg, cur_type, 100, (long) (14 + ask));
 					if (japan)
-						this.drawString_sub(app, this.ask_str[1 - ask], 320, base_y + 314 + 8 + 4 + ask * 80, 9);
+						this.drawString_sub(app, gameSystem.ask_str[1 - ask], 320, base_y + 314 + 8 + 4 + ask * 80, 9);
 					else
-						this.drawString_sub(app, this.e_ask_str[1 - ask], 320, base_y + 314 + 8 + 4 + ask * 80, 9);
+						this.drawString_sub(app, gameSystem.e_ask_str[1 - ask], 320, base_y + 314 + 8 + 4 + ask * 80, 9);
 				}
 			}
 			else if (app.selGrp == 3)
@@ -1288,9 +1288,9 @@ public partial class gameSystem
 					}
 					this.draw_win_cur_area(app, KEY_DIR_24, base_y + 254 + ask * 80, 562, KEY_DIR_ANA_ALL3, win_flg, cur_type, 100, (long) (14 + ask));
 					if (japan)
-						this.drawString_sub(app, this.ask_str[1 - ask], 320, base_y + 254 + 8 + 4 + ask * 80, 9);
+						this.drawString_sub(app, gameSystem.ask_str[1 - ask], 320, base_y + 254 + 8 + 4 + ask * 80, 9);
 					else
-						this.drawString_sub(app, this.e_ask_str[1 - ask], 320, base_y + 254 + 8 + 4 + ask * 80, 9);
+						this.drawString_sub(app, gameSystem.e_ask_str[1 - ask], 320, base_y + 254 + 8 + 4 + ask * 80, 9);
 				}
 			}
 			else if (app.selGrp == 4)

@@ -1,9 +1,11 @@
 using UnityEngine;
 
 public partial class gameSystem{
+    /// <summary>
+    /// layer_zoom[1] divides map touches, so 1 leaves them unchanged.
+    /// </summary>
     public float[] layer_zoom = new float[2] { 1, 1 };
 
-    private SHARED_DATA shared_data;
     private int[][] top_half_area_tbl = new int[][] { new int[6] { -1, 0, (0 << 16) | (0 << 8) | 0, 30, 2, 0 }, };
     /// <summary>
     /// Columns are x offset, pattern base, x speed and y speed in fixed point. Rows 8..15 carry

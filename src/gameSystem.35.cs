@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public partial class gameSystem{
-	private gameSystem.SHARED_DATA shared_data;
 	private short[][] map_zoom_limit_tbl;
 
 
@@ -18,22 +17,13 @@ public partial class gameSystem{
 	private short[] title_bg_y_tbl;
 	private int[] title_bg_spd_tbl;
 	private int[][][] prologue_img_tbl;
-	private short[][] map_floor_tbl;
 	private short[][] face_pos_tbl;
 	private short[] face_ptn_ofs_tbl;
-	private short[][] map_bit_tbl;
 	private int[][] mini_map_town_point;
 
-	private short[][] skill_data_tbl;
 	private string[][] map_ptn_file_tbl;
 
 	private short[][][] nuru_chk_tbl_base;
-	private byte[][] ace_use_skill_type_tbl;
-
-	private static int exp_event_req_flg;		// 経験値加算イベント要求フラグ
-	private static long[] key_idx_flg_tbl;
-	private static int sys_ana_touch_set_flg;
-	public static bool japan = true;
 
 	
 	private static readonly string[] mini_map_str = new string[]{

@@ -5,7 +5,6 @@ using System;
 
 public partial class gameSystem
 {
-    private SHARED_DATA shared_data;
 
     private short[]  data_download_tbl;
     private short[][] map_escape_tbl;
@@ -622,8 +621,6 @@ public partial class gameSystem
 
     private static string[] map_str;
     private static string[] e_map_str;
-
-    public static bool japan;
 
     public IEnumerator coroutine_data_download(GameLib app)
     {

@@ -8,8 +8,6 @@ using System.Text;
 using System.Security.Cryptography;
 using UnityEngine.UI;
 
-using gsys_def = Glb.Def;
-
 public partial class gameSystem {
 
 	//ダウンロード
@@ -28,7 +26,7 @@ public partial class gameSystem {
 		while(!www.isDone && !time_out_flg){
 			// The 10-second limit runs from the start of the request and is checked once per
 			// frame.
-			if(DateTime.Compare(this.photon_www_time_out, DateTime.Now) < 0){
+			if(DateTime.Compare(photon_www_time_out, DateTime.Now) < 0){
 				time_out_flg = true;
 			}
 			

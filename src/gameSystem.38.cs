@@ -2,11 +2,6 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	public float[] layer_zoom;
-
-	private gameSystem.SHARED_DATA shared_data;
-
-	private short[] chr_ptn;
 
 	private string[][] map_atr_file_table;
 
@@ -15,8 +10,6 @@ public partial class gameSystem
 	private short[] worp_data_get_tbl;
 
 	private short[][] map_file_chg_tbl;
-
-	public static bool japan;
 
 	private bool CheckGatyaTicket(gameSystem.GameLib app){   
 	    int TICKET_VALUE = 0;

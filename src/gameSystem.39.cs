@@ -1,8 +1,6 @@
 using UnityEngine;
 
 public partial class gameSystem {
-    public float[] layer_zoom;
-    private gameSystem.SHARED_DATA shared_data;
     private short[][] kakusi_yuka_tbl;
     private short[][][][] map_ani_ofs_tbl;
     private sbyte[][] shake_pos_tbl;

@@ -1,17 +1,11 @@
 public partial class gameSystem
 {
-    private gameSystem.SHARED_DATA shared_data;
     private short[][] ini_ply_data;
     private sbyte[][] ini_zoku_data;
     private sbyte[] ini_job_tbl;
-    private short[][] skill_data_tbl;
     private string name_str_tbl;
-    private int[][] item_dat_tbl;
     private static long dialog_trg;
     private static int exp_event_req_flg;
-    public static bool japan;
-    private static string[] chr_name_tbl;
-    private static string[] e_chr_name_tbl;
 
     /**
      * ダイアログを描画し、閉じられたら後始末をする

@@ -1,10 +1,5 @@
 public partial class gameSystem
 {
-	private int gchr_rinsetu_idx;
-
-	private gameSystem.SHARED_DATA shared_data;
-
-	private short[] chr_ptn;
 
 	private void gctrl_gchr_init(gameSystem.GameLib app)
 	{

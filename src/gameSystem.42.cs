@@ -4,7 +4,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityEngine.Advertisements;
-using FlexColor;
 using Rect = UnityEngine.Rect;
 
 public partial class gameSystem
@@ -15,8 +14,6 @@ public partial class gameSystem
     /// </summary>
     private int fairy_rechk_distance = -1;
     private int fairy_rechk_dir = -1;
-
-    private SHARED_DATA shared_data;
 
     // 妖精の配置用.
     private sbyte[][] move_point_tbl2 = {

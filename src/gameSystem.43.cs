@@ -2,7 +2,6 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	private gameSystem.SHARED_DATA shared_data;
 	private int[][] ply_act_ach_tbl;
 	private void ply_act_init(gameSystem.GameLib app, int num, int act)
 	{

@@ -8,7 +8,6 @@ using UnityEngine.Networking;
 public partial class gameSystem
 { 
 	/* まとめて管理した方がいい変数まとめ */
-	sbyte[][] move_point_tbl;	//移動方向ごとのポイント定義
 	short[][] jmp_chk_hosei_tbl;	//移動方向ごとの補正定義
 	/*=========================================
 	横方向の壁判定

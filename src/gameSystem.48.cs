@@ -4,17 +4,11 @@ using Object = UnityEngine.Object;
 
 public partial class gameSystem
 {
-	private int gchr_rinsetu_idx;
 
-	private SHARED_DATA shared_data;
-
-	private int[] tbl_make_base;
-	private int[] tbl_make_makFlg;
 	private short[][] bos_war_item_stat_tbl;
 	private string[] bos_war_item_name_tbl;
 	private int[][] fall_area_tbl;
 	private int[][] fall_worp_tbl;
-	private int[][] item_dat_tbl;
 
 	private int speed_max_chk(GameLib app)
 	{

@@ -6,9 +6,6 @@ public partial class gameSystem
     private long[][] spc_key_buff;
     private COBWEB_CTRL[] cobweb_ctrl_work;
 
-    public GameLib gameLibWork;
-    private SHARED_DATA shared_data;
-    private short[][] bos_war_item_stat_tbl;
     private short[] cobweb_yure_tbl;
 
     /// <summary>

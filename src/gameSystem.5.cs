@@ -1,19 +1,13 @@
 using UnityEngine;
 
 public partial class gameSystem {
-	SHARED_DATA shared_data;
 
 	int[] ptn_top_tbl;
 	int[,] num_size_tbl;
 	int[] ptn_top_tbl_s = {0,0,0,0};
-	int[] ptn_col_tbl;
 
 	string[] num_str_large;
 	string[] e_num_str_large;
-
-	private static int mini_map_write_flg;
-	private static int mini_map_write_flg_cnt;
-	public static bool japan;
 
 	/// <summary>
 	/// Draws each view from the highest index down to 0. Each pass loads that view's scroll state

@@ -1,26 +1,16 @@
 public partial class gameSystem {
-	private long[][] spc_key_buff;
 	public int[] file_cash_buff_size;
-	public gameSystem.GameLib gameLibWork;
-	private gameSystem.SHARED_DATA shared_data;
 	private gameSystem.Delegate[][] menu_func_tbl;
-	private short[][][][] map_ani_ofs_tbl;
 	private int[] stat_bup_start_tbl;
 	private int[] stat_hyoujyou_start_tbl;
 	private int[,] stat_hyoujyou_ofs_tbl;
-	private string[][] map_atr_file_table;
 	private string[][] map_png_name_tbl;
 	private short[][] map_floor_num_tbl;
 	private short[][] map_floor_num_sp_tbl;
 	private short[][][] map_floor_num_sp_data;
-	private short[] mini_map_png_size_tbl;
-	private short[][] mini_map_png_data_tbl;
 	private short[][] home_map_pos_tbl;
 	private static string sys_dialog_titile;
 	private static string sys_dialog_msg;
-	public static bool japan;
-	private static string[] map_str;
-	private static string[] e_map_str;
 	private void game_map_show(gameSystem.GameLib app) {
 		this.shared_data.sys_2d_ofs_x = 0;
 		this.shared_data.sys_2d_ofs_y = 0;

@@ -6,17 +6,6 @@ using UnityEngine.UI;
 public partial class gameSystem{
 	private int ONE_PAGE_SAVE;
 
-	private gameSystem.SHARED_DATA shared_data;
-	private byte touch_mode;
-	private short[][] face_pos_tbl;
-	private short[] face_ptn_ofs_tbl;
-	private short[][][] gatya_rare_tbl;
-	private short[][][][] gatya_item_tbl;
-	private short[][][][] gatya_seed_item_tbl;
-	private string[][] menu_sel_ans_str_tbl;
-	private string[][] e_menu_sel_ans_str_tbl;
-	private short[] wep_str_tbl;
-
 	/// <summary>
 	/// Draws the bust for chr 0–4: the body pattern at base + 53, then up to two face parts.
 	/// hyoujyou picks a row of array2 (0–4), and row 4 reuses row 1's parts. A part value of 0
@@ -458,6 +447,10 @@ public partial class gameSystem{
 	{
 	}
 
+	/// <summary>
+	/// True selects the Japanese tables and strings, false the e_ (English) ones. A saved language
+	/// setting (game_language_get) overrides this default.
+	/// </summary>
 	public static bool japan = false;
 
 	/// <summary>

@@ -47,21 +47,9 @@ public partial class gameSystem
     // セーブ開始後のバナー広告ロード開始抑止
     private int game_load_admob_cancel_flg;
 
-    private int ONE_PAGE_SAVE;
 
-    private SHARED_DATA shared_data;
-
-
-    // 申請用にスマホのタップ画面方式も作る（家庭用には登録しない）
-    private byte touch_mode;
-
-    // 1次元目　OK・キャンセルは不要
-    // 2次元目　OK・キャンセルは不要
-    private string[][] menu_sel_ans_str_tbl, e_menu_sel_ans_str_tbl;
     // 1次元目　OK・キャンセルは不要
     private string[] eula_pp_str,e_eula_pp_str;
-
-    public static bool japan = false;
 
     private void menu_save_ret(GameLib app)
     {

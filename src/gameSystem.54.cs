@@ -6,30 +6,14 @@ using System.Linq;
 
 public partial class gameSystem
 {
-  	public float[] layer_zoom;
 
 	/* 味方データ */
-    private short[][] skill_data_tbl;
-    private byte[] skill_type_tbl;      /*  0:使用魔法 1:常時魔法 2:使用スキル 3:常時スキル */
-    private int[] skl_start_tbl;
-    private int[] skl_max_tbl;
 	/* プロフィール項目のラベル（日本語） */
 	private string[] personal_data_idx;
 	/* プロフィール項目のラベル（英語） */
 	private string[] e_personal_data_idx;
 	/* プロフィール項目の値（多次元配列で、[プレイヤーID, 項目インデックス]で保持） */
 	private string[,] personal_data;
-    private int[][] item_dat_tbl;
-    private short[] amr_def_tbl;
-    private byte[][] ace_use_skill_type_tbl;
-
-    static long[] key_idx_flg_tbl;
-
-	/// <summary>
-	/// Read once when the type is initialised, so later changes to GameCanvas.japan are not seen
-	/// here.
-	/// </summary>
-	public static bool japan = GameCanvas.japan;
 
 	//----------------------------------------------------------------------
   // uGUIメニュー初期化

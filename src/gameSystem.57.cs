@@ -14,16 +14,12 @@ public partial class gameSystem {
 
 	private string[][] menu_sel_str_tbl;
 	private string[][] e_menu_sel_str_tbl;
-	private string[][] menu_sel_ans_str_tbl;
-	private string[][] e_menu_sel_ans_str_tbl;
 
 	private string[] job_str_tbl;
 	private string[] e_job_str_tbl;
 
 	private string[] job_setumei_tbl;
 	private string[] e_job_setumei_tbl;
-
-	public static bool	japan;
 
 	void ply_job_add(GameLib app, int chr, int job_type)
 	{

@@ -2,36 +2,6 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-    private byte touch_mode;
-
-    private string[] job_tex_tbl;
-
-    /// <summary>
-    /// Per-slot base offsets into scr_hensu, indexed by slot 3..8.
-    /// </summary>
-    private int[] soubi_idx_tbl;
-
-    /// <summary>
-    /// Indexed by item id - 300.
-    /// </summary>
-    private short[][] skill_data_tbl;
-
-    private string[][] menu_sel_str_tbl;
-
-    private string[][] e_menu_sel_str_tbl;
-
-    private string[][] menu_sel_ans_str_tbl;
-
-    private string[][] e_menu_sel_ans_str_tbl;
-
-    /// <summary>
-    /// Selects the Japanese tables and strings over the e_ ones.
-    /// </summary>
-    public static bool japan;
-
-    private static string[] item_nam_tbl;
-
-    private static string[] e_item_nam_tbl;
 
     /// <summary>
     /// Two lines per item, at itemId*2 and itemId*2+1.

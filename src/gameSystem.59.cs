@@ -12,7 +12,7 @@ public partial class gameSystem
 		this.draw_ptn_sub2f(app, 310, KEY_DIR_2, num + 122, 606f / this.get_ptn_width(app, 310), 1f, 0, 100, 100, 0, 0, 0, 0, 0, 0);
 		this.setFont(0, KEY_DIR_18);
 		this.__setColor(app, 16777215);
-		if (this.japan)
+		if (gameSystem.japan)
 		{
 			if (app.selCurPos < 0)
 			{
@@ -32,7 +32,7 @@ public partial class gameSystem
 			this.drawString_sub(app, "Select a space to move to.", 320, num + KEY_DIR_2, 9);
 		}
 		this.setFont(0, KEY_DIR_10);
-		if (this.japan)
+		if (gameSystem.japan)
 		{
 			this.drawString_sub(app, "■　　　　■", 152, num + KEY_DIR_ANA_ALL3, 9);
 			this.__setColor(app, 16735316);
@@ -130,7 +130,7 @@ public partial class gameSystem
 		app.image_ptn[1] = this.get_ply_ptn(app, app.scr_hensu[269]);
 		app.selSys = 0;
 		app.genCnt = 0;
-		if (this.japan)
+		if (gameSystem.japan)
 		{
 			app.menu_title = "作戦";
 		}
@@ -157,7 +157,7 @@ public partial class gameSystem
 		app.selEqu = 0;
 		app.genCnt = 0;
 		this.sel_ctrl_sub_init(app, 1, app.selOpt, 2, 1, 1);
-		if (this.japan)
+		if (gameSystem.japan)
 		{
 			app.menu_title = "作戦";
 		}
@@ -219,7 +219,7 @@ public partial class gameSystem
 		this.draw_ptn_sub2f(app, 310, KEY_DIR_2, num2 + 122, 606f / this.get_ptn_width(app, 310), 1f, 0, 100, 100, 0, 0, 0, 0, 0, 0);
 		this.setFont(0, KEY_DIR_18);
 		this.__setColor(app, 16777215);
-		if (this.japan)
+		if (gameSystem.japan)
 		{
 			this.drawString_sub(app, "確認したい項目を選択してください", 320, num2 + KEY_DIR_ANA_ALL3, 9);
 		}
@@ -244,7 +244,7 @@ public partial class gameSystem
 			}
 			this.window_draw(app, num3, num4, 136, 110, num5, pat, num6);
 			this.draw_ptn(app, array2[i], num3 + KEY_DIR_30, num4 + 6);
-			if (this.japan)
+			if (gameSystem.japan)
 			{
 				this.drawString_sub(app, array3[i], num3 + 66, num4 + KEY_DIR_MAX, 9);
 			}
@@ -292,12 +292,12 @@ public partial class gameSystem
 			app.ply_stat_draw_flg = 1;
 			app.sync_time = 80;
 			app.ply_stat_draw_flg = 2;
-			global::shared_data.key_spr_not_draw = 1;
-			global::shared_data.sys_window_flg |= KEY_DIR_18;
+			shared_data.key_spr_not_draw = 1;
+			shared_data.sys_window_flg |= KEY_DIR_18;
 			this.menu_bup_sub_img_del(app);
 			this.kill_menu();
 		}
-		if (this.japan)
+		if (gameSystem.japan)
 		{
 			app.menu_title = "メニュー";
 			return;
@@ -312,7 +312,7 @@ public partial class gameSystem
 		app.selGrp = 0;
 		app.selOpt = 0;
 		app.bk_gamPha = app.gamPha;
-		app.bk_bgm = global::shared_data.bgm_no;
+		app.bk_bgm = shared_data.bgm_no;
 		app.genCnt = 0;
 		app.ttlDsp = 0;
 		// save_item_make must run first so that sav_tmp_dat is filled for the check below; ttlDsp
@@ -327,7 +327,7 @@ public partial class gameSystem
 			}
 		}
 		this.sel_ctrl_sub_init(app, 2, app.selSys, 5, 3, 1);
-		if (this.japan)
+		if (gameSystem.japan)
 		{
 			app.menu_title = "システム";
 		}
@@ -500,7 +500,7 @@ public partial class gameSystem
 		this.draw_ptn_sub2f(app, 310, KEY_DIR_2, num + 122, 606f / this.get_ptn_width(app, 310), 1f, 0, 100, 100, 0, 0, 0, 0, 0, 0);
 		this.setFont(0, KEY_DIR_18);
 		this.__setColor(app, 16777215);
-		if (this.japan)
+		if (gameSystem.japan)
 		{
 			this.drawString_sub(app, "確認したい項目を選択してください", 320, num + KEY_DIR_ANA_ALL3, 9);
 		}
@@ -560,7 +560,7 @@ public partial class gameSystem
 			{
 				this.sys_key_req(num6, num2, num3, 136, 98, 1, 2);
 			}
-			if (this.japan)
+			if (gameSystem.japan)
 			{
 				this.drawString_sub(app, this.fld_menu_str_tbl[KEY_DIR_SC_UP + i], num2 + 66, num3 + KEY_DIR_MAX, 9);
 			}
@@ -571,7 +571,7 @@ public partial class gameSystem
 		}
 		if (app.genCnt != 0)
 		{
-			if (this.japan)
+			if (gameSystem.japan)
 			{
 				this.fillRectRGB(0, 0, 640, 960, 2130706432, 0, 1);
 				this.sel_window_draw(app, 0, SYS_KEY_BUTTON_ON, this.menu_sel_str_tbl[4], this.menu_sel_ans_str_tbl[4], 2, app.selAsk + 1 & 1, KEY_DIR_1, 1, 0);
@@ -617,11 +617,11 @@ public partial class gameSystem
 			app.ply_stat_draw_flg = 1;
 			app.sync_time = 80;
 			app.ply_stat_draw_flg = 2;
-			global::shared_data.key_spr_not_draw = 1;
-			global::shared_data.sys_window_flg |= KEY_DIR_18;
+			shared_data.key_spr_not_draw = 1;
+			shared_data.sys_window_flg |= KEY_DIR_18;
 			this.menu_bup_sub_img_del(app);
 		}
-		if (this.japan)
+		if (gameSystem.japan)
 		{
 			app.menu_title = "メニュー";
 		}
@@ -995,7 +995,7 @@ public partial class gameSystem
 			{
 				this.setFont(0, KEY_DIR_6);
 				this.__setColor(app, 16777215);
-				if (this.japan)
+				if (gameSystem.japan)
 				{
 					this.drawString_sub(app, "セーブしました", x + pos.x, y + pos.y, 8);
 				}
@@ -1022,7 +1022,7 @@ public partial class gameSystem
 		// The request lasts one frame: drawButtonKakinPointShop draws only if it was requested and
 		// then clears the flag.
 		this.isDrawButtonKakinPointShop = true;
-		if (this.japan)
+		if (gameSystem.japan)
 		{
 			// The button works only while the balance is below 15000.
 			if (this.sint_get(app, app.kakin_hensu, 0) < 15000 && this.isKeyOnLayoutItem(app.joyTrg, this.layoutItemButtonKakinPointShop[mode]))
@@ -1059,7 +1059,7 @@ public partial class gameSystem
 				num3 = num3 * this.icade_col_par_get() / 100;
 				rgb = 16776960;
 			}
-			if (this.japan)
+			if (gameSystem.japan)
 			{
 				this.drawLayoutItem(app, this.layoutItemButtonKakinPointShop[mode], flag, num, num2, num3, rgb, 0, 0);
 			}

@@ -2,12 +2,7 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-    int gchr_rinsetu_idx;
     short[] map_bgm_tbl;
-    int[] map_item_max_sum;
-    int[] map_item_max_tbl;
-    
-    static int gchr_tbox_flg;
     
     
     /// <summary>

@@ -5,19 +5,14 @@ using System.Linq;
 using UnityEngine.Advertisements;
 
 public partial class gameSystem {
-	public float[] layer_zoom;
 
 	private short[] sys03_ptn;
 	private short[] sys04_ptn;
 
-	private short[][] monster_dat_tbl2;
-	private short[] mon_zukan_narabi_tbl;
-	private short[] e_mon_zukan_narabi_tbl;
 	private short[,] seisoku_point_tbl;
 	private short[][] map_bit_tbl;
 	private int[][] world_point_tbl;
 	private int[,] world_point_str_pos_tbl;
-	private short[][] skill_data_tbl;
 	private string[] seisoku_point_name;
 	private string[] e_seisoku_point_name;
 	private static readonly string[] label;
@@ -26,13 +21,8 @@ public partial class gameSystem {
 	private static int[] monster_info_req_dat;
 	private static int monster_info_req_work_cnt;
 	private static int monster_zukan_set_flg;
-	public static bool japan;
-	private static string[] item_nam_tbl;
-	private static string[] e_item_nam_tbl;
 	private static readonly string[] monster_name_tbl;
 	private static readonly string[] e_monster_name_tbl;
-	private static readonly string[] mini_map_str;
-	private static readonly string[] e_mini_map_str;
 
 	private void menu_kakin_init(GameLib app) {
 		// The current selection is saved here so menu_kakin_ret can restore it when the shop

@@ -1,23 +1,17 @@
 public partial class gameSystem {
-	public float[] layer_zoom;
 	private int[] drag_key_area_ofy;
 	private int[] drag_btn_height;
-	private int[] drag_btn_list_all_num;
-	private int[] drag_btn_gyo;
-	private int[] drag_btn_select_idx;
 	private short[][] dram_roll_list;
 	private string[][] dram_roll_str_list;
 	private short[][] dram_roll_icon_list;
 	private int[] dram_roll_width;
 	private int[] dram_roll_height;
 	private sbyte[] dram_roll_move_flg;
-	private int[][] win_col_tbl;
 	private long[] key_def_tbl;
 	private string[] zukan_kasira_str;
 	private string[] e_zukan_kasira_str;
 	private string[] title_str_tbl;
 	private string[] e_title_str_tbl;
-	public static bool japan;
 
 	private void item_list_draw( GameLib app, int x, int y, int wh, int ht, int xwh, int wht, short[] list, string[] draw_str_tbl, ref int draw_idx_sta, int draw_dip_max, int list_max, int x_line, int now_sel, int stop_sel, int draw_type, int sys_key_st ){
 		int base_x;

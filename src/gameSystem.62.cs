@@ -1,23 +1,10 @@
 public partial class gameSystem
 {
-    public float[] layer_zoom;
 
     private short[] menu_bup_start_tbl;
-    private short[][] skill_data_tbl;
     private int[] mon_zoku_icon_tbl;
-    private int[][] item_dat_tbl;
-    private short[] wep_str_tbl;
-    private int[][] item_effect_no_tbl;
 
-    public static bool japan;
-
-    private static readonly string[] skill_name_tbl;
-    private static readonly string[] e_skill_name_tbl;
     private static short[,] kakin_item_para;
-    private static string[] item_nam_tbl;
-    private static string[] e_item_nam_tbl;
-    private static readonly string[] monster_name_tbl;
-    private static readonly string[] e_monster_name_tbl;
 
     /// <summary>
     /// Draws one page of list entries, or two side by side while menu_pos_add_x holds a swipe

@@ -930,8 +930,6 @@ public partial class gameSystem{
 	private short[] skl_iryoku_tbl;
 	private short[] mag_iryoku_tbl;
 
-	public static bool japan = false;
-
 	private int skl_star_num_get(GameLib app, int skl_no, int pow_mode, int chr_idx){
 		int star = 0;
 		// Both threshold tables are searched up to this length, so mag_iryoku_tbl must be at least

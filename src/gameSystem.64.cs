@@ -1,14 +1,7 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-using Fungus;
-using Definitions;
-
 public partial class gameSystem {
-
-    public byte[] cobj_ani_type;
-
-    public gameSystem.GameLib gameLibWork;
 
     private short[] btbg00_ptn;
     private short[] btbg01_ptn;
@@ -32,9 +25,6 @@ public partial class gameSystem {
     private short[] btbg19_ptn;
 
     private short[][] btl_anime_ptn_tbl;
-
-    private string[] anime_name_tbl;
-    private string[] emy_anime_name_tbl;
 
     private int[] chk_ani_name_tbl_idx_list;
 

@@ -7,8 +7,6 @@ public partial class gameSystem {
 	/// </summary>
 	public byte[]	cobj_ani_type = new byte[20];			// アニメ種類格納 2023.12.28
 
-	private SHARED_DATA shared_data;
-
 
 //=============================================================================================
 //	ＢＴＬ ＣＡＭ用抽出処理帰り
@@ -898,15 +896,12 @@ public partial class gameSystem {
 		2, 1, 1, 1, 1, 1, 1, 1, 1, 1						// 32-3B:ナナリス、タちゃん、メイゼル,アンジェリカ、タガタメ,コロコロフォー、ダムダム、ピアノ、西行
 	};
 
-	private short[][] skill_data_tbl;
 	private string[] anime_name_tbl = new string[]{
 		"stand","damage","ready_front","attack_front","ready_back","attack_back", "atk_mgn",
 		"radius_mgn_tgh", "blow_away", "run_bk", "falldown_front"	};
 
 	private string[] emy_anime_name_tbl = new string[]{
 		"stand","attack","damage","escape","sleep","sleep_remain","sleep_end","death","charge"	};
-
-	private float[,] btl_cam_dat;
 
 
 	private string[] c_ani_name = { "up","up_stop","down","down_stop" };

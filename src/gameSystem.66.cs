@@ -4,7 +4,6 @@ public partial class gameSystem
 {
 	#region define
 
-	private short[][]	skill_data_tbl;
 	private int[]		ijyou_tbl;
 	private int[]		heel_item_tbl;
 	private int[][]		heel_skill_tbl;
@@ -15,7 +14,6 @@ public partial class gameSystem
 	private int[]		zen_hp_heel_item_tbl;
 	private int[]		sup_skill_tbl;
 	private short[]		jidou_non_use_skill_kouka_list;
-	private int[][]		item_effect_no_tbl;
 	private int[][]		item_heal_hmp_add_tbl;
 
 	#endregion

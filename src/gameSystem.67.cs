@@ -5,10 +5,8 @@ using UnityEngine.UI;
 
 public partial class gameSystem{
 
-	private short[][] skill_data_tbl;
 	private int[]     chr_brain_idx_tbl;
 	private sbyte[,]  job_brain_tbl_sub;
-	private int[]     sup_skill_tbl;
 	private int[]     sup_chk_para_tbl;
 	private int[]     sort_mode_tbl;
 	private int[]     chk_flg_tbl;
@@ -16,12 +14,6 @@ public partial class gameSystem{
 	private int[]     sta_dowm_tim_flg_tbl;
 	private int[]     sta_ijyou_flg_tbl;
 	private int[]     sta_ijyou_tim_flg_tbl;
-	private int[][]   item_effect_no_tbl;
-
-	public static bool japan;
-
-	private static string[] item_nam_tbl;
-	private static string[] e_item_nam_tbl;
 
 	// Skill and support item related
 

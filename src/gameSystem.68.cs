@@ -9,7 +9,6 @@ using System.Security.Cryptography;
 using UnityEngine.UI;
 
 public partial class gameSystem {
-	public static bool japan;
 
 	private void jyogai_set(GameLib app,int idx) { //被り除外
 	  	app.btl_chr_hp[idx]=app.btl_chr_hp_write[idx]=0;

@@ -2,7 +2,6 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-    private short[][] skill_data_tbl;
 
     private void ref_ere_del(GameLib app, int idx)
     {

@@ -9,26 +9,14 @@ public partial class gameSystem
     public const int KEY_DIR_SC_DN = 13;
     public const int KEY_DIR_1 = 15;
     public const int KEY_DIR_2 = 16;
-    public const int KEY_DIR_4 = 18;
-    public const int KEY_DIR_5 = 19;
-    public const int KEY_DIR_7 = 21;
-    public const int KEY_DIR_8 = 22;
-    public const int KEY_DIR_10 = 24;
     public const int KEY_DIR_16 = 30;
     public const int KEY_DIR_17 = 31;
-    public const int KEY_DIR_18 = 32;
     public const int KEY_DIR_24 = 38;
     public const int KEY_DIR_30 = 44;
     public const int KEY_DIR_SHARP = 48;
     public const int KEY_DIR_ANA_ALL = 50;
     public const int KEY_DIR_ANA_ALL2 = 51;
     public const int KEY_SENSOR_INIT = 54;
-    public const int SYS_KEY_BUTTON_ON = 256;
-
-    private short[][] skill_data_tbl;
-    private int[][] item_dat_tbl;
-
-    public static bool japan;
 
     /// <summary>
     /// Shifts entries after idx one slot forward in both queues, over the live span btl_chr_max -

@@ -1,15 +1,9 @@
 using UnityEngine;
 using System;
-using DG.Tweening;
 using UnityEngine.SceneManagement;
-using GameDataEditor;
-using Lib;
 
 public partial class gameSystem
 {
-    public byte[] cobj_ani_type;
-    private short[][] skill_data_tbl;
-    public static bool japan;
 
     /// <summary>
     /// Returns 1, 2 or 3 for equipment effects 5, 4 and 6, or 0 when none applies. Mode -1 tests

@@ -2,15 +2,11 @@ using UnityEngine;
 
 using UnityEngine.UI;
 
-using UnityStandardAssets.CrossPlatformInput;
-
 
 
 
 
 public partial class gameSystem {
-
-    private short[][] skill_data_tbl;
 
     private int[] btl_one_skill_tbl;
 

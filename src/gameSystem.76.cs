@@ -3,14 +3,10 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-    short[][] skill_data_tbl;
 
     int[] stat_up_flg_list;
     int[] stat_down_flg_list;
     int[] stat_icon_list;
-    int[] stat_darw_list;
-    short[] stat_darw_icon_tbl;
-    int[][] item_dat_tbl;
 
     //3D版
     private void btl_stat_ptn_draw(GameLib app,int idx, int x, int y, int stat)

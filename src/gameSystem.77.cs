@@ -11,24 +11,11 @@ public partial class gameSystem {
     // 敵の大きさにあわせた、実際にタップしてもいい範囲(縦横）
     short[,]	btl_mon_size_tap_area;
 
-    // スキル情報
-    short[][]	skill_data_tbl;
-
     // 発動モーション指定フラグ
     short[]		skl_hatudou_motion_type;
 
     // 敵の変身（スキル発動）させるスキル
     short[]		emy_skill_chg_model;
-
-    int[]		mon_zoku_icon_tbl;		// 属性アイコン
-
-    /// <summary>
-    /// Column 0x2 holds the effect number that target selection tests (45, 79, 33, 34).
-    /// </summary>
-    int[][]		item_dat_tbl;
-
-    // アイテムで利用するスキル番号
-    int[][]		item_effect_no_tbl;
 
 
 

@@ -1,17 +1,8 @@
 using UnityEngine;
 
 public partial class gameSystem {
-	private sbyte[] btl_mon_model_type;
-	private short[][] skill_data_tbl, btl_anime_ptn_tbl;
 	private short[] anime_layer_tbl;
-	private int[][] anime_link_tbl, item_dat_tbl;
-
-	public static bool japan;
-
-	private static readonly string[] skill_name_tbl;
-	private static readonly string[] e_skill_name_tbl;
-	private static string[] item_nam_tbl;
-	private static string[] e_item_nam_tbl;
+	private int[][] anime_link_tbl;
 
 	private void btl_ply_tex_chk(GameLib app) {
 		int i, j, max;

@@ -8,7 +8,6 @@ using Debug = UnityEngine.Debug;
 
 public partial class gameSystem
 {
-SHARED_DATA shared_data;
 
 /// <summary>
 /// Mission rewards, indexed [mission type][sub index]. Row lengths differ from the text tables, and
@@ -22,7 +21,6 @@ int[][] btl_mission_point = new int[][] {
     new int[] {18, 12, 11, 30}, 
     new int[] {23, 20, 16, 32, 23}
 };
-short[][] skill_data_tbl	;
 
 
 /// <summary>
@@ -103,11 +101,6 @@ string[][] e_btl_mission_str = new string[][] {
 		"Pulverizing Assault", "Phalanx", "Random Focused Strike", "Shield Bash", "Deadly Dasher"
 	};
 
-int[][]		item_dat_tbl		;
-int[][]		item_effect_no_tbl	;
-	
-	public static bool	japan = false;
-	
 	static string[] esc_ask_str = new string[] {"はい", "いいえ"};
 	static string[] e_esc_ask_str = new string[] {"Yes", "No"};
 

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
-	private SHARED_DATA shared_data;
 
 	//モデルサイズ[monster_model_no]
 	private sbyte[] btl_mon_model_size;
@@ -13,10 +12,6 @@ public partial class gameSystem
 	//立ち位置テーブル
 	private short[][] btl_chr_cen_pos_tbl;
 
-	//汎用アニメーション名
-	private string[] anime_name_tbl;
-	//敵アニメーション名
-	private string[] emy_anime_name_tbl;
 	//敵アニメーションレイヤー
 	private short[] emy_anime_layer_tbl;
 	private short[] emy_anime_layer_tbl2;

@@ -6,10 +6,10 @@ using UnityEngine.UI;
 public partial class gameSystem {
 
     private GameObject[] gobj2d_tbl = null;
-    private short[][] skill_data_tbl = null;
     private int[] mon_icon_tbl = null;
-    private string[][] btl_mission_str;
-    private string[][] e_btl_mission_str;
+    /// <summary>
+    /// Column 0x2 holds the effect number that target selection tests (45, 79, 33, 34).
+    /// </summary>
     private int[][] item_dat_tbl = null;
 
     /// <summary>
@@ -874,9 +874,9 @@ public partial class gameSystem {
 			}
 		}
 	}
-	public static bool japan = true;
-	private static readonly string[] e_skill_name_tbl;
-	readonly static string[] skill_name_tbl = {
+	// Not the skill_name_tbl/e_skill_name_tbl pair (79.cs, 95 names each): a longer English list,
+	// the bound monster_skill_tbl_set checks monster skill numbers against.
+	readonly static string[] skill_name_tbl2 = {
 			"Ultimate Strike",
 			"Dance of Blades",
 			"Dance of Beast",

@@ -948,13 +948,9 @@ public partial class gameSystem
         return num;
     }
 
-    private gameSystem.SHARED_DATA shared_data;
-
     private short[] eve_btl_esc_tbl;
 
     private short[] ad_cancel_btl_tbl;
-
-    private short[][] skill_data_tbl;
 
     private short[][] ran_efe_draw_tbl;
 
@@ -968,22 +964,10 @@ public partial class gameSystem
 
     private string[] result_kmame_chishiki;
 
-    private int[][] item_dat_tbl;
-
     private int[][] item_effect_no_tbl;
 
     private int[] item_heal_hp_add_tbl;
 
     private int[] item_heal_mp_add_tbl;
 
-    private int[][] item_heal_hmp_add_tbl;
-
-    /// <summary>
-    /// True selects the Japanese names and messages, false the English ones.
-    /// </summary>
-    public static bool japan;
-
-    private static string[] item_nam_tbl;
-
-    private static string[] e_item_nam_tbl;
 }

@@ -138,18 +138,10 @@ public partial class gameSystem{
 	short[][]	monster_group_tbl;
 	short[][]	monster_dat_tbl2;
 	short[][]	monster_stat_tbl;
-	short[][]	skill_data_tbl;
 	float[]		fuyuu_pos_ofs;
 	string[]	hako_name_tbl;
 	string[]	e_hako_name_tbl;
 
-	public static bool japan;
-	//----------------------------------------------
-	// データテーブル
-	static readonly string[]	skill_name_tbl;
-	static readonly string[]	e_skill_name_tbl;
-	static readonly string[]	monster_name_tbl;
-	static readonly string[]	e_monster_name_tbl;
 	//-------------------------------------------------------------------------
 	private void	plu_hit_dam_set(GameLib app, int idx, int dam, int wait, int max, int mode, int use_idx, int flg)
 	{ 
@@ -241,9 +233,9 @@ public partial class gameSystem{
 		int	num;
 		int	skl_max;
 		if(japan){
-			skl_max = skill_name_tbl.Length;
+			skl_max = skill_name_tbl2.Length;
 		}else{
-			skl_max = e_skill_name_tbl.Length;
+			skl_max = skill_name_tbl2.Length;
 		}
 		for(num=0;num<max;num++) {
 			app.btl_emy_skill[chr_idx][num] = monster_skill_tbl[tbl_idx][num];

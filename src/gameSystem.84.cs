@@ -3,13 +3,6 @@ using UnityEngine;
 
 
 public partial class gameSystem {
-  private short[][] skill_data_tbl;		// スキル参照テーブル
-  private int[] tag_idx;		// ターゲット参照用INDEX配列
-  private int[][] item_effect_no_tbl;		// アイテム用効果参照テーブル
-
-  public static bool japan;
-  private static string[] item_nam_tbl;		// アイテム名参照テーブル
-  private static string[] e_item_nam_tbl;	// アイテムの名前参照テーブル
 
  /*
   * 盗みスキルによる盗み実行

@@ -2,14 +2,9 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-    private UnityEngine.GameObject[] gobj2d_tbl;
-    private SHARED_DATA shared_data;
 
-    private byte touch_mode;
-    private short[] sys01_ptn;
     private string[] retry_str;
     private string[] e_retry_str;
-    public static bool japan = true;
 
     /// <summary>
     /// Resets per-action battle state for the character at the head of the action queue

@@ -2,37 +2,20 @@ using System;
 
 public partial class gameSystem
 {
-    public float[] layer_zoom;
-
-    SHARED_DATA shared_data;
-
-    string[] job_tex_tbl;
 
     short[] job_point_tbl;
 
-    short[] eve_btl_esc_tbl;
-
     int[] ply_next_lv;
-
-    int[] ply_next_lv2;
 
     short[] ply_next_skill_lv;
 
     short[][] world_ptn_btl_btbg_tbl;
-
-    short[][] skill_data_tbl;
 
     float[][][] btl_chr_pos_dat_sub;
 
     sbyte[][] bt_map_kousei_dat_sub;
 
     sbyte[][] bt_map_kousei_dat_sub2;
-
-    sbyte[] btl_btbg_tbl;
-
-    int[] skl_start_tbl;
-
-    int[] skl_max_tbl;
 
     /// <summary>
     /// Returns 1 if any of the 12 kept entries differs from the live queue. In mode 1, a differing

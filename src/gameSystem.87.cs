@@ -2,17 +2,12 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	private gameSystem.SHARED_DATA shared_data;
 	private short[] btl_ptn_start;
 	private short[,,] emy_nanido_per_tbl;
-	private short[][] btl_mon_thk_tbl;
 	private sbyte[][] btl_mon_tag_thk_tbl;
 	private int[] game_lv_late;
-	private int[] slv_late;
 	private int[] game_lv_def_late;
 	private int[] game_lv_spd_late;
-	private short[] amr_def_tbl;
-	public static bool japan;
 	private void pha_btl_ini2(gameSystem.GameLib app)
 	{
 		int i;

@@ -11,11 +11,6 @@ public partial class gameSystem  {
 	public byte    [] cam_flush_tim;
 	public Color   [] cam_flush_col;
 
-	/// <summary>
-	/// 独自情報共有用データ　バトル初期化情報
-	/// </summary>
-	SHARED_DATA shared_data;
-
 	///////////// マルチ情報 ///////////////////
 	/// <summary>
 	/// 戦闘ＢＧＭとボス戦闘番号テーブル
@@ -43,11 +38,7 @@ public partial class gameSystem  {
 	
 	//勝利後での最終入力確認タイマー
 	private static int btl_end_key_wait = 0;
-	public static bool japan = true;
 
-	private static string[] ask_str2;
-	private static string[] e_ask_str2;
-	
 	//####################################################①バトルの初期化１, pha_btl_ini3
 	private void pha_btl_ini3(gameSystem.GameLib app) {
 

@@ -2,22 +2,9 @@ using UnityEngine;
 
 public partial class gameSystem 
 {
-  private gameSystem.SHARED_DATA shared_data;
-  private int[][] btl_mission_point;
-  private int[] stat_darw_list;
-  private short[] stat_darw_icon_tbl;
   private short[][] bt_map_kousei_dat;
   private string[] zoku_name_tbl;
   private string[] e_zoku_name_tbl;
-  private string[][] menu_sel_str_tbl;
-  private string[][] e_menu_sel_str_tbl;
-  private string[][] menu_sel_ans_str_tbl;
-  private string[][] e_menu_sel_ans_str_tbl;
-  public static bool japan;
-  private static readonly string[] skill_name_tbl;
-  private static readonly string[] e_skill_name_tbl;
-  private static string[] item_nam_tbl;
-  private static string[] e_item_nam_tbl;
   
   //! バトルのリザルト表示
   private void btl_draw_result(gameSystem.GameLib app)

@@ -8,7 +8,6 @@ using UnityEngine.Advertisements;
 public partial class gameSystem
 {
 	private int gchr_rinsetu_idx;
-	private SHARED_DATA shared_data;
 
 	// 移動（決まった数値だけを移動する）
 	void gchr_move(GameLib app, int num, SByte code, short movesize, int flg, int speed, int chrSiz)

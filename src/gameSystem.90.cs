@@ -3,10 +3,8 @@ using UnityEngine;
 public partial class gameSystem {
 	
     private short[][] btl_mon_thk_tbl;
-    private short[][] skill_data_tbl;
     private short[] un_learning_skl_list;
     private short[] hanten_emy_model_tbl;
-    private int[][] item_effect_no_tbl;
     private int[][] soubi_kouka_tbl;
 
     private void def_action_set(gameSystem.GameLib app) {

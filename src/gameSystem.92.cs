@@ -6,7 +6,6 @@ using u_int8_t = System.Byte;
 using uchar = System.Byte;
 
 public partial class gameSystem {
-public gameLib gameLibWork;
 private SHARED_DATA shared_data;
 
 public String nums;
@@ -15,7 +14,6 @@ private sbyte[] img_load_type;
 private String [] texture_tbl;
 private String [] e_texture_tbl;
 
-public static bool japan = false;
 public static int[] num_keta_tbl;
 
 //----------------------------------------------------
@@ -219,6 +217,11 @@ private int get_str_width(String str) {
 
 private int get_sqrt(gameSystem.GameLib app, long r) {
 	return get_sqrt(r);
+}
+
+// Integer square root, rounded down.
+private int get_sqrt(long r) {
+	return (int)Math.Sqrt(r);
 }
 
 //------------------------------------------------------

@@ -4,27 +4,14 @@ using UnityEngine;
 
 public partial class gameSystem {
     public int[] e_pos;
-    public Texture2D[] tex_tbl;
-    public float[] layer_zoom;
-
-	public GameLib gameLibWork;
-    SHARED_DATA	shared_data;
 
     Hashtable uni;
     byte touch_mode = 0;
-
-    string[] texture_tbl;
-    string[] e_texture_tbl;
-    short[,] sel_btn_pos_tbl;
 
     
     static System.DateTime ad_dt = System.DateTime.Now;
     static System.DateTime ad_dt_next = System.DateTime.Now;
 
-    public static bool japan;
-    static string[] ask_str;
-    static string[] e_ask_str;
-	
 	
     /* フォント生成テクスチャ確保 */
     int FontReq(int idx)
@@ -118,7 +105,7 @@ public partial class gameSystem {
 
 
     /* 画像描画(float 指定) */
-    void draw_ptn_sub2f(GameLib _p_app, int ptn, int x, int y, float zoomx, float zoomy, int flg, int alpha, int rgb_alpha, int ofx, int ofy, int ofw, int ofh, int deg, int pri)
+    void draw_ptn_sub2f(GameLib _p_app, int ptn, int x, int y, float zoomx, float zoomy = 1.0f, int flg = 0, int alpha = 100, int rgb_alpha = 100, int ofx = 0, int ofy = 0, int ofw = 0, int ofh = 0, int deg = 0, int pri = 0)
 	{
 		int	pno;
 		int	px, py, pw, ph, zoom;

@@ -71,7 +71,7 @@ public partial class gameSystem{
 			y = web_view_window_y;
 
 			__setColor( app, 0xffffff );
-			fillRect( x, y, w, h );
+			_fillRect( x, y, w, h );
 			
 			__setColor( app, 0 );
 			if( gameSystem.japan ){
@@ -271,8 +271,8 @@ public partial class gameSystem{
 		if( no >= 0 ){
 			quest_id = app.have_item_list[no];
 			ret = 0;
-			for( i = 0; i < gameSystem.quest_narabi_tbl[0].Length;i++ ){
-		 	 	if( gameSystem.quest_narabi_tbl[0][i] == quest_id ){
+			for( i = 0; i < this.quest_narabi_tbl[0].Length;i++ ){
+		 	 	if( this.quest_narabi_tbl[0][i] == quest_id ){
 					ret = i + 1;
 					break;
 				}

@@ -126,6 +126,12 @@ public partial class gameSystem {
 	{
 		req_col2 = new Color(((rgb >> 16) & 255)/255.0f , ((rgb >> 8) & 255)/255.0f , ((rgb) & 255)/255.0f , a/255.0f);
 	}
+	// Components 0..255. The fourth value is not read (the one caller, drawLinePoly, passes 0):
+	// the colour stays opaque like setColor(rgb).
+	private void setColor(int r , int g , int b , int a)
+	{
+		setColor(((r & 255) << 16) | ((g & 255) << 8) | (b & 255));
+	}
 	//================================
 	// テクスチャの横幅獲得
 	//================================

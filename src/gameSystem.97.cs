@@ -5,8 +5,6 @@ using UnityEngine.Advertisements;
 
 public partial class gameSystem {
 
-	private gameSystem.SHARED_DATA	shared_data;	
-	
 	/// <summary>
 	/// Entry i is the single-bit mask for button index i (1 &lt;&lt; i for i up to 62). The last
 	/// entry, -1, has every bit set, so index 63 overlaps all other buttons in any mask test.
@@ -26,15 +24,11 @@ public partial class gameSystem {
 	private static int					sys_ana_touch_on_flg;
 	private static int					sys_ana_touch_on_time;
 	private static int					sys_ana_touch_set_flg;
-	private static int					sys_ana_touch_set_x;
-	private static int					sys_ana_touch_set_y;
 	private static int					sys_ana_touch_set_chk;
 	
 	private static int					sys_touch_ana_on_time;
 	private static int					sys_touch_ana_off_time;
 	private static int					sys_touch_ana_on_call;
-	
-	public static long[,]	 touch_posi_work= new long[17, 5];
 	
 public static gameSystem.GameWork gameWork;
 public static gameSystem.KATAMUKI_KEY _katamuki_key_work;

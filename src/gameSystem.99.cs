@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public partial class gameSystem {
-	public GameLib gameLibWork;
 
     private int[]		drag_set_flg;
     private int[]		drag_start_x;
@@ -14,31 +13,16 @@ public partial class gameSystem {
     private int[]		drag_btn_mode;
     private int[]		drag_btn_stat;
     private int[]		drag_btn_width;
-    private int[]		drag_btn_height;
-    private int[]		drag_btn_list_all_num;
     private int[]		drag_btn_retu;
     private int[]		drag_btn_gyo;
-    private int[]		drag_btn_idx;
     private int[]		drag_btn_add_idx;
-    private int[]		drag_btn_spdx;
     private int[]		drag_btn_spdy;
     private int[]		drag_btn_addx;
     private int[]		drag_btn_addy;
     private int[]		drag_btn_hoseix;
     private int[]		drag_btn_hoseiy;
-    private int[]		drag_btn_hosei_addx;
-    private int[]		drag_btn_hosei_addy;
     private int[]		drag_btn_add_posx;
     private int[]		drag_btn_add_posy;
-    private int[]		drag_btn_select_idx;
-    private int[]		drag_btn_select_roll_cnt;
-
-    private short[][]	dram_roll_list;
-    private string[][]	dram_roll_str_list;
-    private short[][]	dram_roll_icon_list;
-    private int[]		dram_roll_width;
-    private int[]		dram_roll_height;
-    private sbyte[]		dram_roll_move_flg;
 
 	/* =============================================
 	/	ドラック スクロールボタン

@@ -1,5 +1,3 @@
-using MiniJSON;
-using LitJson;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

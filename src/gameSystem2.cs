@@ -2,9 +2,6 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	int fairy_rechk_distance;
-	int fairy_rechk_dir;
-	gameSystem.SHARED_DATA shared_data;
 
 	int gctrl_gchr_think( gameSystem.GameLib app , int num , int flg )
 	{

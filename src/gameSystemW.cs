@@ -4,7 +4,6 @@ using System;
 public partial class gameSystem
 {
 	public GameLib gameLibWork;
-	private SHARED_DATA shared_data;
 
 	private void set_screen_size()
 	{
@@ -745,29 +744,11 @@ public partial class gameSystem
 	public static readonly int TOUCH_CTRL_MAX = 2;
 	public static long[,] touch_posi_work = new long[TOUCH_CTRL_MAX, 5];
 
-	public static bool japan;
-	public static GameWork gameWork;
-
-	public static long[] sys_on_key_buff;
-	public static long[] sys_off_key_buff;
-	public static long[] last_sys_key_buff;
-	public static long[] up_sys_key_buff;
-	public static long[,] sys_button_key;
 	public static long[] sys_req_release_req;
 	public static int[,] sys_key_ana;
-	public static int[] sys_button_set_idx;
-	public static int[,,] sys_button_set_move;
-	public static int[] sys_key_proc;
 	public static int[] sys_key_draw_proc;
 
-	private static long[] key_idx_flg_tbl;
-
-	private static int sys_ana_touch_on_flg;
-	private static int sys_ana_touch_on_time;
-	private static int sys_ana_touch_set_flg;
-	private static int sys_ana_touch_set_x;
 	private static int sys_ana_touch_set_y;
-	private static int sys_touch_ana_off_time;
 
 	public int touch_posi_key_chk(int xw, int yw)
 	{

@@ -5,16 +5,7 @@ public partial class gameSystem
 	private bool[] icade_button_selected;
 	private short[] icade_button_type;
 
-	public GameLib gameLibWork;
-	private SHARED_DATA shared_data;
-	
     static short[][] icade_key_code_tbl;
-
-	public static bool japan;
-
-    static readonly string[] skill_name_tbl;
-    
-    static readonly string[] e_skill_name_tbl;
 
     /// <summary>
     /// Handles one pending cursor trigger and one pending button reassignment for an options page;

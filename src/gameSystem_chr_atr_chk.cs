@@ -84,7 +84,7 @@ public partial class gameSystem
 	/// Read with vec &amp; 3, so only rows 0..3 are reached. All four entries are scanned, and a
 	/// repeated code checks the same corner twice.
 	/// </summary>
-	private sbyte[][] move_point_tbl2 = new sbyte[][]
+	private sbyte[][] move_point_tbl3 = new sbyte[][]
 	{
 		new sbyte[]
 		{
@@ -729,7 +729,7 @@ public partial class gameSystem
 			int num18 = (int)y;
 			array[i][0] = -1;
 			array2[i] = 4;
-			sbyte b = (num14 != 4) ? this.move_point_tbl[(int)vec][i] : this.move_point_tbl2[(int)vec & 3][i];
+			sbyte b = (num14 != 4) ? this.move_point_tbl[(int)vec][i] : this.move_point_tbl3[(int)vec & 3][i];
 			switch (b)
 			{
 			case 1:
@@ -1098,7 +1098,7 @@ public partial class gameSystem
 		{
 			int i2 = x;
 			int i3 = y;
-			switch (this.move_point_tbl2[vec & 3][i])
+			switch (this.move_point_tbl3[vec & 3][i])
 			{
 			case 1:
 				i2 += num3;

@@ -1,11 +1,9 @@
-namespace Glb
-{
-	using System;
-	using System.Collections.Generic;
-	using System.IO;
-	using System.Text;
-	using UnityEngine;
-	using Object = UnityEngine.Object;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using UnityEngine;
+using Object = UnityEngine.Object;
 
 	public partial class gameSystem
 	{
@@ -1156,7 +1154,7 @@ namespace Glb
 		{
 			// Additive blend is remapped to KEY_DIR_2, which req_flush marks with the alpha bit
 			// and sorts after opaque requests.
-			if (flg == Def.SPR_BLEND_ADD)
+			if (flg == Glb.Def.SPR_BLEND_ADD)
 			{
 				flg = KEY_DIR_2;
 			}	// 加算ブレンド指定の補正
@@ -1174,7 +1172,7 @@ namespace Glb
 
 		private void drawTriangle(float x0, float y0, float x1, float y1, float x2, float y2, int flg, Color col)
 		{
-			if (flg == Def.SPR_BLEND_ADD)
+			if (flg == Glb.Def.SPR_BLEND_ADD)
 			{
 				flg = KEY_DIR_2;
 			}	// 加算ブレンド指定の補正
@@ -1183,4 +1181,3 @@ namespace Glb
 			drawLine(x0, y0, x2, y2, col, 1.0f, flg); // 0,0  ipx ipy
 		}
 	}
-}
