@@ -1,0 +1,167 @@
+// Stand-in for the native plug-in bridge `Binding` (billing, ads, analytics, push, web pages,
+// device info, tamper check). Billing is unpaid, the tamper check never passes, the device is
+// offline; everything else is accepted and ignored. The host sets mem_path/sdcard_path to a
+// writable folder (ending in a separator: the game appends file names directly).
+public static class Binding
+{
+	public static string package_name = "com.example.game";
+	public static string sdcard_path = "";
+	public static string mem_path = "";
+
+	// Billing state a test may set by assigning these; by default nothing is bought.
+	// Points handed out once by the next user_priritec_point_add_get().
+	public static int test_point_add = 0;
+	// Whether the ad-removal item counts as owned.
+	public static bool test_item_owned = false;
+
+	public static void exe_plugin_init()
+	{
+	}
+
+	public static void exe_plugin_end()
+	{
+	}
+
+	// Tamper/licence check: never verified (non-zero), so the game's own checks stay in force.
+	public static int crack_chk()
+	{
+		return 1;
+	}
+
+	public static bool netWorkCheck()
+	{
+		return false;
+	}
+
+	public static string ver_str_get()
+	{
+		return "1.0.0";
+	}
+
+	public static string model_name_get()
+	{
+		return "stand-in";
+	}
+
+	public static int xplay_chk()
+	{
+		return 0;
+	}
+
+	public static int xplay_key_chk()
+	{
+		return 0;
+	}
+
+	// Billing.
+	public static void priritec_plugin_init()
+	{
+	}
+
+	public static void priritec_plugin_end()
+	{
+	}
+
+	public static void priritec_plugin_reset()
+	{
+	}
+
+	public static void priritec_point_max_set(int max)
+	{
+	}
+
+	public static void priritec_point_buy()
+	{
+	}
+
+	public static void priritec_point_chk()
+	{
+	}
+
+	// -1 while the purchase dialog is open; it is always closed here.
+	public static int priritec_point_dialog()
+	{
+		return 0;
+	}
+
+	public static int user_priritec_point_add_get()
+	{
+		int point = test_point_add;
+		test_point_add = 0;
+		return point;
+	}
+
+	public static void user_priritec_point_update(int point)
+	{
+	}
+
+	public static bool priritec_buy_item_chk(string item_id)
+	{
+		return test_item_owned;
+	}
+
+	// Analytics.
+	public static void analytics_create()
+	{
+	}
+
+	public static void analytics_destroy()
+	{
+	}
+
+	public static void analytics_send(string category, string action, string label, long value)
+	{
+	}
+
+	// Push notifications.
+	public static void gcm_start()
+	{
+	}
+
+	public static void gcm_add()
+	{
+	}
+
+	public static void gcm_delete()
+	{
+	}
+
+	public static void gcm_alarm()
+	{
+	}
+
+	public static bool gcm_stat_get()
+	{
+		return false;
+	}
+
+	// Web pages, enquiries, news panel, offline banner.
+	public static int jump_web_page2(string url, string err_url)
+	{
+		return 0;
+	}
+
+	public static void otoiawase_req(string app_id)
+	{
+	}
+
+	public static void news_req(int x, int y)
+	{
+	}
+
+	public static void news_release()
+	{
+	}
+
+	public static void news_release2()
+	{
+	}
+
+	public static void offline_bunner_view_on()
+	{
+	}
+
+	public static void offline_bunner_view_off()
+	{
+	}
+}
