@@ -3,23 +3,23 @@ using UnityEngine.UI;
 
 public partial class gameSystem {
 
-    private int[][] check_key_dim_tbl;
+    private int[][] check_key_dim_tbl = new int[10][];
 
-    public volatile int[] old_mv_x;
-    public volatile int[] old_mv_y;
-    public volatile int[] old_mv_x2;
-    public volatile int[] old_mv_y2;
+    public volatile int[] old_mv_x = new int[3];
+    public volatile int[] old_mv_y = new int[3];
+    public volatile int[] old_mv_x2 = new int[3];
+    public volatile int[] old_mv_y2 = new int[3];
 
-    private float[] double_touch_chk_time;
-    private byte[] double_touch_stat;
+    private float[] double_touch_chk_time = new float[3];
+    private byte[] double_touch_stat = new byte[3];
 
-    private int[] drag_btn_list_all_num;
-    private int[] drag_btn_idx;
-    private int[] drag_btn_spdx;
-    private int[] drag_btn_hosei_addx;
-    private int[] drag_btn_hosei_addy;
-    private int[] drag_btn_select_idx;
-    private int[] drag_btn_select_roll_cnt;
+    private int[] drag_btn_list_all_num = new int[3];
+    private int[] drag_btn_idx = new int[3];
+    private int[] drag_btn_spdx = new int[3];
+    private int[] drag_btn_hosei_addx = new int[3];
+    private int[] drag_btn_hosei_addy = new int[3];
+    private int[] drag_btn_select_idx = new int[3];
+    private int[] drag_btn_select_roll_cnt = new int[3];
 
     /// <summary>
     /// Advances the drag list drag_id by one frame. Returns do_flg from drag_ctrl on a confirmed

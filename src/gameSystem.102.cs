@@ -565,6 +565,10 @@ public partial class gameSystem
 
 	private class LayoutItem
 	{
+		public const int TYPE_POS = 1;
+		public const int TYPE_PTN = 2;
+		public const int TYPE_STR = 3;
+		public const int TYPE_WIN = 4;
 		public int type;
 		public int ptn;
 		public string str;

@@ -13,8 +13,8 @@ using System.Xml.Schema;
 public partial class gameSystem
 {
 	
-	private static string[] chr_name_tbl;
-	private static string[] e_chr_name_tbl;
+	private static string[] chr_name_tbl = new string[7];
+	private static string[] e_chr_name_tbl = new string[7];
 	
 	
 	private void drawTexHalf(gameSystem.GameLib app, UnityEngine.Texture tex, int x, int y, int z, int w, int h, int tx, int ty, int tw, int th, int ang, int hanten)

@@ -4,7 +4,7 @@ public partial class gameSystem{
     /// <summary>
     /// layer_zoom[1] divides map touches, so 1 leaves them unchanged.
     /// </summary>
-    public float[] layer_zoom = new float[2] { 1, 1 };
+    public float[] layer_zoom = new float[8] { 1, 1, 1, 1, 1, 1, 1, 1 };
 
     private int[][] top_half_area_tbl = new int[][] { new int[6] { -1, 0, (0 << 16) | (0 << 8) | 0, 30, 2, 0 }, };
     /// <summary>

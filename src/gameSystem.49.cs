@@ -3,7 +3,7 @@ public partial class gameSystem
 {
     private GCHR_PTN_CTRL[] gchr_ptn_ctrl_work = new gameSystem.GCHR_PTN_CTRL[1];
 
-    private long[][] spc_key_buff;
+    private long[][] spc_key_buff = new long[8][];
     private COBWEB_CTRL[] cobweb_ctrl_work;
 
     private short[] cobweb_yure_tbl;

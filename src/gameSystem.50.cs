@@ -1,6 +1,6 @@
 public partial class gameSystem {
 	public int[] file_cash_buff_size;
-	private gameSystem.Delegate[][] menu_func_tbl;
+	private gameSystem.Delegate[][] menu_func_tbl = new gameSystem.Delegate[8][];
 	private int[] stat_bup_start_tbl;
 	private int[] stat_hyoujyou_start_tbl;
 	private int[,] stat_hyoujyou_ofs_tbl;

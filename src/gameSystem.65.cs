@@ -1,7 +1,7 @@
 using UnityEngine;
 
 public partial class gameSystem {
-	public Texture2D[]	tex_tbl;
+	public Texture2D[]	tex_tbl = new Texture2D[300];
 	/// <summary>
 	/// Indexed by object slot: player models by slot number, enemies from 9 upward.
 	/// </summary>

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 
 public partial class gameSystem {
 
-    private GameObject[] gobj2d_tbl = null;
+    private GameObject[] gobj2d_tbl = new GameObject[8];
     private int[] mon_icon_tbl = null;
     /// <summary>
     /// Column 0x2 holds the effect number that target selection tests (45, 79, 33, 34).

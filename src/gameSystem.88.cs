@@ -6,10 +6,10 @@ public partial class gameSystem  {
 	/// <summary>
 	/// カメラフラッシュ
 	/// </summary>
-	public bool    [] cam_flush_flg;
-	public byte    [] cam_flush_num;
-	public byte    [] cam_flush_tim;
-	public Color   [] cam_flush_col;
+	public bool    [] cam_flush_flg = new bool[3];
+	public byte    [] cam_flush_num = new byte[3];
+	public byte    [] cam_flush_tim = new byte[3];
+	public Color   [] cam_flush_col = new Color[3];
 
 	///////////// マルチ情報 ///////////////////
 	/// <summary>

@@ -10,7 +10,7 @@ private SHARED_DATA shared_data;
 
 public String nums;
 
-private sbyte[] img_load_type;
+private sbyte[] img_load_type = new sbyte[SYS_KEY_BUTTON_ON];
 private String [] texture_tbl;
 private String [] e_texture_tbl;
 

@@ -3,9 +3,9 @@ using System.Text;
 using UnityEngine;
 
 public partial class gameSystem {
-    public int[] e_pos;
+    public int[] e_pos = new int[2];
 
-    Hashtable uni;
+    Hashtable uni = new Hashtable();
     byte touch_mode = 0;
 
     

@@ -31,9 +31,9 @@ public partial class gameSystem {
 	private static int					sys_touch_ana_on_call;
 	
 public static gameSystem.GameWork gameWork;
-public static gameSystem.KATAMUKI_KEY _katamuki_key_work;
-public static gameSystem.KATAMUKI _sys_katamuki;
-public static gameSystem.KATAMUKI _sys_now_katamuki;
+public static gameSystem.KATAMUKI_KEY _katamuki_key_work = new gameSystem.KATAMUKI_KEY();
+public static gameSystem.KATAMUKI _sys_katamuki = new gameSystem.KATAMUKI();
+public static gameSystem.KATAMUKI _sys_now_katamuki = new gameSystem.KATAMUKI();
 
 /// <summary>
 /// Two-entry buffers indexed by sys_key_buff_idx and its partner ((idx+1) &amp; 1).
@@ -45,7 +45,7 @@ public static long[]	up_sys_key_buff = new long[18];
 /// <summary>
 /// Columns are left x, top y, width and height. A -1 in column 0 marks an unused entry.
 /// </summary>
-public static long[,]	sys_button_key = new long[KEY_ALL_WORK_IDX, 4];
+public static long[,]	sys_button_key = new long[KEY_ALL_WORK_IDX, 15];
 /// <summary>
 /// -1 means idle, otherwise SYS_KEY_BUTTON_ON or SYS_KEY_BUTTON_MOVE.
 /// </summary>

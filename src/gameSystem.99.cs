@@ -5,24 +5,24 @@ using UnityEngine.UI;
 
 public partial class gameSystem {
 
-    private int[]		drag_set_flg;
-    private int[]		drag_start_x;
-    private int[]		drag_start_y;
-    private int[]		drag_mode;
+    private int[]		drag_set_flg = new int[3];
+    private int[]		drag_start_x = new int[3];
+    private int[]		drag_start_y = new int[3];
+    private int[]		drag_mode = new int[3];
 
-    private int[]		drag_btn_mode;
-    private int[]		drag_btn_stat;
-    private int[]		drag_btn_width;
-    private int[]		drag_btn_retu;
-    private int[]		drag_btn_gyo;
-    private int[]		drag_btn_add_idx;
-    private int[]		drag_btn_spdy;
-    private int[]		drag_btn_addx;
-    private int[]		drag_btn_addy;
-    private int[]		drag_btn_hoseix;
-    private int[]		drag_btn_hoseiy;
-    private int[]		drag_btn_add_posx;
-    private int[]		drag_btn_add_posy;
+    private int[]		drag_btn_mode = new int[3];
+    private int[]		drag_btn_stat = new int[3];
+    private int[]		drag_btn_width = new int[3];
+    private int[]		drag_btn_retu = new int[3];
+    private int[]		drag_btn_gyo = new int[3];
+    private int[]		drag_btn_add_idx = new int[3];
+    private int[]		drag_btn_spdy = new int[3];
+    private int[]		drag_btn_addx = new int[3];
+    private int[]		drag_btn_addy = new int[3];
+    private int[]		drag_btn_hoseix = new int[3];
+    private int[]		drag_btn_hoseiy = new int[3];
+    private int[]		drag_btn_add_posx = new int[3];
+    private int[]		drag_btn_add_posy = new int[3];
 
 	/* =============================================
 	/	ドラック スクロールボタン

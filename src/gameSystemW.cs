@@ -292,7 +292,7 @@ public partial class gameSystem
 	private int[] flick_start_y = new int[4];
 	private int[] flick_time = new int[4];
 
-	private static string[] ama_key;
+	private static string[] ama_key = new string[12];
 
 	bool Input_GetButton(int no)
 	{
@@ -744,9 +744,9 @@ public partial class gameSystem
 	public static readonly int TOUCH_CTRL_MAX = 2;
 	public static long[,] touch_posi_work = new long[TOUCH_CTRL_MAX, 5];
 
-	public static long[] sys_req_release_req;
-	public static int[,] sys_key_ana;
-	public static int[] sys_key_draw_proc;
+	public static long[] sys_req_release_req = new long[KEY_ALL_WORK_IDX];
+	public static int[,] sys_key_ana = new int[KEY_ALL_WORK_IDX, 2];
+	public static int[] sys_key_draw_proc = new int[KEY_ALL_WORK_IDX];
 
 	private static int sys_ana_touch_set_y;
 

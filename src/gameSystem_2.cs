@@ -2,10 +2,10 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	private bool[] icade_button_selected;
-	private short[] icade_button_type;
+	private bool[] icade_button_selected = new bool[12];
+	private short[] icade_button_type = new short[12];
 
-    static short[][] icade_key_code_tbl;
+    static short[][] icade_key_code_tbl = { new short[] { -1, 0, 0, 0, 0 } };
 
     /// <summary>
     /// Handles one pending cursor trigger and one pending button reassignment for an options page;

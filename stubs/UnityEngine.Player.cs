@@ -52,6 +52,7 @@ namespace UnityEngine
 			Time.reset_all();
 			Input.reset_all();
 			Font.RequestedText.Clear();
+			Font.Loaded.Clear();
 			OpenedURLs.Clear();
 			QuitRequested = false;
 		}

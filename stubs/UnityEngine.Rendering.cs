@@ -295,7 +295,9 @@ namespace UnityEngine
 	// (as in Unity); half-width characters (below U+0100) advance 16, the rest 32.
 	public class Font : Object
 	{
-		private const int TEX_SIZE = 256;
+		// The font texture is an atlas of 32-px cells, one cell per character requested.
+		private const int TEX_SIZE = 2048;
+		private const int CELL = 32;
 
 		// One call of RequestCharactersInTexture: the frame, the clock and the text.
 		public sealed class TextRequest
@@ -308,13 +310,18 @@ namespace UnityEngine
 		// Host: every text the game requested from a font, in order. The host reads and clears it.
 		public static readonly List<TextRequest> RequestedText = new List<TextRequest>();
 
-		private readonly HashSet<char> in_texture = new HashSet<char>();
+		// Host: every font made, so that a reader of the meshes can tell the font texture.
+		public static readonly List<Font> Loaded = new List<Font>();
+
+		private readonly Dictionary<char, int> in_texture = new Dictionary<char, int>();
+		private readonly List<char> cells = new List<char>();
 		private Material font_material;
 
 		public Font()
 		{
 			font_material = new Material(Shader.Find("Font"));
 			font_material.mainTexture = new Texture2D(TEX_SIZE, TEX_SIZE, TextureFormat.ARGB32, false);
+			Loaded.Add(this);
 		}
 
 		public Material material
@@ -334,23 +341,36 @@ namespace UnityEngine
 			req.text = characters;
 			RequestedText.Add(req);
 			foreach (char ch in characters) {
-				in_texture.Add(ch);
+				if (!in_texture.ContainsKey(ch) && cells.Count < (TEX_SIZE / CELL) * (TEX_SIZE / CELL)) {
+					in_texture[ch] = cells.Count;
+					cells.Add(ch);
+				}
 			}
 		}
 
 		public bool GetCharacterInfo(char ch, out CharacterInfo info)
 		{
 			info = new CharacterInfo();
-			if (!in_texture.Contains(ch)) {
+			int cell;
+			if (!in_texture.TryGetValue(ch, out cell)) {
 				return false;
 			}
 			float w = ch < 0x100 ? 16f : 32f;
 			info.index = ch;
 			info.width = w;
 			info.vert = new Rect(0f, 29f, w, -32f);
-			info.uv = new Rect(0f, 0f, w / TEX_SIZE, 32f / TEX_SIZE);
+			info.uv = new Rect((cell % (TEX_SIZE / CELL)) * CELL / (float)TEX_SIZE, (cell / (TEX_SIZE / CELL)) * CELL / (float)TEX_SIZE, w / TEX_SIZE, 32f / TEX_SIZE);
 			info.flipped = false;
 			return true;
+		}
+
+		// Host: the character whose atlas cell holds the texture point uv, or '\0' for none.
+		public char CharAt(Vector2 uv)
+		{
+			int col = (int)(uv.x * TEX_SIZE / CELL + 0.01f);
+			int row = (int)(uv.y * TEX_SIZE / CELL + 0.01f);
+			int cell = row * (TEX_SIZE / CELL) + col;
+			return (col >= 0 && row >= 0 && cell < cells.Count) ? cells[cell] : '\0';
 		}
 	}
 
