@@ -1233,7 +1233,7 @@ public partial class gameSystem {
 
         // Drawing calls made during this frame may set app.clrDrw. Its bits are folded into the
         // result and then cleared, so the next frame starts from zero again.
-        ret |= app.clrDrw;
+        ret |= (int)app.clrDrw;
         app.clrDrw = 0;
 
         return ret;

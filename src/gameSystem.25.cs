@@ -360,9 +360,9 @@ public partial class gameSystem
 						if (put_cnt >= 65534 && app.mes_medal_flg == 0)
 						{
 							this.sint_add2(app, app.scr_hensu, 255, 1249, val);
-							if (val > 0 && gameSystem.get_have_item_num(app, 472, 1, 0) > 0)
+							if (val > 0 && this.get_have_item_num(app, 472, 1, 0) > 0)
 							{
-								this.sint_add2(app, app.scr_hensu, 255, 1249, val * (int)gameSystem.get_have_item_num(app, 472, 1, 0));
+								this.sint_add2(app, app.scr_hensu, 255, 1249, val * (int)this.get_have_item_num(app, 472, 1, 0));
 							}
 							if (this.sint_cmp2(app, app.scr_hensu, 255, 1249, 99999999) >= 0)
 							{
@@ -834,7 +834,7 @@ public partial class gameSystem
 									{
 										work = app.msg_num[0];
 										val6 = this.item_base_tbl[work] + app.msg_num[1];
-										if ((int)gameSystem.get_have_item_num(app, (short)val6, 0, 0) != app.msg_num[2])
+										if ((int)this.get_have_item_num(app, (short)val6, 0, 0) != app.msg_num[2])
 										{
 											val = 1;
 										}
@@ -843,7 +843,7 @@ public partial class gameSystem
 									{
 										work = app.msg_num[0];
 										val6 = this.item_base_tbl[work] + app.msg_num[1];
-										if ((int)gameSystem.get_have_item_num(app, (short)val6, 0, 0) < app.msg_num[2])
+										if ((int)this.get_have_item_num(app, (short)val6, 0, 0) < app.msg_num[2])
 										{
 											val = 1;
 										}
@@ -852,7 +852,7 @@ public partial class gameSystem
 									{
 										work = app.msg_num[0];
 										val6 = this.item_base_tbl[work] + app.msg_num[1];
-										if ((int)gameSystem.get_have_item_num(app, (short)val6, 0, 0) > app.msg_num[2])
+										if ((int)this.get_have_item_num(app, (short)val6, 0, 0) > app.msg_num[2])
 										{
 											val = 1;
 										}
@@ -1139,7 +1139,7 @@ public partial class gameSystem
 											work = app.scr_hensu[269 + j];
 											if (work >= 0)
 											{
-												this.sint_set2(app, app.scr_hensu, 394 + work, 1115 + work, gameSystem.chr_para_get(app, work, 8));
+												this.sint_set2(app, app.scr_hensu, 394 + work, 1115 + work, this.chr_para_get(app, work, 8));
 												app.scr_hensu[410 + work] = (short)((int)app.scr_hensu[418 + work] + (int)app.scr_hensu[554 + work] + (int)app.scr_hensu[730 + work]);
 												app.scr_hensu[1040 + work] &= 16384;
 												app.scr_hensu[800 + work] = app.scr_hensu[792 + work];
@@ -1155,7 +1155,7 @@ public partial class gameSystem
 												work = app.scr_hensu[269 + l];
 												if (work >= 0 && work == app.msg_num[k])
 												{
-													this.sint_set2(app, app.scr_hensu, 394 + work, 1115 + work, gameSystem.chr_para_get(app, work, 8));
+													this.sint_set2(app, app.scr_hensu, 394 + work, 1115 + work, this.chr_para_get(app, work, 8));
 													app.scr_hensu[410 + work] = (short)((int)app.scr_hensu[418 + work] + (int)app.scr_hensu[554 + work] + (int)app.scr_hensu[730 + work]);
 													app.scr_hensu[1040 + work] &= 16384;
 													app.scr_hensu[800 + work] = app.scr_hensu[792 + work];
@@ -1231,7 +1231,7 @@ public partial class gameSystem
 											this.sint_set2(app, app.scr_hensu, 394 + app.scr_hensu[269], 1115 + app.scr_hensu[269], 1);
 										}
 									}
-									gameSystem.move_spd_up_chk(app);
+									this.move_spd_up_chk(app);
 								}
 								else if (app.msg_cmd_str == "CON")
 								{
@@ -1270,13 +1270,13 @@ public partial class gameSystem
 										// through item_chk with 0.
 										for (j = 0; j < 4; j++)
 										{
-											if (app.scr_hensu[equipTbl[j] + app.msg_num[0]] >= 0 && (int)gameSystem.get_have_item_num(app, app.scr_hensu[equipTbl[j] + app.msg_num[0]], 0, 0) > 99)
+											if (app.scr_hensu[equipTbl[j] + app.msg_num[0]] >= 0 && (int)this.get_have_item_num(app, app.scr_hensu[equipTbl[j] + app.msg_num[0]], 0, 0) > 99)
 											{
 												this.item_chk(app, app.scr_hensu[equipTbl[j] + app.msg_num[0]], 0);
 											}
 										}
 									}
-									gameSystem.move_spd_up_chk(app);
+									this.move_spd_up_chk(app);
 								}
 								else if (app.msg_cmd_str == "PSAV")
 								{
@@ -1564,7 +1564,7 @@ public partial class gameSystem
 								}
 								else if (app.msg_cmd_str == "JIN_SET")
 								{
-									gameSystem.jinkei_set(app, app.msg_num[0]);
+									this.jinkei_set(app, app.msg_num[0]);
 								}
 								else if (app.msg_cmd_str == "HALF")
 								{
@@ -1889,7 +1889,7 @@ public partial class gameSystem
 										{
 											for (int m = 1; m < app.msg_num_cnt; m += 2)
 											{
-												gameSystem.stat_add_set(app, app.msg_num[0], app.msg_num[m], app.msg_num[m + 1], 1);
+												this.stat_add_set(app, app.msg_num[0], app.msg_num[m], app.msg_num[m + 1], 1);
 											}
 										}
 										app.mes_kakin_point_flg = 1;
@@ -1911,7 +1911,7 @@ public partial class gameSystem
 										{
 											if ((app.scr_hensu[3390 + j] & 1 << app.msg_num[1]) == 0)
 											{
-												gameSystem.ply_job_add(app, j, app.msg_num[1]);
+												this.ply_job_add(app, j, app.msg_num[1]);
 											}
 										}
 									}
@@ -1924,7 +1924,7 @@ public partial class gameSystem
 										{
 											if (app.scr_hensu[3394 + j] != app.msg_num[1])
 											{
-												gameSystem.ply_job_chg(app, j, app.msg_num[1], 1);
+												this.ply_job_chg(app, j, app.msg_num[1], 1);
 											}
 										}
 									}
@@ -1937,7 +1937,7 @@ public partial class gameSystem
 										{
 											if (app.scr_hensu[3400 + j * KEY_DIR_SC_UP + app.msg_num[1]] != app.msg_num[2])
 											{
-												gameSystem.job_lv_set(app, j, app.msg_num[1], app.msg_num[2]);
+												this.job_lv_set(app, j, app.msg_num[1], app.msg_num[2]);
 											}
 										}
 									}
@@ -1955,7 +1955,7 @@ public partial class gameSystem
 						val = int.Parse(menustr.Substring(idx, 2));
 						if (app.mes_vib_flg == 0)
 						{
-							gameSystem.vib_time_set(app, val);
+							this.vib_time_set(app, val);
 							app.mes_vib_flg = 1;
 						}
 					}
@@ -2288,7 +2288,7 @@ public partial class gameSystem
 								{
 									if (target < 220)
 									{
-										btlIdx = gameSystem.btl_narabi_idx_get(app, target - 210);
+										btlIdx = this.btl_narabi_idx_get(app, target - 210);
 									}
 									else
 									{

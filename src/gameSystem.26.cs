@@ -1,6 +1,7 @@
 public partial class gameSystem {
     private int[] itemNumTbxTbl;
-    private int[] col_tbl;
+    // message and flash colours by colour code; code 15 (KEY_DIR_1) is the voiced-line colour
+    private int[] col_tbl = { 0xFFFFFF, 0xFFFFFF, 0xFFFFFF, 0xFFFFFF, 0xFFFFFF, 0xFFFFFF, 0xFFFFFF, 0xFFFFFF, 0xFFFFFF, 0xFFFFFF, 0xFFFFFF, 0xFFFFFF, 0xFFFFFF, 0xFFFFFF, 0xFFFFFF, 0xFFFFFF };
     /// <summary>
     /// Static, so the once-only box build is shared by every gameSystem instance.
     /// </summary>

@@ -12,9 +12,9 @@ public partial class gameSystem
 
 	private static int sys_ana_touch_set_x;
 
-	private static string[] ask_str;
+	private static string[] ask_str = { "No", "Yes" };
 
-	private static string[] e_ask_str;
+	private static string[] e_ask_str = { "No", "Yes" };
 
 	private void cock_waku_draw(GameLib app, int mode)
 	{

@@ -17,7 +17,8 @@ public partial class gameSystem
 
 	private int[] monster_image_size;
 
-	private int[] image_file_size;
+	// width, height of the system sheets sys_tex_00..02 (get_sys_image_size): the 1x1 placeholders
+	private int[] image_file_size = { 1, 1, 1, 1, 1, 1 };
 
 	// Entry i is the mask of key 14 + i (KEY_DIR_0 .. KEY_DIR_31); tap_key_get and get_sc_key_idx
 	// count slots from key 14.
@@ -28,7 +29,16 @@ public partial class gameSystem
 		0x0000004000000000,	0x0000008000000000,	0x0000010000000000,	0x0000020000000000,	0x0000040000000000,	0x0000080000000000,	0x0000100000000000,	0x0000200000000000,
 	};
 
-	public static string[] sftKeyTbl;
+	// Soft-key labels by sftKeyChg (indices up to 41). 0 is none; 3 is the return key, and key_ctrl
+	// lets the back key return only while the label reads "BACK". The others are still blank.
+	public static string[] sftKeyTbl = {
+		"", "", "", "BACK", "", "", "", "",
+		"", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "",
+		"", "",
+	};
 
 	private void menu_ckpt_item_draw(gameSystem.GameLib app, int menu_item, int x, int y, int menu_item_type, int menu_item_sel, int key_req)
 	{

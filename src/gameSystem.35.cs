@@ -9,13 +9,16 @@ public partial class gameSystem{
 	private short[][] map_zoom_limit_tbl;
 
 
-	private sbyte[] opt_idx_cnt;
+	// number of values of each option (opt_dat_idx_nor): volumes 0..100, text speed 2, pad layout 5,
+	// data sending 2, difficulty 3 (0 normal, 2 hard); option 3 has no value
+	private sbyte[] opt_idx_cnt = { 101, 101, 2, 1, 5, 2, 3 };
 
 	//--------------------
 	private short[,] world_ride_map_flg_idx_tbl;
 	private short[,] world_ride_pos_idx_tbl;
-	private short[] title_bg_y_tbl;
-	private int[] title_bg_spd_tbl;
+	// draw_title_init picks 3 of each; nothing draws the stored values
+	private short[] title_bg_y_tbl = { 0, 0, 0, 0 };
+	private int[] title_bg_spd_tbl = { 0, 0, 0 };
 	private int[][][] prologue_img_tbl;
 	private short[][] face_pos_tbl;
 	private short[] face_ptn_ofs_tbl;
@@ -412,8 +415,8 @@ public partial class gameSystem{
 		sp_chr_save(app, app.scr_hensu[299], app.scr_hensu[300]);
 
 		if (app.yuka_dam_ptn != -1) {
-			app.scr_hensu[0x43B] = app.yuka_dam_posx;
-			app.scr_hensu[0x43C] = app.yuka_dam_posy;
+			app.scr_hensu[0x43B] = (short)app.yuka_dam_posx;
+			app.scr_hensu[0x43C] = (short)app.yuka_dam_posy;
 			app.scr_hensu[0x43A] = (short)app.yuka_dam_ptn;
 		}
 

@@ -181,7 +181,7 @@ public partial class gameSystem
 		// Fixed-point copies with 16 fractional bits, e.g. x 64 becomes 4194304.
 		app.ply_fmov_x[num] = (int)app.gchr_x[num] * 65536;
 		app.ply_fmov_y[num] = (int)app.gchr_y[num] * 65536;
-		app.ply_fmov_muki[num] = (int)app.gchr_muki[num];
+		app.ply_fmov_muki[num] = (sbyte)app.gchr_muki[num];
 		// Packs the low six bits of scr_hensu[299] above scr_hensu[300], e.g. 5 and 2 give 22;
 		// scr_hensu[300] is ORed unmasked, so values above 3 share bits with the shifted part.
 		int mapCode = ((int)app.scr_hensu[299] & 63) << 2 | (int)app.scr_hensu[300];
@@ -199,7 +199,7 @@ public partial class gameSystem
 		{
 			app.ply_fmov_x[num] = (int)app.gchr_x[num] * 65536;
 			app.ply_fmov_y[num] = (int)app.gchr_y[num] * 65536;
-			this.gchr_hig_get(app, num, (int)app.gchr_x[num], (int)app.gchr_y[num]);
+			this.gchr_hig_get(app, num, (short)app.gchr_x[num], (short)app.gchr_y[num]);
 		}
 	}
 
@@ -207,7 +207,7 @@ public partial class gameSystem
 	{
 		if (num < 2)
 		{
-			app.ply_fmov_muki[num] = (int)app.gchr_muki[num];
+			app.ply_fmov_muki[num] = (sbyte)app.gchr_muki[num];
 		}
 	}
 

@@ -584,7 +584,7 @@ public partial class gameSystem
 					}
 					app.gchr_x[num] = app.gchr_object_x[num] = hx;
 					app.gchr_y[num] = app.gchr_object_y[num] = hy;
-					app.genCnt = gctrl_chr_idx_search(app,num, (int)hx, (int)hy, 1);
+					app.genCnt = gctrl_chr_idx_search(app,num, (short)hx, (short)hy, 1);
 				}
 				else if (app.gchr_move_type[num] == 11)
 				{
@@ -809,7 +809,7 @@ public partial class gameSystem
 					else if (app.gchr_move_type[num] >= 10 && app.gchr_move_type[num] <= 13)
 					{
 						app.worp_on_flg = 1;
-						app.genCnt = gctrl_chr_idx_search(app, num, (int)xw, (int)yw, 1);
+						app.genCnt = gctrl_chr_idx_search(app, num, (short)xw, (short)yw, 1);
 						if (app.genCnt != -1)
 						{
 							if (app.gchr_char_type[app.genCnt] == 4)

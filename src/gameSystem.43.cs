@@ -73,7 +73,7 @@ public partial class gameSystem
 				app.ply_act_mov_pos[pos + 1] = (short)((int)app.gchr_object_y[app.plyIdx] + 8);
 				deg = this.sub_deg_get(app, srcX, srcY, (int)app.ply_act_mov_pos[pos], (int)app.ply_act_mov_pos[pos + 1]);
 				speed = 10;
-				this.chr_spd_set(app, num, (int)deg, speed * 32);
+				this.chr_spd_set(app, num, (short)deg, speed * 32);
 				app.ply_fmov_muki[app.plyIdx] = app.gchr_muki[app.plyIdx];
 				app.ply_fmov_muki[app.ply_sub_num] = app.gchr_muki[app.ply_sub_num];
 			}
@@ -248,7 +248,7 @@ public partial class gameSystem
 									}
 									app.ply_act_flg = act;
 									deg = this.sub_deg_get(app, (int)app.gchr_x[num], (int)app.gchr_y[num], (int)app.chr_eve_pos_x, (int)app.chr_eve_pos_y);
-									this.chr_spd_set(app, num, (int)deg, 64 / (int)gameSystem.cel_move_cnt * 32);
+									this.chr_spd_set(app, num, (short)deg, 64 / (int)gameSystem.cel_move_cnt * 32);
 									app.draw_chr_zoom = 100;
 									app.draw_chr_zoom_fall[0] = (app.draw_chr_zoom_fall[1] = 100);
 									app.draw_fall_line = 0;
@@ -854,7 +854,7 @@ public partial class gameSystem
 					// The thrown index is handed to the script in scr_hensu[11] and cleared again
 					// when no event runs.
 					app.scr_hensu[11] = (short)num;
-					if (gameSystem.Scr_event_go_chk(app, (short)hitIdx))
+					if (Scr_event_go_chk(app, (short)hitIdx))
 					{
 						result = 2;
 					}
@@ -870,7 +870,7 @@ public partial class gameSystem
 				app.gchr_move_muki[num] = app.gchr_muki[chrIdx];
 				// lif_thw_flg is raised only for the duration of talk_chk.
 				app.lif_thw_flg = 1;
-				hitIdx = this.talk_chk(app, num, (int)app.gchr_x[num], (int)app.gchr_y[num], (int)app.gchr_muki[chrIdx], 3);
+				hitIdx = this.talk_chk(app, num, (short)app.gchr_x[num], (short)app.gchr_y[num], (sbyte)app.gchr_muki[chrIdx], 3);
 				app.lif_thw_flg = 0;
 				if (hitIdx >= 0 && hitIdx <= (int)app.atrWlk[3] && app.gchr_char_type[num] != 1)
 				{

@@ -789,7 +789,7 @@ public partial class gameSystem{
 							}
 							app.sys_menu_pha = 27;
 						}
-						app.startGameTime = this.currentTimeMillis();
+						app.startGameTime = currentTimeMillis();
 						// Picks 0–2 map to slots 0–2 and picks 3 and up map to slots 4 and up,
 						// leaving slot 3 for the copy written on every save. Example: File 4
 						// (menu_sel 3) is written to slot 4. Only the chosen slot's result decides

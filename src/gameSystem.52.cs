@@ -49,7 +49,8 @@ public partial class gameSystem
 
 
     // 1次元目　OK・キャンセルは不要
-    private string[] eula_pp_str,e_eula_pp_str;
+    // terms button: its label, and the version line ({0} = GSYS.eulaVer())
+    private string[] eula_pp_str = { "Terms of Use", "Version {0}" }, e_eula_pp_str = { "Terms of Use", "Version {0}" };
 
     private void menu_save_ret(GameLib app)
     {

@@ -642,7 +642,7 @@ public partial class gameSystem
       }
     }
     // Reset every frame the results screen is drawn.
-    this.shared_data.draw_counter = 0U;
+    this.shared_data.draw_counter = 0;
   }
   
   //! バトルのマップ表示

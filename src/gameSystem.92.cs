@@ -11,8 +11,9 @@ private SHARED_DATA shared_data;
 public String nums;
 
 private sbyte[] img_load_type = new sbyte[SYS_KEY_BUTTON_ON];
-private String [] texture_tbl;
-private String [] e_texture_tbl;
+// Resources names of the system sheets sys_tex_font[0..11] (image_set_tbl); 1x1 placeholders
+private String [] texture_tbl = { "sys_tex_00", "sys_tex_01", "sys_tex_02", "sys_tex_03", "sys_tex_04", "sys_tex_05", "sys_tex_06", "sys_tex_07", "sys_tex_08", "sys_tex_09", "sys_tex_10", "sys_tex_11" };
+private String [] e_texture_tbl = { "sys_tex_00", "sys_tex_01", "sys_tex_02", "sys_tex_03", "sys_tex_04", "sys_tex_05", "sys_tex_06", "sys_tex_07", "sys_tex_08", "sys_tex_09", "sys_tex_10", "sys_tex_11" };
 
 public static int[] num_keta_tbl;
 

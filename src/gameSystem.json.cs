@@ -3068,6 +3068,6 @@ public partial class gameSystem
 
 		// Every open mnuFlg bit is copied into cptDrw on each call. cptDrw bits are never cleared
 		// here, only added to.
-		app.cptDrw |= app.mnuFlg;
+		app.cptDrw |= (int)app.mnuFlg;
 	}
 }

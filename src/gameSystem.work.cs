@@ -90,7 +90,7 @@ public partial class gameSystem
 	private MessageGameWaitPara[] messageGameWaitPara = new MessageGameWaitPara[2];	// initMessageGameWait creates 0 and 1
 	private SetumeiWinCtrl[] workSetumeiWinCtrl = new SetumeiWinCtrl[2];	// getClassSetumeiWinCtrl loops 2
 	private VersionData[] ver_data = new VersionData[16];	// one row per labelled line of ver.txt
-	private sbyte[][] analytics_option_mem;	// rows as opt_chg_chk_tbl
+	private sbyte[][] analytics_option_mem = new sbyte[1][];	// rows as opt_chg_chk_tbl
 
 	// Assigned at run time (by g2d_init, tex_font_init, file_cash_set, the map loader, the item windows)
 	private Dictionary<long, int> mtl_dict;
@@ -127,7 +127,24 @@ public partial class gameSystem
 	private string analytics_privacy_url;
 	private string[] analytics_qes_msg_str;
 	private string[] analytics_qes_str;
-	private string[][] analytics_send_str;
+	// category, action, label of the 86 analytics events (analytics_send_idx); the stand-in sends nothing
+	private string[][] analytics_send_str = {
+		new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" },
+		new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" },
+		new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" },
+		new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" },
+		new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" },
+		new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" },
+		new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" },
+		new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" },
+		new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" },
+		new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" },
+		new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" },
+		new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" },
+		new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" },
+		new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" },
+		new string[] { "", "", "" }, new string[] { "", "", "" },
+	};
 	private int[][] ashiato_pt_tbl;
 	private int[][] board_drop_mon_tbl;
 	private float[][] btl_chr_amb_light_col_tbl;
@@ -136,20 +153,36 @@ public partial class gameSystem
 	private string e_analytics_privacy_url;
 	private string[] e_analytics_qes_msg_str;
 	private string[] e_analytics_qes_str;
-	private string[] e_eula_qes_msg_str;
-	private string[] e_eula_qes_str;
+	private string[] e_eula_qes_msg_str = { "Please read the Terms of Use.", "Do you accept them?" };
+	private string[] e_eula_qes_str = { "Decline", "Accept" };	// answer 0 declines, 1 accepts
 	private string[] e_gatya_ace_help;
 	private string[] e_gatya_free_help;
 	private string[] e_gatya_help;
-	private string[] e_gcm_qes_msg_str;
-	private string[] e_gcm_qes_str;
-	private string[] e_gcm_setting_str;
+	private string[] e_gcm_qes_msg_str = { "Receive notices from the game?" };
+	private string[] e_gcm_qes_str = { "Yes", "No" };	// answer 0 turns notices on
+	private string[] e_gcm_setting_str = { "Now: Off", "Now: On" };	// by sys_save[81]
 	private string[] e_kakinShopMessageTable;
 	private LayoutItem[][] e_layoutItemButtonKakinPointShop;
 	private string[][] e_notify_achievement_tbl;
-	private string[][] e_opt_dat_str;
-	private string[] e_opt_idx_str;
-	private string[] e_opt_setumei_tbl;
+	private string[][] e_opt_dat_str = {
+		new string[] { },
+		new string[] { },
+		new string[] { "Fast", "Normal" },
+		new string[] { "" },
+		new string[] { "Type 1", "Type 2", "Type 3", "Type 4", "Type 5" },
+		new string[] { "Off", "On" },
+		new string[] { "Normal", "", "Hard" },
+	};
+	private string[] e_opt_idx_str = { "Music", "Sound", "Text Speed", "", "Touch Pad", "Send Data", "Difficulty" };
+	private string[] e_opt_setumei_tbl = {
+		"Sets the music volume.", "", "",
+		"Sets the sound volume.", "", "",
+		"Sets how fast messages appear.", "", "",
+		"", "", "",
+		"Sets the layout of the touch pad.", "", "",
+		"Sends play data for analysis.", "", "",
+		"Sets the difficulty.", "", "",
+	};
 	private string[][] e_prologue2_str;
 	private string[] e_quest_name_tbl;
 	private string[][] e_quest_setumei_tbl;
@@ -160,16 +193,21 @@ public partial class gameSystem
 	private string[] e_sound_test_str_tbl;
 	private string[] eng_icade_opt_btn_str;
 	private string[] eng_icade_opt_str;
-	private string[] eula_qes_msg_str;
-	private string[] eula_qes_str;
+	private string[] eula_qes_msg_str = { "Please read the Terms of Use.", "Do you accept them?" };
+	private string[] eula_qes_str = { "Decline", "Accept" };
 	private string[] gatya_ace_help;
 	private int[,] gatya_category_tbl;
 	private string[] gatya_free_help;
 	private string[] gatya_help;
-	private string[] gcm_qes_msg_str;
-	private string[] gcm_qes_str;
-	private string[] gcm_setting_str;
-	private int[][] get_res_mode_tbl;
+	private string[] gcm_qes_msg_str = { "Receive notices from the game?" };
+	private string[] gcm_qes_str = { "Yes", "No" };
+	private string[] gcm_setting_str = { "Now: Off", "Now: On" };
+	// load steps, one a frame, up to 4 (end); row 0 the boot load (3 loads the system images), row 1 the
+	// map load after the title (8 waits for the map coroutine)
+	private int[][] get_res_mode_tbl = {
+		new int[] { 1, 2, 3, 7, 9, 4 },
+		new int[] { 1, 2, 8, 7, 9, 4 },
+	};
 	private int[][] icade_joy_tbl;
 	private string[] icade_opt_btn_str;
 	private sbyte[] icade_opt_idx_cnt;
@@ -179,10 +217,10 @@ public partial class gameSystem
 	private ItemTbxPicChangeTbl[] itemTbxPicChangeTbl;
 	private int[] item_grp_tbl;
 	private string[] kakinShopMessageTable;
-	private short[] kumo03_ptn;
+	private short[] kumo03_ptn = { 0, 0, 1, 1 };	// pattern 616: x, y, w, h on the 1x1 placeholder set_007
 	private LayoutItem[][] layoutItemButtonKakinPointShop;
-	private int[] logo_cnt_tim = new int[1];	// one entry per logo; phase 3 shows one (logoImages)
-	private short[] logo_pha_chg = new short[1];	// phase after each logo
+	private int[] logo_cnt_tim = { 60 };	// frames each logo shows; phase 3 shows one (logoImages)
+	private short[] logo_pha_chg = { 5 };	// phase after each logo: 5 sets up the title
 	private int[,] map_dmg_ptn_tbl;
 	private static int[] map_escape_ex_idx_tbl;
 	private static int[][] map_escape_ex_tbl;
@@ -191,12 +229,31 @@ public partial class gameSystem
 	private int[] monster_life_tbl;
 	private string[][] notify_achievement_tbl;
 	private string ns_msg_null;
-	private int[][] opt_chg_chk_tbl;
-	private static sbyte[] opt_dat_idx_clr;
-	private static sbyte[] opt_dat_idx_nor;
-	private string[][] opt_dat_str;
-	private string[] opt_idx_str;
-	private string[] opt_setumei_tbl;
+	// sys_save slots, check type and event of option changes to report; only the end row (-1)
+	private int[][] opt_chg_chk_tbl = { new int[] { -1, -1, -1, -1 } };
+	private static sbyte[] opt_dat_idx_clr = { 0, 1, 2, 3, 4, 5, 6 };	// as opt_dat_idx_nor
+	// option of each row of the options screen: rows 0, 1 are the volume bars, row 3 is never shown (page 0
+	// shows rows 0..2), row 6 is the difficulty (the save list reads opt_dat_idx_nor[6])
+	private static sbyte[] opt_dat_idx_nor = { 0, 1, 2, 3, 4, 5, 6 };
+	private string[][] opt_dat_str = {
+		new string[] { },
+		new string[] { },
+		new string[] { "Fast", "Normal" },
+		new string[] { "" },
+		new string[] { "Type 1", "Type 2", "Type 3", "Type 4", "Type 5" },
+		new string[] { "Off", "On" },
+		new string[] { "Normal", "", "Hard" },
+	};
+	private string[] opt_idx_str = { "Music", "Sound", "Text Speed", "", "Touch Pad", "Send Data", "Difficulty" };
+	private string[] opt_setumei_tbl = {
+		"Sets the music volume.", "", "",
+		"Sets the sound volume.", "", "",
+		"Sets how fast messages appear.", "", "",
+		"", "", "",
+		"Sets the layout of the touch pad.", "", "",
+		"Sends play data for analysis.", "", "",
+		"Sets the difficulty.", "", "",
+	};
 	private string[][] pre_response_tbl;
 	private string[][] prologue2_str;
 	private string[] quest_name_tbl;
@@ -213,14 +270,16 @@ public partial class gameSystem
 	private int[] sound_test_num_tbl;
 	private string[] sound_test_str_tbl;
 	private int[,] sub_quest_mon_cnt;
-	private static int[] sys_sav_tbl;
-	private short[] title_new_ptn;
+	// sys_save slot of each option, -1 none: volumes 2 and 26, text speed 6, pad 28, data sending 48,
+	// difficulty 25
+	private static int[] sys_sav_tbl = { 2, 26, 6, -1, 28, 48, 25 };
+	private short[] title_new_ptn = { 0, 0, 1, 1 };	// pattern 611 (title logo): x, y, w, h on the 1x1 placeholder set_000
 	private int[] top_msg_col_tbl;
 	private int[] tougijyou_btl_cnt_tbl;
 	private string[] tougijyou_emy_grp_name;
 	private int[][] trophy_tbl;
 	private double[] ueki_syuukaku_time;
-	private static string without_string;
+	private static string without_string = "";	// characters a typed name may not hold: none
 	private int[] world_map_img_tbl;
 	private short[] worldmap_ptn;
 

@@ -504,7 +504,7 @@ public partial class gameSystem
 
 						// Only command slot 0 of each waypoint is run.
 						for( tmp2=0;tmp2 < 1;tmp2++ ){
-							switch( app.move_cmd_para[ j ][ app.move_pos_idx[ j ] ][tmp2][0] ){
+							switch( (int)app.move_cmd_para[ j ][ app.move_pos_idx[ j ] ][tmp2][0] ){
 							case 	'E': 	//スクリプトエフェクトコマンド
 								efe_set( app,app.move_cmd_para[ j ][ app.move_pos_idx[ j ] ][ tmp2 ][1] 
 											,app.move_cmd_para[ j ][ app.move_pos_idx[ j ] ][ tmp2 ][2] 

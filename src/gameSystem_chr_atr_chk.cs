@@ -246,7 +246,7 @@ public partial class gameSystem
 				// Movement is kept in 16.16 fixed point. Tile 2 at x 128 becomes 8388608.
 				app.ply_fmov_x[0] = (int)app.gchr_x[0] * 65536;
 				app.ply_fmov_y[0] = (int)app.gchr_y[0] * 65536;
-				app.ply_fmov_muki[0] = (int)app.gchr_muki[0];
+				app.ply_fmov_muki[0] = (sbyte)app.gchr_muki[0];
 			}
 			else
 			{
@@ -704,8 +704,8 @@ public partial class gameSystem
 		}
 		if (mode == 1)
 		{
-			x = this.muki_pos_get2(app, 0, (int)x, (int)vec, (int)app.gchr_spd[num]);
-			y = this.muki_pos_get2(app, 1, (int)y, (int)vec, (int)app.gchr_spd[num]);
+			x = this.muki_pos_get2(app, 0, (short)x, (sbyte)vec, (int)app.gchr_spd[num]);
+			y = this.muki_pos_get2(app, 1, (short)y, (sbyte)vec, (int)app.gchr_spd[num]);
 		}
 		if (num == 0 && app.ply_efe_num == 1 && app.ply_efe_cnt > 0)
 		{

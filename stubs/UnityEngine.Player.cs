@@ -23,6 +23,8 @@ namespace UnityEngine
 		// names for the pad input).
 		public static RuntimePlatform platform = RuntimePlatform.WindowsPlayer;
 
+		public static int targetFrameRate = -1;
+
 		// Host: every URL the game asked to open, in order.
 		public static readonly List<string> OpenedURLs = new List<string>();
 
@@ -68,6 +70,12 @@ namespace UnityEngine
 		public static string graphicsDeviceName
 		{
 			get { return "Stand-in graphics"; }
+		}
+
+		// -1: the level can't be told, as Unity answers on a machine without a battery.
+		public static float batteryLevel
+		{
+			get { return -1f; }
 		}
 	}
 
