@@ -63,13 +63,23 @@ public class Host
 		Wait(2);
 	}
 
-	// The back key: down for two frames, then up.
+	// The back key: down for two frames, then up. The key changes in the frame's own input, after
+	// the clock has moved to that frame.
 	public void Back()
 	{
-		Input.SetKey(KeyCode.Escape, true);
-		Wait(2);
-		Input.SetKey(KeyCode.Escape, false);
-		Wait(2);
+		Frame(true);
+		Wait(1);
+		Frame(false);
+		Wait(1);
+	}
+
+	private void Frame(bool back)
+	{
+		Time.Advance(FRAME_TIME);
+		Input.SetKey(KeyCode.Escape, back);
+		Input.SetTouches();
+		MonoBehaviour.RunFrame();
+		frame++;
 	}
 
 	private static Touch MakeTouch(Vector2 pos, TouchPhase phase)
@@ -82,7 +92,8 @@ public class Host
 	}
 
 	// The text on the screen now: the glyphs of the font texture in the active layer meshes,
-	// joined into lines where they follow each other on one row.
+	// joined into lines where they follow each other on one row. A copy of a line one or two
+	// pixels off (a shadow or an outline) is left out.
 	public List<DrawnText> Screen()
 	{
 		List<DrawnText> lines = new List<DrawnText>();
@@ -93,44 +104,72 @@ public class Host
 			}
 			Mesh mesh = obj.GetComponent<MeshFilter>().mesh;
 			Material[] mats = obj.GetComponent<MeshRenderer>().materials;
+			List<Glyph> glyphs = new List<Glyph>();
 			for (int sub = 0; sub < mesh.subMeshCount && sub < mats.Length; sub++) {
 				Font font = FontOf(mats[sub]);
 				if (font == null) {
 					continue;
 				}
 				int[] tri = mesh.GetTriangles(sub);
-				StringBuilder sb = null;
-				float lx = 0, ly = 0, nx = 0;
 				for (int t = 0; t + 5 < tri.Length; t += 6) {
 					int v = tri[t];
-					Vector3 p = mesh.vertices[v];
-					char c = font.CharAt(mesh.uv[v + 3]);
-					if (sb != null && (Math.Abs(p.y - ly) > 1 || Math.Abs(p.x - nx) > 24)) {
-						lines.Add(Line(sb, lx, ly));
-						sb = null;
-					}
-					if (sb == null) {
-						sb = new StringBuilder();
-						lx = p.x;
-						ly = p.y;
-					}
-					sb.Append(c);
-					nx = mesh.vertices[v + 1].x;
+					Glyph g = new Glyph();
+					g.c = font.CharAt(mesh.uv[v + 3]);
+					g.x = mesh.vertices[v].x;
+					g.r = mesh.vertices[v + 1].x;
+					g.y = (int)Math.Round(mesh.vertices[v].y);
+					glyphs.Add(g);
 				}
-				if (sb != null) {
-					lines.Add(Line(sb, lx, ly));
+			}
+			glyphs.Sort((a, b) => a.y != b.y ? a.y.CompareTo(b.y) : a.x.CompareTo(b.x));
+			StringBuilder sb = null;
+			float lx = 0, right = 0;
+			int ly = 0;
+			foreach (Glyph g in glyphs) {
+				if (sb != null && (g.y != ly || g.x - right > 24 || g.x < right - 4)) {
+					Add(lines, sb, lx, ly);
+					sb = null;
 				}
+				if (sb == null) {
+					sb = new StringBuilder();
+					lx = g.x;
+					ly = g.y;
+				}
+				sb.Append(g.c);
+				right = g.r;
+			}
+			if (sb != null) {
+				Add(lines, sb, lx, ly);
 			}
 		}
 		return lines;
 	}
 
-	private static DrawnText Line(StringBuilder sb, float x, float y)
+	private struct Glyph
+	{
+		public char c;
+		public float x;
+		public float r;
+		public int y;
+	}
+
+	private static void Add(List<DrawnText> lines, StringBuilder sb, float x, int y)
+	{
+		DrawnText d = Line(sb, x, y);
+		foreach (DrawnText o in lines) {
+			if (o.text == d.text && Math.Abs(o.x - d.x) <= 2 && Math.Abs(o.y - d.y) <= 2) {
+				return;
+			}
+		}
+		lines.Add(d);
+	}
+
+	private static DrawnText Line(StringBuilder sb, float x, int y)
 	{
 		DrawnText d = new DrawnText();
 		d.text = sb.ToString();
 		d.x = (int)Math.Round(x);
-		d.y = (int)Math.Round(y);
+		d.y = y;
 		return d;
 	}
 

@@ -6,7 +6,7 @@
 //   wait N      run N frames with no input
 //   tap X Y     tap at game coordinates (640x960, origin top-left)
 //   back        press the back key
-//   idle        run until the screen's text stays the same for 60 frames (at most 3000)
+//   idle        run until the phase and the screen's text stay the same for 100 frames (at most 3000)
 //   show        print the screen's text now
 // With no script the game runs --frames frames (default 600). Each time the phase or the text
 // on the screen changes, the frame, the phase and the text (with its position) are printed.
@@ -88,7 +88,7 @@ class Program
 	static void Idle()
 	{
 		int same = 0;
-		for (int i = 0; i < 3000 && same < 60; i++) {
+		for (int i = 0; i < 3000 && same < 100; i++) {
 			host.Frame();
 			same = Report() ? 0 : same + 1;
 		}

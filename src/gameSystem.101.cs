@@ -765,7 +765,7 @@ public partial class gameSystem
             num4 = (int)gameSystem.sys_button_key[idx, 1] / 4;
             idx = num4 * 40 + num3;
         }
-        for (int i = 0; i < 300; i++)
+        for (int i = 0; i < KEY_ALL_WORK_IDX; i++)
         {
             if (gameSystem.sys_button_key[i, 11] != -1L)
             {
@@ -796,7 +796,7 @@ public partial class gameSystem
     /// </summary>
     private void sys_key_resize()
     {
-        for (int i = 0; i < 300; i++)
+        for (int i = 0; i < KEY_ALL_WORK_IDX; i++)
         {
             int num = (int)gameSystem.sys_button_key[i, 10];
             if (num != -1)
@@ -809,7 +809,7 @@ public partial class gameSystem
         }
         for (int j = 0; j < 8; j++)
         {
-            for (int k = 0; k < 300; k++)
+            for (int k = 0; k < KEY_ALL_WORK_IDX; k++)
             {
                 int num2 = (int)gameSystem.sys_button_key[k, 10];
                 if (num2 != -1)
@@ -836,7 +836,7 @@ public partial class gameSystem
                                 num6++;
                                 break;
                         }
-                        for (int m = 0; m < 300; m++)
+                        for (int m = 0; m < KEY_ALL_WORK_IDX; m++)
                         {
                             int num7 = (int)gameSystem.sys_button_key[m, 10];
                             int num8 = (int)gameSystem.sys_button_key[m, 2];
@@ -882,7 +882,7 @@ public partial class gameSystem
         }
         // The rectangles are rebuilt on every call, so hits always use the grown sizes.
         this.sys_key_resize();
-        for (int i = 0; i < 300; i++)
+        for (int i = 0; i < KEY_ALL_WORK_IDX; i++)
         {
             int num2 = (int)gameSystem.sys_button_key[i, 10];
             if (num2 != -1)
@@ -932,7 +932,7 @@ public partial class gameSystem
     /// </summary>
     private void sys_key_time_chk()
     {
-        for (int i = 0; i < 300; i++)
+        for (int i = 0; i < KEY_ALL_WORK_IDX; i++)
         {
             int num = (int)gameSystem.sys_button_key[i, 10];
             if (num != -1)
@@ -1155,7 +1155,7 @@ public partial class gameSystem
     private int sys_button_key_idx_get(int typ, int dat)
     {
         int result = -1;
-        for (int i = 0; i < 300; i++)
+        for (int i = 0; i < KEY_ALL_WORK_IDX; i++)
         {
             if (gameSystem.sys_button_key[i, 11] != -1L && (int)gameSystem.sys_button_key[i, typ] == dat)
             {

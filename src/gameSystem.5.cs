@@ -6,8 +6,9 @@ public partial class gameSystem {
 	int[,] num_size_tbl;
 	int[] ptn_top_tbl_s = {0,0,0,0};
 
-	string[] num_str_large;
-	string[] e_num_str_large;
+	// digit strings 0..9 (get_str_large_num)
+	string[] num_str_large = { "0", "1", "2", "3", "4", "5", "6", "7", "8", "9" };
+	string[] e_num_str_large = { "0", "1", "2", "3", "4", "5", "6", "7", "8", "9" };
 
 	/// <summary>
 	/// Draws each view from the highest index down to 0. Each pass loads that view's scroll state
