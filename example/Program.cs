@@ -8,6 +8,7 @@
 //   back        press the back key
 //   idle        run until the phase and the screen's text stay the same for 100 frames (at most 3000)
 //   show        print the screen's text now
+// The run ends after a command in which the game called Application.Quit (prints "quit").
 // With no script the game runs --frames frames (default 600). Each time the phase or the text
 // on the screen changes, the frame, the phase and the text (with its position) are printed.
 using System;
@@ -72,6 +73,10 @@ class Program
 			default:
 				Console.WriteLine("unknown command: " + w[0]);
 				return 1;
+			}
+			if (Application.QuitRequested) {
+				Console.WriteLine("frame " + host.frame + " quit");
+				return 0;
 			}
 		}
 		return 0;

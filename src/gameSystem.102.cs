@@ -783,7 +783,8 @@ public partial class gameSystem
 		//	ＢＧＭ
 		/*----------------------------------------------------------*/
 
-		public int bgm_no;
+		// -1: no BGM (bgm_stop sets it back).
+		public int bgm_no = -1;
 		public int bgm_wait;
 
 		/*----------------------------------------------------------*/

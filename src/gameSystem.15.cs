@@ -107,16 +107,17 @@ private short[][] quest_narabi_tbl =	{
 /// <summary>
 /// Per-slot base offsets into scr_hensu, indexed by slot 3..8.
 /// </summary>
+// The slots as game_data_init (4.cs) and equipTbl (25.cs) keep them.
 private int[] soubi_idx_tbl =	{
-	600,	//武器ヘンスウ
-	813,	//武器特性ヘンスウ
-	668,	//盾ヘンスウ
-	677,	//兜
-	686,	//鎧
-	695,	//篭手
-	704,	//靴
-	775,	//アクセサリィ
-	774,	//アクセサリィ(封印状態)
+	514,	// weapon
+	522,	// armour
+	3192,	// second armour
+	530,	// charm
+	466,	// skill
+	594,
+	1219,
+	1227,
+	1235,
 };
 
 private int[] soubi_type_tbl =	{

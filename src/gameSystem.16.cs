@@ -2,7 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public partial class gameSystem {
-   private sbyte[,] chr_soubi_job_tbl;
+   // item masks each job may equip: [job, 0] weapons, [job, 1] armour (-1 = all)
+   private sbyte[,] chr_soubi_job_tbl = { { -1, -1 } };
    private int[] stat_darw_list;
    private short[] stat_darw_icon_tbl;
    public static int party_stat_draw_disable;
@@ -372,7 +373,7 @@ public partial class gameSystem {
             number4 = app.btl_chr_hp_write[party_idx];
             number8 = this.get_btl_chr_sp_write(app, party_idx);
             number2 = app.btl_chr_hp_max[party_idx];
-            number5 = this.get_energy_max(app);
+            number5 = this.get_energy_max(app, party_idx);
             manager4 = app.btl_chr_stat[party_idx] & '\uffff';
             manager3 = app.scr_hensu[738 + para_num] + 1;
             bp_num = app.btl_chr_bp_write[party_idx];

@@ -1,6 +1,10 @@
 public partial class gameSystem
 {
-	short[][] map_mon_png_tbl;
+	// monster sheets of each map: (image, put data, palette) triples ending in -1
+	short[][] map_mon_png_tbl = {
+		new short[] { -1 },
+		new short[] { -1 }
+	};
 	short[][] map_monster_group_tbl;
 	short[][] map_floor_tbl;
 	sbyte[][] encount_hosuu_tbl;

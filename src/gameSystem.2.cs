@@ -13,8 +13,8 @@ using System.Xml.Schema;
 public partial class gameSystem
 {
 	
-	private static string[] chr_name_tbl = new string[7];
-	private static string[] e_chr_name_tbl = new string[7];
+	private static string[] chr_name_tbl = { "Alan", "Bea", "Carl", "Dana", "Eli", "Fay", "Gus" };
+	private static string[] e_chr_name_tbl = { "Alan", "Bea", "Carl", "Dana", "Eli", "Fay", "Gus" };
 	
 	
 	private void drawTexHalf(gameSystem.GameLib app, UnityEngine.Texture tex, int x, int y, int z, int w, int h, int tx, int ty, int tw, int th, int ang, int hanten)
@@ -429,7 +429,7 @@ public partial class gameSystem
 		return;
 	}
 
-	private void __setColor(gameSystem.GameLib app, int col)
+	public void __setColor(gameSystem.GameLib app, int col)
 	{
 		_setColor(col);
 		shared_data.now_col = col;

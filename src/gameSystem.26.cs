@@ -1,5 +1,5 @@
 public partial class gameSystem {
-    private int[] itemNumTbxTbl;
+    private int[] itemNumTbxTbl = new int[USER_KEY_BUTTON_MAX];
     // message and flash colours by colour code; code 15 (KEY_DIR_1) is the voiced-line colour
     private int[] col_tbl = { 0xFFFFFF, 0xFFFFFF, 0xFFFFFF, 0xFFFFFF, 0xFFFFFF, 0xFFFFFF, 0xFFFFFF, 0xFFFFFF, 0xFFFFFF, 0xFFFFFF, 0xFFFFFF, 0xFFFFFF, 0xFFFFFF, 0xFFFFFF, 0xFFFFFF, 0xFFFFFF };
     /// <summary>

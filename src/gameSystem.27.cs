@@ -7,8 +7,10 @@ public partial class gameSystem : MonoBehaviour {
 	#region	制作
 	//	キャラ備制作テーブル				1:いす   2:たて   3:１セル
 	//						                      (FNC)          (FNC)           (00)           (00)               玉座の間   玉座の間
-	int[] tbl_make_base = {	71680,  64000,  14445,  22565,  63200, 335168, 315700, 355130, 324840, 333120, 339073, 104448,  98560};
-	int[] tbl_make_makFlg = {       8,      9,     15,     16,     17,     20,     21,     22,     23,     24,     25,     26,     27};
+	// Rows 0-2 (script ops 6-8: make characters, event type, message): the fixed size of a record
+	// and the scr_action_chk mode (1 records every block, 0 returns the first hit).
+	int[] tbl_make_base = {	   16,      2,      3,  22565,  63200, 335168, 315700, 355130, 324840, 333120, 339073, 104448,  98560};
+	int[] tbl_make_makFlg = {       1,      0,      0,     16,     17,     20,     21,     22,     23,     24,     25,     26,     27};
 	#endregion
 
 	short[] flg_eve_sys_set_cancel_tbl = { 9, 12, 13, 15, 16, 17, 18, 20, 21, 22, 23, 24, 25, 32, 33, 34, 35, 36, 37, 38, 39, 40, 41, 43, 44, 48, 49,

@@ -9,12 +9,14 @@ public partial class gameSystem{
 	private short[][] map_zoom_limit_tbl;
 
 
-	// number of values of each option (opt_dat_idx_nor): volumes 0..100, text speed 2, pad layout 5,
-	// data sending 2, difficulty 3 (0 normal, 2 hard); option 3 has no value
-	private sbyte[] opt_idx_cnt = { 101, 101, 2, 1, 5, 2, 3 };
+	// number of values of each option (opt_dat_idx_nor): volumes 0..100, text speed 3 (2 shows a
+	// page at once, 23.cs), pad layout 5, data sending 2, difficulty 3 (0 normal, 2 hard); option 3
+	// has no value
+	private sbyte[] opt_idx_cnt = { 101, 101, 3, 1, 5, 2, 3 };
 
 	//--------------------
-	private short[,] world_ride_map_flg_idx_tbl;
+	// [vehicle 0-3, world]: the scr_flg index of the vehicle's ride flag, -1 = no such vehicle
+	private short[,] world_ride_map_flg_idx_tbl = { { -1 }, { -1 }, { -1 }, { -1 } };
 	private short[,] world_ride_pos_idx_tbl;
 	// draw_title_init picks 3 of each; nothing draws the stored values
 	private short[] title_bg_y_tbl = { 0, 0, 0, 0 };
@@ -24,7 +26,12 @@ public partial class gameSystem{
 	private short[] face_ptn_ofs_tbl;
 	private int[][] mini_map_town_point;
 
-	private string[][] map_ptn_file_tbl;
+	// map files of each place (gctrl_map_idx_get): 0 parts, 1 enemy groups, 2 and 5 extra layers,
+	// 3 scroll-stop areas, 4 warps, 7 heights ("" = none)
+	private string[][] map_ptn_file_tbl = {
+		new string[] { "map_000_ptn", "", "", "map_000_stop", "map_000_worp", "", "", "map_000_hgt" },
+		new string[] { "map_001_ptn", "", "", "map_001_stop", "map_001_worp", "", "", "map_001_hgt" }
+	};
 
 	private short[][][] nuru_chk_tbl_base;
 

@@ -7,7 +7,10 @@ public partial class gameSystem
 {
 
     private short[]  data_download_tbl;
-    private short[][] map_escape_tbl;
+    // escape target of each place: map, x, y, place name (map -1 = no escape)
+    private short[][] map_escape_tbl = {
+        new short[] { -1, 0, 0, -1 }
+    };
     private string[] download_file_ext_tbl;
     private string[] gatya_rare_str_tbl;
     private string[] e_gatya_rare_str_tbl;

@@ -3,13 +3,21 @@ using UnityEngine;
 public partial class gameSystem
 {
 
-	private string[][] map_atr_file_table;
+	// per map picture: attribute file, then the two map images
+	private string[][] map_atr_file_table = {
+		new string[] { "map_000_atr", "map_000_img0", "map_000_img1" },
+		new string[] { "map_001_atr", "map_001_img0", "map_001_img1" }
+	};
 
-	private sbyte[] map_pla_cnt_tbl;
+	// places (sub-maps) of each map
+	private sbyte[] map_pla_cnt_tbl = { 1, 1 };
 
 	private short[] worp_data_get_tbl;
 
-	private short[][] map_file_chg_tbl;
+	// (map << 2 | place, picture) pairs where a place uses another map's picture; ends at -1
+	private short[][] map_file_chg_tbl = {
+		new short[] { -1, -1 }
+	};
 
 	private bool CheckGatyaTicket(gameSystem.GameLib app){   
 	    int TICKET_VALUE = 0;

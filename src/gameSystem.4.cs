@@ -1,8 +1,30 @@
 public partial class gameSystem
 {
-    private short[][] ini_ply_data;
-    private sbyte[][] ini_zoku_data;
-    private sbyte[] ini_job_tbl;
+    // new-game party, one row per character 0..7: level, 3 element ids, 4 equipment items,
+    // 9 starting skills (-1 = none)
+    private short[][] ini_ply_data = {
+        new short[] { 0, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },
+        new short[] { 0, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },
+        new short[] { 0, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },
+        new short[] { 0, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },
+        new short[] { 0, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },
+        new short[] { 0, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },
+        new short[] { 0, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 },
+        new short[] { 0, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 }
+    };
+    // new-game element values (scr_hensu 896..928), one row per character
+    private sbyte[][] ini_zoku_data = {
+        new sbyte[] { 0, 0, 0, 0, 0 },
+        new sbyte[] { 0, 0, 0, 0, 0 },
+        new sbyte[] { 0, 0, 0, 0, 0 },
+        new sbyte[] { 0, 0, 0, 0, 0 },
+        new sbyte[] { 0, 0, 0, 0, 0 },
+        new sbyte[] { 0, 0, 0, 0, 0 },
+        new sbyte[] { 0, 0, 0, 0, 0 },
+        new sbyte[] { 0, 0, 0, 0, 0 }
+    };
+    // new-game job of characters 0..3
+    private sbyte[] ini_job_tbl = { 0, 0, 0, 0 };
     private string name_str_tbl;
     private static long dialog_trg;
     private static int exp_event_req_flg;

@@ -1,10 +1,11 @@
 public partial class gameSystem {
-	public int[] file_cash_buff_size;
+	public int[] file_cash_buff_size = new int[1];
 	private gameSystem.Delegate[][] menu_func_tbl = new gameSystem.Delegate[8][];
 	private int[] stat_bup_start_tbl;
 	private int[] stat_hyoujyou_start_tbl;
 	private int[,] stat_hyoujyou_ofs_tbl;
-	private string[][] map_png_name_tbl;
+	// map pictures grouped by their moving-floor and ice rows (MyukaTbl, KyukaTbl); none here
+	private string[][] map_png_name_tbl = { };
 	private short[][] map_floor_num_tbl;
 	private short[][] map_floor_num_sp_tbl;
 	private short[][][] map_floor_num_sp_data;

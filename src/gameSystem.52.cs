@@ -697,4 +697,27 @@ public partial class gameSystem
         // ＥＵＬＡ全文表示ボタン
         initButtonEula(app);
     }
+
+    // Back from the options opened from the System menu: the settings are applied and saved as
+    // on leaving them at the title, then the System menu takes over again.
+    private void menu_option_ret(GameLib app)
+    {
+        bgm_req(app, app.bk_bgm, 0, 0);
+        vib_time_set(app, 99);
+        txt_spd_chg(app);
+        app.scr_flg[140] = app.sys_save[KEY_DIR_11];
+        data_idx_save(app, app.sys_save, 0, 0, SYS_KEY_BUTTON_ON);
+        analytics_setting(app);
+        analytics_option_change_chk_exec(app);
+
+        sel_ctrl_sub_init(app, 2, app.selSys, 5, 3, 1);
+        app.sub_cock_draw_cancel_flg = 0;
+        app.genCnt = 0;
+        if (japan == true)
+            app.menu_title = "システム";
+        else
+            app.menu_title = "System";
+        app.selMnu = 10;
+        kill_menu();
+    }
 }

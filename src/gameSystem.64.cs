@@ -24,12 +24,30 @@ public partial class gameSystem {
     private short[] btbg18_ptn;
     private short[] btbg19_ptn;
 
-    private short[][] btl_anime_ptn_tbl;
+    // per anime_name_tbl entry: (frame, duration) pairs, then 100 loop, 101 hold or 102 one-shot
+    private short[][] btl_anime_ptn_tbl = {
+        new short[] { 0, 8, 100 },
+        new short[] { 0, 8, 102 },
+        new short[] { 0, 8, 100 },
+        new short[] { 0, 8, 102 },
+        new short[] { 0, 8, 100 },
+        new short[] { 0, 8, 102 },
+        new short[] { 0, 8, 102 },
+        new short[] { 0, 8, 102 },
+        new short[] { 0, 8, 101 },
+        new short[] { 0, 8, 100 },
+        new short[] { 0, 8, 101 }
+    };
 
     private int[] chk_ani_name_tbl_idx_list;
 
-    private sbyte[] btl_btbg_tbl;
-    private sbyte[][] btl_btbg_chg_tbl;
+    // battle field of each map
+    private sbyte[] btl_btbg_tbl = { 1, 1 };
+    // per map: backdrop and scroll-stop zones, -1 = the map's own field only
+    private sbyte[][] btl_btbg_chg_tbl = {
+        new sbyte[] { -1 },
+        new sbyte[] { -1 }
+    };
 
     private void dcount_dat_set(
         gameSystem.GameLib app,

@@ -10,7 +10,10 @@ public partial class gameSystem {
     /// <summary>
     /// Column 0x2 holds the effect number that target selection tests (45, 79, 33, 34).
     /// </summary>
-    private int[][] item_dat_tbl = null;
+    // per item: type mask, kind, effect number, job mask (item 0 only)
+    private int[][] item_dat_tbl = {
+        new int[] { 0, 0, 0, 0 }
+    };
 
     /// <summary>
     /// Row per fighter: players take row 0 or 1 from their scr_hensu entry. Enemies take row 0 for

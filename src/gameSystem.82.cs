@@ -948,9 +948,11 @@ public partial class gameSystem
         return num;
     }
 
-    private short[] eve_btl_esc_tbl;
+    // event battles that may be fled (battle group numbers)
+    private short[] eve_btl_esc_tbl = { };
 
-    private short[] ad_cancel_btl_tbl;
+    // battle groups shown with no advert
+    private short[] ad_cancel_btl_tbl = { };
 
     private short[][] ran_efe_draw_tbl;
 

@@ -5,17 +5,47 @@ public partial class gameSystem
 
     short[] job_point_tbl;
 
-    int[] ply_next_lv;
+    // experience to the next level, by level
+    int[] ply_next_lv = { 20 };
 
     short[] ply_next_skill_lv;
 
-    short[][] world_ptn_btl_btbg_tbl;
+    // battle field by world tile range {low, high, field}; none listed, so every tile gives field 1
+    short[][] world_ptn_btl_btbg_tbl = { };
 
-    float[][][] btl_chr_pos_dat_sub;
+    // party positions by party size (1..4): x, y, z and rotation x, y, z of each member
+    float[][][] btl_chr_pos_dat_sub = {
+        new float[][] {
+            new float[] { 0f, -20f, 15f, 0f, 180f, 0f }
+        },
+        new float[][] {
+            new float[] { -5f, -20f, 15f, 0f, 180f, 0f },
+            new float[] { 5f, -20f, 15f, 0f, 180f, 0f }
+        },
+        new float[][] {
+            new float[] { -10f, -20f, 15f, 0f, 180f, 0f },
+            new float[] { 0f, -20f, 15f, 0f, 180f, 0f },
+            new float[] { 10f, -20f, 15f, 0f, 180f, 0f }
+        },
+        new float[][] {
+            new float[] { -15f, -20f, 15f, 0f, 180f, 0f },
+            new float[] { -5f, -20f, 15f, 0f, 180f, 0f },
+            new float[] { 5f, -20f, 15f, 0f, 180f, 0f },
+            new float[] { 15f, -20f, 15f, 0f, 180f, 0f }
+        }
+    };
 
-    sbyte[][] bt_map_kousei_dat_sub;
+    // backdrop layouts (bt_map_kousei_dat rows) of each battle field
+    sbyte[][] bt_map_kousei_dat_sub = {
+        new sbyte[] { 0 },
+        new sbyte[] { 0 }
+    };
 
-    sbyte[][] bt_map_kousei_dat_sub2;
+    // backdrop layouts of each map's own field
+    sbyte[][] bt_map_kousei_dat_sub2 = {
+        new sbyte[] { 0 },
+        new sbyte[] { 0 }
+    };
 
     /// <summary>
     /// Returns 1 if any of the 12 kept entries differs from the live queue. In mode 1, a differing

@@ -2,7 +2,10 @@ using UnityEngine;
 
 public partial class gameSystem 
 {
-  private short[][] bt_map_kousei_dat;
+  // backdrop layouts: layer count, then 10 values per layer; layout 0 has no layers
+  private short[][] bt_map_kousei_dat = {
+    new short[] { 0 }
+  };
   private string[] zoku_name_tbl;
   private string[] e_zoku_name_tbl;
   

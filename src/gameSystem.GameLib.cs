@@ -104,7 +104,7 @@ public partial class gameSystem
 		public int bomb_chr_idx;
 		public sbyte boot_day_type;
 		public int boots_time;
-		public short bosWarItemGetNum;
+		public short bosWarItemGetNum = -1;	// battle item held, -1 = none (bos_war_item_init)
 		public short bosWarItemGetTim;
 		public short bosWarItemGetTimMax;
 		public bool boss_cam_flg;
@@ -1181,7 +1181,7 @@ public partial class gameSystem
 		public string[] now_scr_msg = new string[4];
 		public short now_turn_chr;
 		public int now_worp_hit;
-		public int npc_eve_req;
+		public int npc_eve_req = -1;	// character event request, -1 = none (9.cs:775)
 		public short null_parts_map_num;
 		public short nuru_vec;
 		public short nuru_xw;

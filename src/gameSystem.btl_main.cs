@@ -77,18 +77,6 @@ public partial class gameSystem
 		return key_idx_flg_tbl[key];
 	}
 
-	// True while damage or heal numbers are queued or shown.
-	private bool btl_main_dam_busy(GameLib app)
-	{
-		// An entry is busy while it is queued or shown; dam_draw sets [3] to -1 when it is done.
-		for (int i = 0; i < app.dam_req_idx_max; i++) {
-			if (app.req_dam_tbl[i][0] != -1 && app.req_dam_tbl[i][3] != -1) {
-				return true;
-			}
-		}
-		return false;
-	}
-
 	//####################################################start
 	private void btl_main_start(GameLib app)
 	{
@@ -124,9 +112,9 @@ public partial class gameSystem
 			return;
 		}
 
-		// End of the battle
+		// End of the battle, once dam_draw has no numbers queued or shown (draw_dam_num_chk)
 		if (app.btl_ranaway_flg) {
-			if (!btl_main_dam_busy(app)) {
+			if (!app.draw_dam_num_chk) {
 				btl_main_end(app);
 			}
 			return;
@@ -134,7 +122,7 @@ public partial class gameSystem
 		if (living_chr_get(app, 1) == 0) {
 			// Victory waits for the last numbers, then btl_pha_result_ini_set adds up the rewards
 			// and moves to 19.
-			if (!btl_main_dam_busy(app)) {
+			if (!app.draw_dam_num_chk) {
 				btl_main_turn_flg = false;
 				app.result_start_flg = true;
 				btl_pha_result_ini_set(app);
@@ -143,7 +131,7 @@ public partial class gameSystem
 			return;
 		}
 		if (living_chr_get(app, 0) == 0) {
-			if (!btl_main_dam_busy(app)) {
+			if (!app.draw_dam_num_chk) {
 				btl_main_turn_flg = false;
 				app.zenmetu_flg = true;
 				app.gamPha = 38;
@@ -614,7 +602,7 @@ public partial class gameSystem
 	// Waits for the numbers, then ends the action.
 	private void btl_main_act_wait(GameLib app)
 	{
-		if (btl_main_dam_busy(app)) {
+		if (app.draw_dam_num_chk) {
 			return;
 		}
 		// Applies the numbers, settles deaths and leaves 5, or 4 when a counter starts.

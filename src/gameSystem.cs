@@ -5,9 +5,25 @@ public partial class gameSystem
 
 	private int[] lvup_par_tbl;
 	private int[][] chr_up_rank;
-	private int[][] chr_stat_hosei;
-	private short[][] stat_tbl;
-	private short[][] chr_job_hosei;
+	// per-character stat offsets (characters 0..7; stats hp, mp, str, def, 4, 5)
+	private int[][] chr_stat_hosei = {
+		new int[] { 0, 0, 0, 0, 0, 0 },
+		new int[] { 0, 0, 0, 0, 0, 0 },
+		new int[] { 0, 0, 0, 0, 0, 0 },
+		new int[] { 0, 0, 0, 0, 0, 0 },
+		new int[] { 0, 0, 0, 0, 0, 0 },
+		new int[] { 0, 0, 0, 0, 0, 0 },
+		new int[] { 0, 0, 0, 0, 0, 0 },
+		new int[] { 0, 0, 0, 0, 0, 0 }
+	};
+	// base stats by level (row = level), the 6 stats as chr_stat_hosei
+	private short[][] stat_tbl = {
+		new short[] { 40, 10, 8, 6, 5, 5 }
+	};
+	// stat percentages by job (row = job)
+	private short[][] chr_job_hosei = {
+		new short[] { 100, 100, 100, 100, 100, 100 }
+	};
 	private short[] map_monster_lv_tbl;
 	private int[] ply_next_lv2;
 	private int[] slv_late;
@@ -908,7 +924,7 @@ public partial class gameSystem
 		this._drawStringWidth(str, x, y);
 	}
 
-	private void drawString_sub(gameSystem.GameLib app, string str, int x, int y, int type)
+	public void drawString_sub(gameSystem.GameLib app, string str, int x, int y, int type)
 	{
 		int num = 0;
 		if ((type & 1) != 0)

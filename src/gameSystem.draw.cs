@@ -32,7 +32,7 @@ public partial class gameSystem {
 	// Fill a rectangle with an ARGB colour (top byte is the alpha)
 	// alpha_mode 1 adds, any other mode blends; z and flg are not used
 	//================================
-	private void fillRectRGB(int x, int y, int w, int h, int argb, int z, int flg)
+	public void fillRectRGB(int x, int y, int w, int h, int argb, int z, int flg)
 	{
 		if (draw_pos_bai_flg != 0){
 			x *= 2;
@@ -139,9 +139,9 @@ public partial class gameSystem {
 		x += shared_data.sys_2d_ofs_x;
 		y += shared_data.sys_2d_ofs_y;
 
-		int blend = 0;
+		int blend = Glb.Def.SPR_BLEND_NORMAL;
 		if (flg == 2){
-			blend = KEY_DIR_2;		// additive
+			blend = Glb.Def.SPR_BLEND_ADD;
 		}
 		Color[] col = new Color[4];
 		for (i=0;i<4;i++){
@@ -184,9 +184,9 @@ public partial class gameSystem {
 		if (col_cnt <= 0){
 			return;
 		}
-		int blend = 0;
+		int blend = Glb.Def.SPR_BLEND_NORMAL;
 		if (flg == 2){
-			blend = KEY_DIR_2;		// additive
+			blend = Glb.Def.SPR_BLEND_ADD;
 		}
 		for (i=ofs, n=0; i+6 <= pos_cnt; i+=6, n+=3){
 			for (int j=0;j<6;j++){
@@ -301,7 +301,7 @@ public partial class gameSystem {
 	//================================
 	// Font size: returns the size in use; size 999 only asks
 	//================================
-	private int setFont(int type, int size)
+	public int setFont(int type, int size)
 	{
 		int old = font_size;
 		if (size != 999){

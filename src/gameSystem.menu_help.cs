@@ -85,7 +85,8 @@ public partial class gameSystem
 	}
 
 	/// <summary>
-	/// Top of the help window: 288 in the field menu, 110 higher on the title as the options.
+	/// Top of the help and settings windows: 288 in the field menu, 110 higher on the title as the
+	/// options.
 	/// </summary>
 	private int help_win_y_get(GameLib app)
 	{
@@ -341,7 +342,7 @@ public partial class gameSystem
 
 	private void menu_setting_draw(GameLib app)
 	{
-		int winY = (app.title_jump != 0) ? 178 : 288;
+		int winY = help_win_y_get(app);
 		string[] rows = japan ? setting_row_str : e_setting_row_str;
 		menu_title_draw(app, 88, winY - 50);
 		window_draw(app, 12, winY, 616, 518, 1, 0, 100);

@@ -41,15 +41,15 @@ public partial class gameSystem
 	// Current SP of character chr.
 	int get_chr_sp(GameLib app, int chr)
 	{
-		return app.scr_hensu[410 + chr];
+		return chr_para_get(app, chr, 7);
 	}
 
 	// Adds add to character chr's SP (negative spends).
 	void add_chr_sp(GameLib app, int chr, int add)
 	{
 		// The maximum is the sum of the three SP parts, as the menus show it.
-		int max = app.scr_hensu[418 + chr] + app.scr_hensu[554 + chr] + app.scr_hensu[730 + chr];
-		int sp = app.scr_hensu[410 + chr] + add;
+		int max = chr_para_get(app, chr, 9);
+		int sp = chr_para_get(app, chr, 7) + add;
 		if (sp > max) {
 			sp = max;
 		}
@@ -59,11 +59,10 @@ public partial class gameSystem
 		app.scr_hensu[410 + chr] = (short)sp;
 	}
 
-	// Cap of a member's mana (energy).
-	int get_energy_max(GameLib app)
+	// Maximum SP of battle member idx: the gauge top of the battle status panel.
+	int get_energy_max(GameLib app, int idx)
 	{
-		// The same cap scr_hensu_set and the energy items apply to every member's mana.
-		return 9999;
+		return app.btl_chr_sp_max[idx];
 	}
 
 	/// <summary>
@@ -75,8 +74,6 @@ public partial class gameSystem
 	{
 		int i, j, chr;
 		int num = 0;
-		// The equipment slots soubi_kouka_chk reads.
-		int[] equ_idx_tbl = { 514, 522, 3192, 530, 466, 594, 1219 };
 
 		if (item_no < 0) {
 			return 0;
@@ -96,8 +93,8 @@ public partial class gameSystem
 						continue;
 					}
 				}
-				for (j = 0; j < equ_idx_tbl.Length; j++) {
-					if (app.scr_hensu[equ_idx_tbl[j] + chr] == item_no) {
+				for (j = 0; j < soubi_idx_tbl.Length; j++) {
+					if (app.scr_hensu[soubi_idx_tbl[j] + chr] == item_no) {
 						num++;
 					}
 				}
@@ -264,7 +261,8 @@ public partial class gameSystem
 
 	/// <summary>
 	/// Text of the script's name command: number 0 to 7 is a player name cut to len, 8 a value the
-	/// flags choose, anything higher the arena group name. Same rules as the message reader.
+	/// flags choose (empty when none), anything higher the arena group name. The message reader uses
+	/// it for its name command too.
 	/// </summary>
 	string pname_cmd_str_get(GameLib app, int name_no, int len)
 	{

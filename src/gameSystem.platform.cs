@@ -26,10 +26,10 @@ public partial class gameSystem
 	private int[] wv_margin = new int[4];
 	private int wv_page;
 
-	// Frame rate: base rate, offset (set_fps) and the rate asked of the player.
+	// Frame rate: base rate and offset (set_fps); the rate asked of the player is in
+	// Application.targetFrameRate.
 	private int fps_base = 60;
 	private int fps_ofs;
-	public int fps_target = 60;
 	// Battery below 20% and not known to be charging: the rate is held at 30.
 	private int battery_low_flg;
 	private const int BATTERY_LOW_FPS = 30;
@@ -220,7 +220,6 @@ public partial class gameSystem
 		{
 			rate = 1;
 		}
-		fps_target = rate;
 		Application.targetFrameRate = rate;
 	}
 

@@ -826,7 +826,7 @@ public partial class gameSystem
 		}
 		int s = sy * w + sx;
 		int best = s;
-		int bestLen = route_abs(sx - gx) + route_abs(sy - gy);
+		int bestLen = System.Math.Abs(sx - gx) + System.Math.Abs(sy - gy);
 		route_dist[s] = 0;
 		route_que[tail++] = s;
 		while (head < tail && bestLen > 0)
@@ -834,7 +834,7 @@ public partial class gameSystem
 			int c = route_que[head++];
 			int cx = c % w;
 			int cy = c / w;
-			int len = route_abs(cx - gx) + route_abs(cy - gy);
+			int len = System.Math.Abs(cx - gx) + System.Math.Abs(cy - gy);
 			if (len < bestLen)
 			{
 				best = c;
@@ -941,7 +941,7 @@ public partial class gameSystem
 	private int route_jump_get(int now, int old)
 	{
 		int jump = now - old;
-		if (route_abs(jump) <= USER_KEY_BUTTON_MAX * 2)
+		if (System.Math.Abs(jump) <= USER_KEY_BUTTON_MAX * 2)
 		{
 			return 0;
 		}
@@ -950,10 +950,5 @@ public partial class gameSystem
 			return -((-jump + ROUTE_CEL / 2) / ROUTE_CEL);
 		}
 		return (jump + ROUTE_CEL / 2) / ROUTE_CEL;
-	}
-
-	private static int route_abs(int n)
-	{
-		return (n < 0) ? -n : n;
 	}
 }

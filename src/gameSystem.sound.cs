@@ -10,13 +10,8 @@ public partial class gameSystem
 	// Frames a jingle holds the BGM channel before the BGM is started again.
 	private const int SND_JINGLE_TIME = 90;
 
-	// Last sound effect requested (-1 none).
-	private int snd_se_no = -1;
-	// Jingle on the BGM channel (-1 none) and the frames it has left.
-	private int snd_jingle_no = -1;
+	// Frames the jingle on the BGM channel has left.
 	private int snd_jingle_time;
-	// Set by the first bgm_req; until then shared_data.bgm_no holds no request.
-	private bool snd_bgm_set;
 
 	//-----------------------------------------------------------
 	// 効果音・ジングル要求  mode 3 = jingle, else a sound effect
@@ -27,13 +22,11 @@ public partial class gameSystem
 
 		if (mode == 3) {
 			// The jingle replaces the BGM; jingle_play_chk starts shared_data.bgm_no again after it.
-			snd_jingle_no = no;
 			snd_jingle_time = SND_JINGLE_TIME;
 			Slb.SndDrv.se_stop(Slb.AudioTable.CH_BGM);
 			Slb.SndDrv.se_play(Slb.AudioTable.CH_BGM, no);
 			return;
 		}
-		snd_se_no = no;
 		Slb.SndDrv.se_play(SND_CH_SE, no);
 	}
 
@@ -43,12 +36,10 @@ public partial class gameSystem
 	private void snd_stop(GameLib app, int ch)
 	{
 		if (ch == 0) {
-			snd_jingle_no = -1;
 			snd_jingle_time = 0;
 			shared_data.bgm_wait = 0;
 			bgm_stop(app);
 		} else {
-			snd_se_no = -1;
 			Slb.SndDrv.se_stop(SND_CH_SE);
 		}
 	}
@@ -78,9 +69,8 @@ public partial class gameSystem
 			return;
 		}
 		// The same music already playing or waiting to start goes on without a restart.
-		if (snd_bgm_set && no == shared_data.bgm_no) return;
+		if (no == shared_data.bgm_no) return;
 
-		snd_bgm_set = true;
 		shared_data.bgm_no = no;
 		Slb.SndDrv.last_snd_no = no;
 		// During a start wait or a jingle the music starts from jingle_play_chk.
@@ -114,12 +104,9 @@ public partial class gameSystem
 		}
 		if (snd_jingle_time > 0) {
 			snd_jingle_time--;
-			if (snd_jingle_time == 0) {
-				snd_jingle_no = -1;
-				start = true;
-			}
+			if (snd_jingle_time == 0) start = true;
 		}
-		if (start && snd_bgm_set && shared_data.bgm_wait == 0 && snd_jingle_time == 0 && shared_data.bgm_no >= 0) {
+		if (start && shared_data.bgm_wait == 0 && snd_jingle_time == 0 && shared_data.bgm_no >= 0) {
 			Slb.SndDrv.se_stop(Slb.AudioTable.CH_BGM);
 			Slb.SndDrv.se_play(Slb.AudioTable.CH_BGM, shared_data.bgm_no);
 		}

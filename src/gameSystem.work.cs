@@ -103,7 +103,6 @@ public partial class gameSystem
 	private SetumeiWinTbl battle_get_item;
 	private SetumeiWinTbl result_battle_get_item;
 	private COBWEB_TCB cobweb_mag_lock;
-	private Delegate menu_option_ret;
 
 	// Tables whose contents the code fixes
 	// sine of 0..90 degrees scaled by 65535, as sub_deg_get reads it
@@ -147,7 +146,11 @@ public partial class gameSystem
 	};
 	private int[][] ashiato_pt_tbl;
 	private int[][] board_drop_mon_tbl;
-	private float[][] btl_chr_amb_light_col_tbl;
+	// light colour (r, g, b, a) on the fighters of each battle field
+	private float[][] btl_chr_amb_light_col_tbl = {
+		new float[] { 1f, 1f, 1f, 1f },
+		new float[] { 1f, 1f, 1f, 1f }
+	};
 	private short[][][] btl_guild_tbl;
 	private char[,] char_map_hit_tbl;
 	private string e_analytics_privacy_url;
@@ -167,7 +170,7 @@ public partial class gameSystem
 	private string[][] e_opt_dat_str = {
 		new string[] { },
 		new string[] { },
-		new string[] { "Fast", "Normal" },
+		new string[] { "Slow", "Normal", "Instant" },
 		new string[] { "" },
 		new string[] { "Type 1", "Type 2", "Type 3", "Type 4", "Type 5" },
 		new string[] { "Off", "On" },
@@ -238,7 +241,7 @@ public partial class gameSystem
 	private string[][] opt_dat_str = {
 		new string[] { },
 		new string[] { },
-		new string[] { "Fast", "Normal" },
+		new string[] { "Slow", "Normal", "Instant" },
 		new string[] { "" },
 		new string[] { "Type 1", "Type 2", "Type 3", "Type 4", "Type 5" },
 		new string[] { "Off", "On" },
@@ -266,7 +269,8 @@ public partial class gameSystem
 	private string[,] skill_add_setumei;
 	private int[,] skill_icon_idx_tbl;
 	private string[] skill_setumei_tbl;
-	private int[] soubi_type_tbl2;
+	// equipment slot of each best-equipment pass (saikyou_soubi_set)
+	private int[] soubi_type_tbl2 = { 0, 1, 2 };
 	private int[] sound_test_num_tbl;
 	private string[] sound_test_str_tbl;
 	private int[,] sub_quest_mon_cnt;

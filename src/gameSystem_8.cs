@@ -641,9 +641,10 @@ public partial class gameSystem
 			add = w1 * -1;
 		}
 		add += ((w1 / KEY_DIR_2) * (w2 & 255)) / KEY_DIR_2;
-		// Both operands are scaled by 8, and the result is divided back and truncated to short, so
-		// values outside the short range wrap.
-		return (short) ((add / 8));
+		// Both operands are scaled by 8, so add is a1w * a2w / 4. The sines are 16.16 (65536 = 1.0),
+		// so dividing by 16384 gives a1w * a2w / 65536: mulFX(320, cos_get(0)) is 320. The result is
+		// truncated to short, so values outside the short range wrap.
+		return (short) ((add / 16384));
 	}
 	private short sub_deg_get(GameLib app, int x1, int y1, int x2, int y2) {
 		int deg;
@@ -655,9 +656,10 @@ public partial class gameSystem
 			return 0;
 		}
 		i2 = get_sqrt(app, i2);
-		// This is the sine of the angle scaled by 65535. The loop picks the nearer of the two
-		// sin90_tbl entries around it, reading up to index 90.
-		int i3 = (int) (((long) y2 - (long) y1) * 65535 / i2);
+		// This is the sine of the angle to the horizontal scaled by 65535 (|dy|: the quadrant is
+		// chosen below). The loop picks the nearer of the two sin90_tbl entries around it, reading
+		// up to index 90.
+		int i3 = (int) (System.Math.Abs((long) y2 - (long) y1) * 65535 / i2);
 		int add = i3;
 		int i = 0;
 		for (; i < 90; i++) {
