@@ -4,7 +4,11 @@ public partial class gameSystem {
     private short[][] kakusi_yuka_tbl;
     private short[][][][] map_ani_ofs_tbl;
     private sbyte[][] shake_pos_tbl;
-    private short[][] map_over_ptn_tbl;
+    // per map: (stop area, pattern) pairs for the ground outside the scroll bounds; none here
+    private short[][] map_over_ptn_tbl = {
+        new short[] { },
+        new short[] { }
+    };
     private int[] mark_alpha_tbl;
     private short[] map_null_parts_idx_tbl;
     private sbyte[] map_kabuse_start_tbl;

@@ -21,8 +21,9 @@ public partial class gameSystem {
 	private static int[] monster_info_req_dat;
 	private static int monster_info_req_work_cnt;
 	private static int monster_zukan_set_flg;
-	private static readonly string[] monster_name_tbl;
-	private static readonly string[] e_monster_name_tbl;
+	// monster names by monster number (monster_dat_tbl2 rows)
+	private static readonly string[] monster_name_tbl = { "ゼリー", "コウモリ", "オーガ" };
+	private static readonly string[] e_monster_name_tbl = { "Jelly", "Bat", "Ogre" };
 
 	private void menu_kakin_init(GameLib app) {
 		// The current selection is saved here so menu_kakin_ret can restore it when the shop

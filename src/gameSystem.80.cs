@@ -5,15 +5,26 @@ public partial class gameSystem
 {
 
 	//モデルサイズ[monster_model_no]
-	private sbyte[] btl_mon_model_size;
+	// model size of each monster model (img number): 0 normal
+	private sbyte[] btl_mon_model_size = { 0, 0, 0 };
 	//テクスチャ変更モンスター[no*2]
 	private short[] boss_tex_chg_monster;
 	private short[] kachin_tex_chg_monster;
 	//立ち位置テーブル
-	private short[][] btl_chr_cen_pos_tbl;
+	// screen centre {x, y} of each fighter place: 0..4 party slots, then the 3x3 enemy grid of
+	// areas 5..13, repeated for the size-shifted rows 14..22, 23..31, 32..40 and 41..49
+	private short[][] btl_chr_cen_pos_tbl = {
+		new short[] { 64, 600 }, new short[] { 192, 600 }, new short[] { 320, 600 }, new short[] { 448, 600 }, new short[] { 576, 600 },
+		new short[] { 200, 260 }, new short[] { 320, 260 }, new short[] { 440, 260 }, new short[] { 200, 350 }, new short[] { 320, 350 }, new short[] { 440, 350 }, new short[] { 200, 440 }, new short[] { 320, 440 }, new short[] { 440, 440 },
+		new short[] { 200, 260 }, new short[] { 320, 260 }, new short[] { 440, 260 }, new short[] { 200, 350 }, new short[] { 320, 350 }, new short[] { 440, 350 }, new short[] { 200, 440 }, new short[] { 320, 440 }, new short[] { 440, 440 },
+		new short[] { 200, 260 }, new short[] { 320, 260 }, new short[] { 440, 260 }, new short[] { 200, 350 }, new short[] { 320, 350 }, new short[] { 440, 350 }, new short[] { 200, 440 }, new short[] { 320, 440 }, new short[] { 440, 440 },
+		new short[] { 200, 260 }, new short[] { 320, 260 }, new short[] { 440, 260 }, new short[] { 200, 350 }, new short[] { 320, 350 }, new short[] { 440, 350 }, new short[] { 200, 440 }, new short[] { 320, 440 }, new short[] { 440, 440 },
+		new short[] { 200, 260 }, new short[] { 320, 260 }, new short[] { 440, 260 }, new short[] { 200, 350 }, new short[] { 320, 350 }, new short[] { 440, 350 }, new short[] { 200, 440 }, new short[] { 320, 440 }, new short[] { 440, 440 }
+	};
 
 	//敵アニメーションレイヤー
-	private short[] emy_anime_layer_tbl;
+	// animation layer of each emy_anime_name_tbl entry
+	private short[] emy_anime_layer_tbl = { 0, 1, 1, 1, 1, 1, 1, 1, 1 };
 	private short[] emy_anime_layer_tbl2;
 
 	private void btl_init(GameLib app)

@@ -6,7 +6,8 @@ using UnityEngine.UI;
 public partial class gameSystem {
 
     private GameObject[] gobj2d_tbl = new GameObject[8];
-    private int[] mon_icon_tbl = null;
+    // turn-gauge icon pattern of each monster model (img number)
+    private int[] mon_icon_tbl = { 285, 285, 285 };
     /// <summary>
     /// Column 0x2 holds the effect number that target selection tests (45, 79, 33, 34).
     /// </summary>

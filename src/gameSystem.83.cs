@@ -135,9 +135,25 @@ public partial class gameSystem{
 		new short[]{176,507,1080,1036,1037,1038,1039,1043,41,42,43,44,},
 
 	};
-	short[][]	monster_group_tbl;
-	short[][]	monster_dat_tbl2;
-	short[][]	monster_stat_tbl;
+	// battle groups (scr_hensu[317]): monsters drawn at 40/26/24/10 %, least and most count,
+	// limited monster and its limit (-1: none)
+	short[][]	monster_group_tbl = {
+		new short[] { 0, 1, 0, 1, 1, 2, -1, -1 },	// 1 or 2 of Jelly and Bat
+		new short[] { 2, 2, 2, 2, 1, 1, -1, -1 }	// one Ogre
+	};
+	// per monster: model (low byte) and colour, size, scale %, level, 0, habitat
+	short[][]	monster_dat_tbl2 = {
+		new short[] { 0, 0, 100, 1, 0, 0 },
+		new short[] { 1, 0, 100, 2, 0, 0 },
+		new short[] { 2, 0, 100, 3, 0, 0 }
+	};
+	// percent applied to the set1_022 record by monster level (row = level - 1): HP, SP, strength,
+	// defence, magic, mind, agility, experience, gold
+	short[][]	monster_stat_tbl = {
+		new short[] { 100, 100, 100, 100, 100, 100, 100, 100, 100 },
+		new short[] { 100, 100, 100, 100, 100, 100, 100, 100, 100 },
+		new short[] { 100, 100, 100, 100, 100, 100, 100, 100, 100 }
+	};
 	float[]		fuyuu_pos_ofs;
 	string[]	hako_name_tbl;
 	string[]	e_hako_name_tbl;

@@ -2,12 +2,23 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	private short[] btl_ptn_start;
-	private short[,,] emy_nanido_per_tbl;
-	private sbyte[][] btl_mon_tag_thk_tbl;
-	private int[] game_lv_late;
-	private int[] game_lv_def_late;
-	private int[] game_lv_spd_late;
+	// first battle pattern of each character (0..7)
+	private short[] btl_ptn_start = { 0, 0, 0, 0, 0, 0, 0, 0 };
+	// percent by monster model and difficulty (scr_flg[140] 0..2): HP, strength, defence, magic,
+	// mind, agility, experience, gold
+	private short[,,] emy_nanido_per_tbl = {
+		{ { 100, 100, 100, 100, 100, 100, 100, 100 }, { 100, 100, 100, 100, 100, 100, 100, 100 }, { 100, 100, 100, 100, 100, 100, 100, 100 } },
+		{ { 100, 100, 100, 100, 100, 100, 100, 100 }, { 100, 100, 100, 100, 100, 100, 100, 100 }, { 100, 100, 100, 100, 100, 100, 100, 100 } },
+		{ { 100, 100, 100, 100, 100, 100, 100, 100 }, { 100, 100, 100, 100, 100, 100, 100, 100 }, { 100, 100, 100, 100, 100, 100, 100, 100 } }
+	};
+	// target habit rows of (chance %, habit) pairs; the last chance is 100
+	private sbyte[][] btl_mon_tag_thk_tbl = {
+		new sbyte[] { 100, 0 }
+	};
+	// enemy SP, defence and mind, and agility percent by difficulty
+	private int[] game_lv_late = { 100, 100, 150 };
+	private int[] game_lv_def_late = { 100, 100, 150 };
+	private int[] game_lv_spd_late = { 100, 100, 150 };
 	private void pha_btl_ini2(gameSystem.GameLib app)
 	{
 		int i;

@@ -2,9 +2,15 @@ using UnityEngine;
 
 public partial class gameSystem {
 	
-    private short[][] btl_mon_thk_tbl;
+    // enemy think tables (record column 19): target habit row, then rows of 6 (condition, its value,
+    // action, 0, line or skill, 0) ended by -1; condition 0 never fires
+    private short[][] btl_mon_thk_tbl = {
+        new short[] { 0, 0, 0, 0, 0, 0, 0, -1 },
+        new short[] { 0, 0, 0, 0, 0, 0, 0, -1 }
+    };
     private short[] un_learning_skl_list;
-    private short[] hanten_emy_model_tbl;
+    // monster models drawn mirrored
+    private short[] hanten_emy_model_tbl = { };
     private int[][] soubi_kouka_tbl;
 
     private void def_action_set(gameSystem.GameLib app) {

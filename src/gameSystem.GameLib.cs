@@ -720,7 +720,7 @@ public partial class gameSystem
 		public int huti_col;
 		public bool ijyou_fuyo_flg;
 		public short[] image_ptn = new short[128];	// indexed by gchr_image_num (sbyte)
-		public int[] img_type_tbl = new int[78];	// 2.cs:802 loop
+		public int[] img_type_tbl = new int[256];	// by image slot, as all_img (2.cs:802 clears the first 78)
 		public bool inferno_flg;
 		public int inhala_dis;
 		public int iniMesFlg;

@@ -24,9 +24,11 @@ public partial class gameSystem
 	private short[][] chr_job_hosei = {
 		new short[] { 100, 100, 100, 100, 100, 100 }
 	};
-	private short[] map_monster_lv_tbl;
+	// monster level of each encounter area (map_emy_data value)
+	private short[] map_monster_lv_tbl = { 1, 3 };
 	private int[] ply_next_lv2;
-	private int[] slv_late;
+	// monster level percent by difficulty (scr_flg[140] 0..2)
+	private int[] slv_late = { 100, 100, 150 };
 	private short[][] equ_up_stat_tbl;
 
 	private void id_drawImageNum(gameSystem.GameLib app, int idx, int x, int y)

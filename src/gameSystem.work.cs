@@ -229,7 +229,8 @@ public partial class gameSystem
 	private static int[][] map_escape_ex_tbl;
 	private int[][] map_jump_pos_tbl;
 	private int[] metal_point_tbl;
-	private int[] monster_life_tbl;
+	// per monster: HP override (-1: none, the record's HP is used)
+	private int[] monster_life_tbl = { -1, -1, -1 };
 	private string[][] notify_achievement_tbl;
 	private string ns_msg_null;
 	// sys_save slots, check type and event of option changes to report; only the end row (-1)

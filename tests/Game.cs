@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using Xunit;
@@ -9,10 +10,52 @@ using Xunit;
 // folder of its own, and reaches the game's private members the way the tests need.
 static class Game
 {
-	public static Host Start()
+	public static string NewSaveFolder()
 	{
-		string dir = Path.Combine(Path.GetTempPath(), "gamesystem-tests", Guid.NewGuid().ToString("N"));
-		return new Host(dir);
+		return Path.Combine(Path.GetTempPath(), "gamesystem-tests", Guid.NewGuid().ToString("N"));
+	}
+
+	// gameSystem's statics as a new process has them, kept before any game runs.
+	static readonly Dictionary<FieldInfo, object> fresh_statics = new Dictionary<FieldInfo, object>();
+
+	static Game()
+	{
+		foreach (FieldInfo f in typeof(gameSystem).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)) {
+			if (!f.IsLiteral) {
+				fresh_statics[f] = Copy(f.GetValue(null));
+			}
+		}
+	}
+
+	static object Copy(object v)
+	{
+		Array a = v as Array;
+		if (a == null) {
+			return v;
+		}
+		Array c = (Array)a.Clone();
+		if (a.Rank == 1 && a.GetType().GetElementType().IsArray) {
+			for (int i = 0; i < a.Length; i++) {
+				c.SetValue(Copy(a.GetValue(i)), i);
+			}
+		}
+		return c;
+	}
+
+	// A fresh start of the program: gameSystem's statics as a new process has them.
+	public static Host Start(string save_folder = null)
+	{
+		foreach (KeyValuePair<FieldInfo, object> e in fresh_statics) {
+			if (e.Key.IsInitOnly) {
+				Array now = e.Key.GetValue(null) as Array;
+				if (now != null && now.Rank == 1 && !now.GetType().GetElementType().IsArray) {
+					Array.Copy((Array)e.Value, now, now.Length);
+				}
+			} else {
+				e.Key.SetValue(null, Copy(e.Value));
+			}
+		}
+		return new Host(save_folder ?? NewSaveFolder());
 	}
 
 	public static bool RunUntil(Host host, Func<bool> done, int max_frames)
@@ -26,9 +69,9 @@ static class Game
 		return done();
 	}
 
-	public static Host AtTitle()
+	public static Host AtTitle(string save_folder = null)
 	{
-		Host host = Start();
+		Host host = Start(save_folder);
 		Assert.True(RunUntil(host, () => host.Phase == 7, 1200), "the title is reached; phase " + host.Phase);
 		host.Wait(60);
 		return host;

@@ -1,0 +1,76 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class TitleTests
+{
+	// Options from the title are kept in the system save and after a fresh start; the terms of
+	// use stand before New Game until accepted; the back key brings the end dialog.
+	[Fact]
+	public void Title_options_terms_and_end_dialog()
+	{
+		string save = Game.NewSaveFolder();
+		Host host = Game.AtTitle(save);
+		host.Tap(478, 760);
+		host.Tap(478, 760);
+		Assert.Equal(19, host.Phase);
+		host.Tap(411, 405);
+		Assert.Equal(49, host.game.gameLibWork.sys_save[2]);
+		host.Back();
+		Assert.True(Game.RunUntil(host, () => host.Phase == 7, 300));
+		Assert.Equal(49, File.ReadAllBytes(Binding.mem_path + "savedata0")[2]);
+
+		host = Game.AtTitle(save);
+		Assert.Equal(49, host.game.gameLibWork.sys_save[2]);
+
+		host.Tap(320, 581);
+		Assert.True(Game.RunUntil(host, () => host.Phase == 113, 100));
+		Assert.Contains("Accept", host.ScreenText());
+		host.Wait(10);
+		host.Tap(320, 670);
+		Assert.True(Game.RunUntil(host, () => host.Phase == 7, 300));
+		Assert.Equal(0, host.game.gameLibWork.sys_save[199]);
+		host.Tap(320, 581);
+		Assert.True(Game.RunUntil(host, () => host.Phase == 113, 100));
+		host.Wait(10);
+		host.Tap(320, 750);
+		Assert.True(Game.RunUntil(host, () => host.Phase == 57, 300));
+		Assert.Equal(1, host.game.gameLibWork.sys_save[199]);
+		host.Wait(30);
+		host.Back();
+		Assert.True(Game.RunUntil(host, () => host.Phase == 7, 300));
+
+		host.Wait(30);
+		host.Back();
+		host.Wait(10);
+		Assert.Contains("Yes", host.ScreenText());
+		host.Tap(320, 452);
+		host.Wait(10);
+		Assert.DoesNotContain("Yes", host.ScreenText());
+		Assert.False(Application.QuitRequested);
+		host.Back();
+		host.Wait(10);
+		host.Tap(320, 382);
+		host.Tap(320, 382);
+		Assert.True(Application.QuitRequested);
+	}
+
+	// Phase 5 brings each saved option value past its count back to the option's last value.
+	[Fact]
+	public void Saved_option_values_past_their_count_are_clamped()
+	{
+		string save = Game.NewSaveFolder();
+		Host host = Game.AtTitle(save);
+		byte[] sys = File.ReadAllBytes(Binding.mem_path + "savedata0");
+		sys[2] = 120;
+		sys[6] = 9;
+		sys[28] = 7;
+		File.WriteAllBytes(Binding.mem_path + "savedata0", sys);
+
+		host = Game.AtTitle(save);
+		sbyte[] sys_save = host.game.gameLibWork.sys_save;
+		Assert.Equal(100, sys_save[2]);
+		Assert.Equal(2, sys_save[6]);
+		Assert.Equal(4, sys_save[28]);
+	}
+}
