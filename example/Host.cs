@@ -63,23 +63,24 @@ public class Host
 		Wait(2);
 	}
 
-	// The back key: down for two frames, then up. The key changes in the frame's own input, after
-	// the clock has moved to that frame.
+	// The back key: down for two frames, then up.
 	public void Back()
 	{
-		Frame(true);
-		Wait(1);
-		Frame(false);
-		Wait(1);
+		Press(KeyCode.Escape, 2);
 	}
 
-	private void Frame(bool back)
+	// A key held down for the given frames, then let go. The key changes in the frame's own input,
+	// after the clock has moved to that frame.
+	public void Press(KeyCode key, int frames)
 	{
-		Time.Advance(FRAME_TIME);
-		Input.SetKey(KeyCode.Escape, back);
-		Input.SetTouches();
-		MonoBehaviour.RunFrame();
-		frame++;
+		for (int i = 0; i <= frames; i++) {
+			Time.Advance(FRAME_TIME);
+			Input.SetKey(key, i < frames);
+			Input.SetTouches();
+			MonoBehaviour.RunFrame();
+			frame++;
+		}
+		Wait(1);
 	}
 
 	private static Touch MakeTouch(Vector2 pos, TouchPhase phase)

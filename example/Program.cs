@@ -6,6 +6,7 @@
 //   wait N      run N frames with no input
 //   tap X Y     tap at game coordinates (640x960, origin top-left)
 //   back        press the back key
+//   key K N     hold the direction key K (up, down, left, right) for N frames
 //   idle        run until the phase and the screen's text stay the same for 100 frames (at most 3000)
 //   show        print the screen's text now
 // The run ends after a command in which the game called Application.Quit (prints "quit").
@@ -61,6 +62,10 @@ class Program
 				break;
 			case "back":
 				host.Back();
+				Report();
+				break;
+			case "key":
+				host.Press((KeyCode)Enum.Parse(typeof(KeyCode), w[1] + "Arrow", true), int.Parse(w[2]));
 				Report();
 				break;
 			case "idle":

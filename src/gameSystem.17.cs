@@ -5,10 +5,15 @@ public partial class gameSystem
 		new short[] { -1 },
 		new short[] { -1 }
 	};
-	short[][] map_monster_group_tbl;
+	// battle groups (monster_group_tbl rows) of each encounter area (map_emy_data value)
+	short[][] map_monster_group_tbl = {
+		new short[] { 0 },
+		new short[] { 1 }
+	};
 	short[][] map_floor_tbl;
 	sbyte[][] encount_hosuu_tbl;
-	short[,] world_ptn_enc_tbl;
+	// world map (low part, high part, encounter step bonus) ranges; none here
+	short[,] world_ptn_enc_tbl = new short[0, 3];
 
 	short[] item_base_tbl;
 

@@ -1,6 +1,9 @@
 public partial class gameSystem
 {
-    private sbyte[][] chr_soubi_wep_tbl;
+    // weapon types each job can use, three columns (job 0 only: type 0)
+    private sbyte[][] chr_soubi_wep_tbl = {
+        new sbyte[] { 0, -1, -1 }
+    };
     /// <summary>
     /// Returns the SP cost of a skill after gear effects and job passives. Passing sp as -1 reads
     /// the base value: in battle from the battle unit, otherwise from the stored value of the

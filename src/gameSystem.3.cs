@@ -3243,6 +3243,7 @@ public partial class gameSystem
 			if (app.sftKeyNum != app.sftKeyChg)
 			{
 				_setSoftLabel(app, 0, gameSystem.sftKeyTbl[app.sftKeyChg]);
+				app.c_menu_return[0] = app.sftKeyChg;
 				app.sftKeyNum = app.sftKeyChg;
 			}
 			app.sftKeyChg = -1;
@@ -3257,6 +3258,7 @@ public partial class gameSystem
 			if (app.sftKeyNum2 != app.sftKeyChg2)
 			{
 				_setSoftLabel(app, 1, gameSystem.sftKeyTbl[app.sftKeyChg2]);
+				app.c_menu_return[1] = app.sftKeyChg2;
 				app.sftKeyNum2 = app.sftKeyChg2;
 			}
 			app.sftKeyChg2 = -1;

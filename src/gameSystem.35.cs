@@ -29,7 +29,7 @@ public partial class gameSystem{
 	// map files of each place (gctrl_map_idx_get): 0 parts, 1 enemy groups, 2 and 5 extra layers,
 	// 3 scroll-stop areas, 4 warps, 7 heights ("" = none)
 	private string[][] map_ptn_file_tbl = {
-		new string[] { "map_000_ptn", "", "", "map_000_stop", "map_000_worp", "", "", "map_000_hgt" },
+		new string[] { "map_000_ptn", "map_000_emy", "", "map_000_stop", "map_000_worp", "", "", "map_000_hgt" },
 		new string[] { "map_001_ptn", "", "", "map_001_stop", "map_001_worp", "", "", "map_001_hgt" }
 	};
 

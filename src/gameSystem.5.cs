@@ -2,7 +2,8 @@ using UnityEngine;
 
 public partial class gameSystem {
 
-	int[] ptn_top_tbl;
+	// first digit pattern of each number image (draw_kazu_ptn with a width)
+	int[] ptn_top_tbl = { 0, 0, 0, 0 };
 	int[,] num_size_tbl;
 	int[] ptn_top_tbl_s = {0,0,0,0};
 

@@ -4,8 +4,12 @@ public partial class gameSystem {
 	private int[] stat_bup_start_tbl;
 	private int[] stat_hyoujyou_start_tbl;
 	private int[,] stat_hyoujyou_ofs_tbl;
-	// map pictures grouped by their moving-floor and ice rows (MyukaTbl, KyukaTbl); none here
-	private string[][] map_png_name_tbl = { };
+	// map pictures (map_atr_file_table column 1) by picture row: the row indexes MyukaTbl, KyukaTbl,
+	// map_dmg_ptn_tbl, ashiato_pt_tbl
+	private string[][] map_png_name_tbl = {
+		new string[] { "map_000_img0" },
+		new string[] { "map_001_img0" }
+	};
 	private short[][] map_floor_num_tbl;
 	private short[][] map_floor_num_sp_tbl;
 	private short[][][] map_floor_num_sp_data;

@@ -4,7 +4,9 @@ using UnityEngine.Advertisements;
 using UnityEngine.UI;
 
 public partial class gameSystem{
-	private int ONE_PAGE_SAVE;
+	// Page dots of the save and load lists: one dot per slot (5 slots). Nothing set it, and 0
+	// divided by zero in menu_save_ctrl/menu_load_ctrl.
+	private int ONE_PAGE_SAVE = 5;
 
 	/// <summary>
 	/// Draws the bust for chr 0–4: the body pattern at base + 53, then up to two face parts.

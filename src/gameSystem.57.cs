@@ -10,13 +10,15 @@ public partial class gameSystem {
 
 	private float[,] zukan_cam_tbl;
 
-	private int[][] spe_job_get_board_tbl;
+	// special jobs a growth-board cell grants: {job, cell, ...} per row (none reached yet)
+	private int[][] spe_job_get_board_tbl = new int[0][];
 
 	private string[][] menu_sel_str_tbl;
 	private string[][] e_menu_sel_str_tbl;
 
-	private string[] job_str_tbl;
-	private string[] e_job_str_tbl;
+	// job names, three ranks per job (job 0 only)
+	private string[] job_str_tbl = { "ファイター", "ファイター+", "ファイター++" };
+	private string[] e_job_str_tbl = { "Fighter", "Fighter+", "Fighter++" };
 
 	private string[] job_setumei_tbl;
 	private string[] e_job_setumei_tbl;

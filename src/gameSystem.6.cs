@@ -2,7 +2,8 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-    short[] map_bgm_tbl;
+    // music of each map (map 0, the world map, plays 5 or 9 instead)
+    short[] map_bgm_tbl = { 5, 1 };
     
     
     /// <summary>

@@ -9,16 +9,18 @@ public partial class gameSystem {
 	private short[] sys03_ptn;
 	private short[] sys04_ptn;
 
-	private short[,] seisoku_point_tbl;
+	// habitats (monster_dat_tbl2 column 5): map point x, y
+	private short[,] seisoku_point_tbl = { { 0, 0 } };
 	private short[][] map_bit_tbl;
 	private int[][] world_point_tbl;
 	private int[,] world_point_str_pos_tbl;
-	private string[] seisoku_point_name;
-	private string[] e_seisoku_point_name;
+	private string[] seisoku_point_name = { "フィールド" };
+	private string[] e_seisoku_point_name = { "Field" };
 	private static readonly string[] label;
 	private static readonly string[] e_label;
-	private static int[] monster_info_req_work;
-	private static int[] monster_info_req_dat;
+	// monster-book updates queued in a battle, one per enemy slot (4)
+	private static int[] monster_info_req_work = new int[4];
+	private static int[] monster_info_req_dat = new int[4];
 	private static int monster_info_req_work_cnt;
 	private static int monster_zukan_set_flg;
 	// monster names by monster number (monster_dat_tbl2 rows)
@@ -409,7 +411,7 @@ public partial class gameSystem {
 	}
 
 	//図鑑情報取得
-	private int monster_zukan_info(GameLib app, int mon_no) {
+	public int monster_zukan_info(GameLib app, int mon_no) {
 		// This returns the 8-bit state read from the packed pair, in the range 0 to 255. The shown
 		// code treats 2 as fully open.
 		int idx_h = mon_no / 2;

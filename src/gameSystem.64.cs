@@ -36,7 +36,9 @@ public partial class gameSystem {
         new short[] { 0, 8, 102 },
         new short[] { 0, 8, 101 },
         new short[] { 0, 8, 100 },
-        new short[] { 0, 8, 101 }
+        new short[] { 0, 8, 101 },
+        new short[] { 0, 8, 102 },
+        new short[] { 0, 8, 102 }
     };
 
     private int[] chk_ani_name_tbl_idx_list;

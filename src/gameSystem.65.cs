@@ -898,7 +898,7 @@ public partial class gameSystem {
 
 	private string[] anime_name_tbl = new string[]{
 		"stand","damage","ready_front","attack_front","ready_back","attack_back", "atk_mgn",
-		"radius_mgn_tgh", "blow_away", "run_bk", "falldown_front"	};
+		"radius_mgn_tgh", "blow_away", "run_bk", "falldown_front", "attack", "attack_end"	};
 
 	private string[] emy_anime_name_tbl = new string[]{
 		"stand","attack","damage","escape","sleep","sleep_remain","sleep_end","death","charge"	};

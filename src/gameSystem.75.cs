@@ -8,11 +8,13 @@ using UnityEngine.UI;
 
 public partial class gameSystem {
 
-    private int[] btl_one_skill_tbl;
+    // skills usable once per battle; none
+    private int[] btl_one_skill_tbl = { };
 
-    private byte[] buturi_dam_bairitu;
+    // physical and magic damage percent taken by each character (0..7)
+    private byte[] buturi_dam_bairitu = { 100, 100, 100, 100, 100, 100, 100, 100 };
 
-    private byte[] mahou_dam_bairitu;
+    private byte[] mahou_dam_bairitu = { 100, 100, 100, 100, 100, 100, 100, 100 };
 
     
 

@@ -4,9 +4,11 @@ using UnityEngine;
 public partial class gameSystem
 {
 
-    int[] stat_up_flg_list;
-    int[] stat_down_flg_list;
-    int[] stat_icon_list;
+    // up and down status bits and icon of agility, strength, defence and mind; no bits listed, so
+    // no buff icons are drawn
+    int[] stat_up_flg_list = { 0, 0, 0, 0 };
+    int[] stat_down_flg_list = { 0, 0, 0, 0 };
+    int[] stat_icon_list = { 0, 0, 0, 0 };
 
     //3D版
     private void btl_stat_ptn_draw(GameLib app,int idx, int x, int y, int stat)

@@ -6,16 +6,27 @@ using UnityEngine.Advertisements;
 
 public partial class gameSystem {
 
-    short[][]	btl_mon_tap_aera_ofs_tbl;	// キャラのタッチエリア
+    // tap area of each monster model (img number): x, y offset, width, height
+    short[][]	btl_mon_tap_aera_ofs_tbl = {
+        new short[] { 0, 0, 128, 128 },
+        new short[] { 0, 0, 128, 128 },
+        new short[] { 0, 0, 128, 128 }
+    };	// キャラのタッチエリア
 
     // 敵の大きさにあわせた、実際にタップしてもいい範囲(縦横）
-    short[,]	btl_mon_size_tap_area;
+    // width and height by size class 0..8
+    short[,]	btl_mon_size_tap_area = {
+        { 128, 128 }, { 128, 128 }, { 128, 128 }, { 128, 128 }, { 128, 128 },
+        { 128, 128 }, { 128, 128 }, { 128, 128 }, { 128, 128 }
+    };
 
     // 発動モーション指定フラグ
-    short[]		skl_hatudou_motion_type;
+    // one per skill_data_tbl row (366); 0 for all
+    short[]		skl_hatudou_motion_type = new short[366];
 
     // 敵の変身（スキル発動）させるスキル
-    short[]		emy_skill_chg_model;
+    // (skill, model) pairs; none
+    short[]		emy_skill_chg_model = { };
 
 
 

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public partial class gameSystem {
 	// priority of each anime_name_tbl entry; the highest one playing is shown
-	private short[] anime_layer_tbl = { 0, 2, 1, 2, 1, 2, 2, 2, 3, 1, 3 };
+	private short[] anime_layer_tbl = { 0, 2, 1, 2, 1, 2, 2, 2, 3, 1, 3, 2, 2 };
 	private int[][] anime_link_tbl;
 
 	private void btl_ply_tex_chk(GameLib app) {

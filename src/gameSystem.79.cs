@@ -27,8 +27,8 @@ int[][] btl_mission_point = new int[][] {
 /// Key ids for the command slots, indexed by slot 0..2 in each row.
 /// </summary>
 int[][]	b_key_tbl	= new int[][] {
-    new int[] {68, 452, 484}, 
-    new int[] {68, 452, 484, 3}
+    new int[] {40, 41, 42}, 
+    new int[] {43, 44, 45, 3}
 };
 
 int[] b_chk_area = new int[] {5, 7, 9, 11};

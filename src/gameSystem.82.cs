@@ -960,11 +960,13 @@ public partial class gameSystem
 
     private short[][] ran_dam_draw_wait;
 
-    private int[] non_jaaku_mon_tbl;
+    // monsters that are not evil (monster numbers); none
+    private int[] non_jaaku_mon_tbl = { };
 
-    private string[] result_mame_chishiki;
+    // result tips, pairs of strings (only counted, never drawn): one empty pair each
+    private string[] result_mame_chishiki = { "", "" };
 
-    private string[] result_kmame_chishiki;
+    private string[] result_kmame_chishiki = { "", "" };
 
     private int[][] item_effect_no_tbl;
 

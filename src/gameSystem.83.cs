@@ -138,7 +138,7 @@ public partial class gameSystem{
 	// battle groups (scr_hensu[317]): monsters drawn at 40/26/24/10 %, least and most count,
 	// limited monster and its limit (-1: none)
 	short[][]	monster_group_tbl = {
-		new short[] { 0, 1, 0, 1, 1, 2, -1, -1 },	// 1 or 2 of Jelly and Bat
+		new short[] { 0, 1, 0, 1, 1, 1, -1, -1 },	// a Jelly or a Bat
 		new short[] { 2, 2, 2, 2, 1, 1, -1, -1 }	// one Ogre
 	};
 	// per monster: model (low byte) and colour, size, scale %, level, 0, habitat

@@ -3,8 +3,9 @@ using UnityEngine;
 public partial class gameSystem
 {
 
-    private string[] retry_str;
-    private string[] e_retry_str;
+    // game-over choices: revive for 50 LPP, retry the battle, back to the title
+    private string[] retry_str = { "全回復して再開", "再挑戦", "タイトルへ" };
+    private string[] e_retry_str = { "Revive (50 LPP)", "Retry", "Return to title" };
 
     /// <summary>
     /// Resets per-action battle state for the character at the head of the action queue

@@ -3,10 +3,11 @@ using System;
 public partial class gameSystem
 {
 
-    short[] job_point_tbl;
+    // energy gained on reaching each level (index = new level - 1)
+    short[] job_point_tbl = { 1, 1, 1, 1, 1 };
 
     // experience to the next level, by level
-    int[] ply_next_lv = { 20 };
+    int[] ply_next_lv = { 20, 50, 100, 200, 400 };
 
     short[] ply_next_skill_lv;
 

@@ -687,10 +687,10 @@ public partial class gameSystem
 		public int get_bskill_num;
 		public string get_cmd;
 		public int get_dat;
-		public int get_exp_late;
-		public int get_exp_late2;
-		public int get_gold_late;
-		public int get_gold_late2;
+		public int get_exp_late = 1;	// experience and gold rates: the result multiplies by late + late2 - 1 (82.cs:424)
+		public int get_exp_late2 = 1;
+		public int get_gold_late = 1;
+		public int get_gold_late2 = 1;
 		public int get_item_cnt;
 		public int get_item_wait;
 		public int get_lidx;

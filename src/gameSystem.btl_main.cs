@@ -660,7 +660,13 @@ public partial class gameSystem
 		app.atk_btl_wait = 0;
 		app.btl_chr_flg[actor] |= 2;
 		app.btl_pha = 4;
-		app.Attack_Target = (short)nor_atk_tag_set(app, actor, btl_main_rnd_tag_get(app, 0));
+		// nor_atk_tag_set animates a party member's model, so an enemy's target is set here.
+		app.Attack_Target = (short)btl_main_rnd_tag_get(app, 0);
+		btl_target_reset(app);
+		skl_target_set(app, app.Attack_Target, 0);
+		if (app.tag_set_idx_max == 0) {
+			btl_target_set(app, app.Attack_Target);
+		}
 	}
 
 	// Enemy uses skill skl (tag -1: a target is picked).

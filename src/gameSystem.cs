@@ -18,7 +18,11 @@ public partial class gameSystem
 	};
 	// base stats by level (row = level), the 6 stats as chr_stat_hosei
 	private short[][] stat_tbl = {
-		new short[] { 40, 10, 8, 6, 5, 5 }
+		new short[] { 40, 70, 8, 6, 5, 5 },
+		new short[] { 48, 80, 10, 7, 6, 6 },
+		new short[] { 56, 90, 12, 8, 7, 7 },
+		new short[] { 64, 100, 14, 9, 8, 8 },
+		new short[] { 72, 110, 16, 10, 9, 9 }
 	};
 	// stat percentages by job (row = job)
 	private short[][] chr_job_hosei = {

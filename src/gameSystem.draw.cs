@@ -326,6 +326,8 @@ public partial class gameSystem {
 	private void _setSoftLabel(GameLib app, int idx, string str)
 	{
 		app.soft_label[idx] = str;
+		// A new label drops the slot's button (cock_waku_draw); paint_sub sets the new one
+		app.c_menu_return[idx] = 0;
 	}
 
 	//================================

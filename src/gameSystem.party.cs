@@ -117,6 +117,10 @@ public partial class gameSystem
 		if (max > 453) {
 			max = 453;
 		}
+		// The lists draw each skill's name, so only skills skill_name_tbl names are listed.
+		if (max > skill_name_tbl.Length) {
+			max = skill_name_tbl.Length;
+		}
 		app.have_item_list_max = 0;
 		if (chr < 0) {
 			return;

@@ -144,8 +144,13 @@ public partial class gameSystem
 		new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" }, new string[] { "", "", "" },
 		new string[] { "", "", "" }, new string[] { "", "", "" },
 	};
-	private int[][] ashiato_pt_tbl;
-	private int[][] board_drop_mon_tbl;
+	// per map picture: (low, high) part ranges that take footprints, -1 = none
+	private int[][] ashiato_pt_tbl = {
+		new int[] { -1 },
+		new int[] { -1 }
+	};
+	// growth-board items each battle group may drop; none
+	private int[][] board_drop_mon_tbl = { };
 	// light colour (r, g, b, a) on the fighters of each battle field
 	private float[][] btl_chr_amb_light_col_tbl = {
 		new float[] { 1f, 1f, 1f, 1f },
@@ -192,7 +197,28 @@ public partial class gameSystem
 	private string[] e_rireki_str_tbl;
 	private string[] e_shokai_msg_str;
 	private string[,] e_skill_add_setumei;
-	private string[] e_skill_setumei_tbl;
+	// English skill descriptions, as skill_setumei_tbl
+	private string[] e_skill_setumei_tbl = {
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", ""
+	};
 	private string[] e_sound_test_str_tbl;
 	private string[] eng_icade_opt_btn_str;
 	private string[] eng_icade_opt_str;
@@ -224,7 +250,8 @@ public partial class gameSystem
 	private LayoutItem[][] layoutItemButtonKakinPointShop;
 	private int[] logo_cnt_tim = { 60 };	// frames each logo shows; phase 3 shows one (logoImages)
 	private short[] logo_pha_chg = { 5 };	// phase after each logo: 5 sets up the title
-	private int[,] map_dmg_ptn_tbl;
+	// per map picture: first and last damage-floor part and the layer to read (-1 = none)
+	private int[,] map_dmg_ptn_tbl = { { -1, -1, 0 }, { -1, -1, 0 } };
 	private static int[] map_escape_ex_idx_tbl;
 	private static int[][] map_escape_ex_tbl;
 	private int[][] map_jump_pos_tbl;
@@ -268,13 +295,36 @@ public partial class gameSystem
 	private int[][] ship_jump_pos_tbl;
 	private string[] shokai_msg_str;
 	private string[,] skill_add_setumei;
-	private int[,] skill_icon_idx_tbl;
-	private string[] skill_setumei_tbl;
+	// skill icon rows (icon, first skill, end skill); none, so no skill has an icon
+	private int[,] skill_icon_idx_tbl = new int[0, 3];
+	// skill descriptions, two lines for each skill_name_tbl entry (95 skills); all empty
+	private string[] skill_setumei_tbl = {
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "", ""
+	};
 	// equipment slot of each best-equipment pass (saikyou_soubi_set)
 	private int[] soubi_type_tbl2 = { 0, 1, 2 };
 	private int[] sound_test_num_tbl;
 	private string[] sound_test_str_tbl;
-	private int[,] sub_quest_mon_cnt;
+	// sub-quest kill counters, 8 columns (see btl_death_set); none
+	private int[,] sub_quest_mon_cnt = new int[0, 8];
 	// sys_save slot of each option, -1 none: volumes 2 and 26, text speed 6, pad 28, data sending 48,
 	// difficulty 25
 	private static int[] sys_sav_tbl = { 2, 26, 6, -1, 28, 48, 25 };

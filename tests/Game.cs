@@ -77,6 +77,25 @@ static class Game
 		return host;
 	}
 
+	// New Game from the title (terms accepted, Normal or Hard) up to the field of the first map.
+	public static Host Field(string save_folder = null, bool hard = false)
+	{
+		Host host = AtTitle(save_folder);
+		host.Tap(300, 580);
+		Assert.True(RunUntil(host, () => host.Phase == 113, 100));
+		host.Wait(10);
+		host.Tap(320, 755);
+		Assert.True(RunUntil(host, () => host.Phase == 57, 100));
+		host.Wait(30);
+		int x = hard ? 470 : 160;
+		host.Tap(x, 540);
+		host.Wait(5);
+		host.Tap(x, 540);
+		Assert.True(RunUntil(host, () => host.Phase == 13, 300), "the field is reached; phase " + host.Phase);
+		host.Wait(10);
+		return host;
+	}
+
 	public static object Call(gameSystem game, string name, params object[] args)
 	{
 		foreach (MethodInfo m in typeof(gameSystem).GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)) {

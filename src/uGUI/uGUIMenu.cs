@@ -46,7 +46,7 @@ public class uGUIMenu : MonoBehaviour
 	private static int sub_idx;
 	// The first row of the list shown.
 	private static int list_top;
-	// The monster-book entries of the monsters met, read when the book opens.
+	// The monster-book entries of the monsters beaten, read when the book opens.
 	private static List<ZukanParam> zukan_list;
 	private static List<Button> buttons = new List<Button>();
 	// A touch began while the menu was open; its end is a tap.
@@ -246,7 +246,7 @@ public class uGUIMenu : MonoBehaviour
 			int chr = CharaParam[i].ID;
 			int[] p = gs.GetParam(app, chr);
 			int y = 70 + i * 140;
-			text(gs.GetName(app, chr) + "  Lv " + p[0], 20, y, COL_TEXT);
+			text(gs.GetName(app, chr) + "  Lv " + p[0] + "  " + gs.GetJobName(app, chr), 20, y, COL_TEXT);
 			text("HP " + p[1] + "/" + p[2] + "  MP " + p[3] + "/" + p[4], 40, y + 32, COL_TEXT);
 			text("ATK " + p[5] + "  DEF " + p[6] + "  STR " + p[7] + "  VIT " + p[8], 40, y + 64, COL_TEXT);
 			text("INT " + p[10] + "  SPD " + p[9] + "  EP " + p[11], 40, y + 96, COL_TEXT);
@@ -442,13 +442,11 @@ public class uGUIMenu : MonoBehaviour
 	{
 		if (zukan_list == null) {
 			zukan_list = new List<ZukanParam>();
+			// Rows below 0 are headings; an entry opens (state 2) once the monster is beaten.
 			for (int i = 0; i < gs.GetZukanMax; i++) {
-				if (gs.GetMonIndex(i) < 0) {
-					continue;
-				}
-				ZukanParam z = gs.GetZukanParam(app, i);
-				if (z.OpenFlag) {
-					zukan_list.Add(z);
+				int no = gs.GetMonIndex(i);
+				if (no >= 0 && gs.monster_zukan_info(app, no) == 2) {
+					zukan_list.Add(gs.GetZukanParam(app, i));
 				}
 			}
 		}

@@ -1,0 +1,82 @@
+using UnityEngine;
+using Xunit;
+
+public class FieldTests
+{
+	static int PlayerX(Host host) { gameSystem.GameLib app = host.game.gameLibWork; return app.gchr_x[app.plyIdx]; }
+	static int PlayerY(Host host) { gameSystem.GameLib app = host.game.gameLibWork; return app.gchr_y[app.plyIdx]; }
+
+	// New game, a walk by tapping and by the direction keys, a wall, a talk, the exit to map 1.
+	[Fact]
+	public void New_game_walks_talks_and_leaves_the_first_map()
+	{
+		Host host = Game.Field();
+		gameSystem.GameLib app = host.game.gameLibWork;
+		Assert.Equal(0, app.scr_hensu[299]);
+		Assert.Equal(896, PlayerX(host));
+		Assert.Equal(1024, PlayerY(host));
+
+		host.Tap(512, 416);
+		host.Wait(30);
+		Assert.Equal(1088, PlayerX(host));
+		Assert.Equal(1024, PlayerY(host));
+		host.Press(KeyCode.DownArrow, 30);
+		host.Wait(10);
+		Assert.Equal(1088, PlayerX(host));
+		Assert.Equal(1088, PlayerY(host));
+
+		host.Tap(256, 96);
+		host.Wait(90);
+		Assert.Contains("Hello, traveler.", host.ScreenText());
+		host.Tap(320, 600);
+		host.Wait(20);
+		host.Tap(320, 600);
+		host.Wait(20);
+		Assert.DoesNotContain("Hello, traveler.", host.ScreenText());
+		Assert.Equal(0, app.scr_hensu[3]);
+
+		host.Tap(512, 544);
+		Assert.True(Game.RunUntil(host, () => app.scr_hensu[299] == 1 && host.Phase == 13, 200));
+		Assert.Equal(4, app.mapNum);
+	}
+
+	// The route search goes round a wall; a wall tile gives the nearest reachable tile, negated.
+	[Fact]
+	public void Route_search_goes_round_walls()
+	{
+		Host host = Game.Field();
+		host.Tap(512, 416);
+		host.Wait(30);
+		gameSystem game = host.game;
+		Game.Call(game, "route_ctrl_init", 1);
+		Pnt.Point2D goal = (Pnt.Point2D)Game.Call(game, "next_map_posi_get", (short)1088, (short)1024, 17 * 64, 19 * 64, -1);
+		Assert.Equal(1088, goal.x);
+		Assert.Equal(1216, goal.y);
+		Pnt.Point2D run = (Pnt.Point2D)Game.Call(game, "next_map_posi_ctrl", 1088, 1024);
+		Assert.Equal(1280, run.x);
+		Assert.Equal(1024, run.y);
+
+		Game.Call(game, "route_ctrl_init", 1);
+		Pnt.Point2D wall = (Pnt.Point2D)Game.Call(game, "next_map_posi_get", (short)1088, (short)1024, 17 * 64, 18 * 64, -1);
+		Assert.Equal(-1088, wall.x);
+		Assert.Equal(-1088, wall.y);
+		Assert.Equal(1, (int)Game.Call(game, "easy_map_chk", 1088, 1024, 0, 1));
+		Assert.Equal(0, (int)Game.Call(game, "easy_map_chk", 1088, 1088, 0, 1));
+	}
+
+	// The new game sets the party, its values from the growth tables, the gold and the difficulty.
+	[Fact]
+	public void New_game_state_follows_the_tables_and_the_difficulty()
+	{
+		Host host = Game.Field(hard: true);
+		gameSystem.GameLib app = host.game.gameLibWork;
+		short[][] stat_tbl = Game.Get<short[][]>(host.game, "stat_tbl");
+		Assert.Equal(0, app.scr_hensu[269]);
+		Assert.Equal(-1, app.scr_hensu[270]);
+		Assert.Equal(stat_tbl[0][0], (int)Game.Call(host.game, "sint_get2", app, app.scr_hensu, 394, 1115));
+		Assert.Equal(stat_tbl[0][2], app.scr_hensu[474]);
+		Assert.Equal(100, (int)Game.Call(host.game, "sint_get", app, app.scr_hensu, 308));
+		Assert.Equal(2, app.scr_flg[140]);
+		Assert.Equal(2, app.sys_save[25]);
+	}
+}
