@@ -83,6 +83,17 @@ public class Host
 		Wait(1);
 	}
 
+	// A line of text typed in one frame and ended with Enter (Unity's Input.inputString).
+	public void Type(string text)
+	{
+		Time.Advance(FRAME_TIME);
+		Input.SetTouches();
+		Input.SetInputString(text + "\n");
+		MonoBehaviour.RunFrame();
+		frame++;
+		Wait(2);
+	}
+
 	private static Touch MakeTouch(Vector2 pos, TouchPhase phase)
 	{
 		Touch t = new Touch();

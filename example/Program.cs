@@ -7,6 +7,7 @@
 //   tap X Y     tap at game coordinates (640x960, origin top-left)
 //   back        press the back key
 //   key K N     hold the direction key K (up, down, left, right) for N frames
+//   type TEXT   type TEXT (the rest of the line, inner spaces kept) and Enter, in one frame
 //   idle        run until the phase and the screen's text stay the same for 100 frames (at most 3000)
 //   show        print the screen's text now
 // The run ends after a command in which the game called Application.Quit (prints "quit").
@@ -68,6 +69,10 @@ class Program
 				host.Press((KeyCode)Enum.Parse(typeof(KeyCode), w[1] + "Arrow", true), int.Parse(w[2]));
 				Report();
 				break;
+			case "type":
+				host.Type(TypedText(line, hash));
+				Report();
+				break;
 			case "idle":
 				Idle();
 				break;
@@ -85,6 +90,14 @@ class Program
 			}
 		}
 		return 0;
+	}
+
+	// The text of a type command: the line after "type" and one space, up to the comment.
+	static string TypedText(string line, int hash)
+	{
+		string text = (hash >= 0 ? line.Substring(0, hash) : line).TrimStart();
+		text = text.Substring(4);
+		return text.StartsWith(" ") ? text.Substring(1).TrimEnd() : text.TrimEnd();
 	}
 
 	static void Run(int frames)

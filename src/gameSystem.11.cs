@@ -7,8 +7,12 @@ public partial class gameSystem
 {
 
 	// by button count - 1 (sel_window_draw_sub): first button y (or x), width, step. Row 0: also the
-	// end dialog's two buttons; row 1: two-button windows (the flee prompt)
-	private short[,]				sel_btn_pos_tbl = { { 100, 564, 70 }, { 100, 564, 70 } };
+	// end dialog's two buttons; row 1: two-button windows (the flee prompt). Rows 5-9: 1-5 party
+	// members ("%P"), two to a row
+	private short[,]				sel_btn_pos_tbl = {
+		{ 100, 564, 70 }, { 100, 564, 70 }, { 100, 564, 70 }, { 100, 564, 70 }, { 100, 564, 70 },
+		{ 38, 270, 294 }, { 38, 270, 294 }, { 38, 270, 294 }, { 38, 270, 294 }, { 38, 270, 294 }
+	};
 
 	private void sel_window_draw_sub(gameSystem.GameLib app, int x, int y, string[] str_tbl, string[] btn_str_tbl, int[] btn_enable_tbl, int sel_max, int sel, int key_start, int key_add, int cur_use, int ico_mode, int str_ofs=0)
 	{

@@ -15,7 +15,8 @@ public partial class gameSystem
 	// world map (low part, high part, encounter step bonus) ranges; none here
 	short[,] world_ptn_enc_tbl = new short[0, 3];
 
-	short[] item_base_tbl;
+	// first item number of each kind: tools, weapons, armour, accessories, valuables, end
+	short[] item_base_tbl = { 0, 100, 200, 300, 400, 481 };
 
 	static int all_kaifuku_chk;
 	static int last_encount_idx;

@@ -13,8 +13,40 @@ public partial class gameSystem {
 	// special jobs a growth-board cell grants: {job, cell, ...} per row (none reached yet)
 	private int[][] spe_job_get_board_tbl = new int[0][];
 
-	private string[][] menu_sel_str_tbl;
-	private string[][] e_menu_sel_str_tbl;
+	// questions of the menus, by question (the answers are in menu_sel_ans_str_tbl)
+	private string[][] menu_sel_str_tbl = {
+		null, null, null,	// 0-2
+		new string[] { "Who will use it?" },	// 3: choose a member
+		new string[] { "Return to the title?" },	// 4: System, back to the title
+		null, null, null, null, null, null, null, null, null, null, null,	// 5-15
+		null, null, null, null, null, null, null, null,	// 16-23
+		null, null, null, null, null, null, null, null,	// 24-31
+		null, null, null, null, null, null, null, null,	// 32-39
+		null, null, null, null, null, null, null, null,	// 40-47
+		null, null, null, null, null, null, null, null,	// 48-55
+		null, null, null, null, null, null, null, null,	// 56-63
+		null, null, null, null, null, null,	// 64-69
+		new string[] { "Whose job will change?" },	// 70: job change
+		null,	// 71
+		null	// 72
+	};
+	// questions of the menus, by question (the answers are in e_menu_sel_ans_str_tbl)
+	private string[][] e_menu_sel_str_tbl = {
+		null, null, null,	// 0-2
+		new string[] { "Who will use it?" },	// 3: choose a member
+		new string[] { "Return to the title?" },	// 4: System, back to the title
+		null, null, null, null, null, null, null, null, null, null, null,	// 5-15
+		null, null, null, null, null, null, null, null,	// 16-23
+		null, null, null, null, null, null, null, null,	// 24-31
+		null, null, null, null, null, null, null, null,	// 32-39
+		null, null, null, null, null, null, null, null,	// 40-47
+		null, null, null, null, null, null, null, null,	// 48-55
+		null, null, null, null, null, null, null, null,	// 56-63
+		null, null, null, null, null, null,	// 64-69
+		new string[] { "Whose job will change?" },	// 70: job change
+		null,	// 71
+		null	// 72
+	};
 
 	// job names, three ranks per job (job 0 only)
 	private string[] job_str_tbl = { "ファイター", "ファイター+", "ファイター++" };

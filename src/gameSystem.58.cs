@@ -6,9 +6,19 @@ public partial class gameSystem
     /// <summary>
     /// Two lines per item, at itemId*2 and itemId*2+1.
     /// </summary>
-    private static string[] item_setumei_tbl;
+    private static string[] item_setumei_tbl = {
+        "", "",
+        "Restores 30 HP.", "",
+        "Cures poison.", "",
+        "Restores all HP.", ""
+    };
 
-    private static string[] e_item_setumei_tbl;
+    private static string[] e_item_setumei_tbl = {
+        "", "",
+        "Restores 30 HP.", "",
+        "Cures poison.", "",
+        "Restores all HP.", ""
+    };
 
     private void menu_skill_soubi_ctrl(gameSystem.GameLib app)
     {

@@ -11,9 +11,13 @@ public partial class gameSystem {
     /// <summary>
     /// Column 0x2 holds the effect number that target selection tests (45, 79, 33, 34).
     /// </summary>
-    // per item: type mask, kind, effect number, job mask (item 0 only)
+    // per item: type mask (16 field use, 128 usable, 16|32|128 sold in a shop), kind, effect
+    // number, job mask
     private int[][] item_dat_tbl = {
-        new int[] { 0, 0, 0, 0 }
+        new int[] { 0, 0, 0, 0 },
+        new int[] { 144, 0, 1, 0 },
+        new int[] { 144, 0, 0, 0 },
+        new int[] { 144, 0, 2, 0 }
     };
 
     /// <summary>

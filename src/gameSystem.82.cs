@@ -968,7 +968,13 @@ public partial class gameSystem
 
     private string[] result_kmame_chishiki = { "", "" };
 
-    private int[][] item_effect_no_tbl;
+    // per item: effect, target, flags (1 HP, 2 MP), amount, skill
+    private int[][] item_effect_no_tbl = {
+        new int[] { 0, 0, 0, 0, 0 },
+        new int[] { 0, 0, 1, 30, 0 },
+        new int[] { 0, 0, 0, 0, 0 },
+        new int[] { 0, 0, 1, 999, 0 }
+    };
 
     private int[] item_heal_hp_add_tbl;
 

@@ -3,9 +3,9 @@ using UnityEngine;
 public partial class gameSystem {
 	
     // enemy think tables (record column 19): target habit row, then rows of 6 (condition, its value,
-    // action, 0, line or skill, 0) ended by -1; condition 0 never fires
+    // action, 0, line or skill, 0) ended by -1; table 0's one row has condition 0, which never
+    // fires, so the monsters take their own action (btl_main_emy_act)
     private short[][] btl_mon_thk_tbl = {
-        new short[] { 0, 0, 0, 0, 0, 0, 0, -1 },
         new short[] { 0, 0, 0, 0, 0, 0, 0, -1 }
     };
     private short[] un_learning_skl_list;

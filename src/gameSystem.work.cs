@@ -244,14 +244,16 @@ public partial class gameSystem
 	private sbyte[] icade_opt_syssave_idx;
 	private sbyte[] icade_opt_typ_tbl;
 	private ItemTbxPicChangeTbl[] itemTbxPicChangeTbl;
-	private int[] item_grp_tbl;
+	// item list group of each Items tab: tools, weapons, armour, accessories (300-399), valuables (400-480)
+	private int[] item_grp_tbl = { 0, 1, 2, 4, 5 };
 	private string[] kakinShopMessageTable;
 	private short[] kumo03_ptn = { 0, 0, 1, 1 };	// pattern 616: x, y, w, h on the 1x1 placeholder set_007
 	private LayoutItem[][] layoutItemButtonKakinPointShop;
 	private int[] logo_cnt_tim = { 60 };	// frames each logo shows; phase 3 shows one (logoImages)
 	private short[] logo_pha_chg = { 5 };	// phase after each logo: 5 sets up the title
-	// per map picture: first and last damage-floor part and the layer to read (-1 = none)
-	private int[,] map_dmg_ptn_tbl = { { -1, -1, 0 }, { -1, -1, 0 } };
+	// per map picture: first and last damage-floor part and the layer to read (-1 = none); the
+	// town's part 2 is a swamp
+	private int[,] map_dmg_ptn_tbl = { { -1, -1, 0 }, { 2, 2, 0 } };
 	private static int[] map_escape_ex_idx_tbl;
 	private static int[][] map_escape_ex_tbl;
 	private int[][] map_jump_pos_tbl;

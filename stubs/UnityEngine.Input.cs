@@ -1,6 +1,6 @@
 // Stand-in for Unity (UnityEngine): input. The host feeds it each frame, after Time.Advance:
-// touches (screen pixels, origin bottom-left as in Unity) last one frame; keys, mouse buttons,
-// named buttons and axes stay as set until set again. GetXxxDown/Up are true in the frame
+// touches (screen pixels, origin bottom-left as in Unity) and typed text last one frame; keys,
+// mouse buttons, named buttons and axes stay as set until set again. GetXxxDown/Up are true in the frame
 // (Time.frameCount) in which the host changed the state.
 using System.Collections.Generic;
 
@@ -96,6 +96,8 @@ namespace UnityEngine
 		private static Touch[] touches = new Touch[0];
 		private static int touch_frame = -1;
 		private static Vector3 mouse_pos;
+		private static string input_string = "";
+		private static int input_string_frame = -1;
 
 		// Host: the touches of the current frame (gone the next frame).
 		public static void SetTouches(params Touch[] list)
@@ -108,6 +110,14 @@ namespace UnityEngine
 		public static void SetKey(KeyCode key, bool held)
 		{
 			set_switch(get_switch(keys, key), held);
+		}
+
+		// Host: the text typed in the current frame (gone the next frame); "\n" is Enter, "\b" a
+		// backspace, as Unity reports them.
+		public static void SetInputString(string text)
+		{
+			input_string = text ?? "";
+			input_string_frame = Time.frameCount;
 		}
 
 		// Host: mouse button 0..2 pressed or released, and the pointer in screen pixels.
@@ -143,6 +153,11 @@ namespace UnityEngine
 				throw new System.ArgumentException("Index out of bounds.");
 			}
 			return touches[index];
+		}
+
+		public static string inputString
+		{
+			get { return input_string_frame == Time.frameCount ? input_string : ""; }
 		}
 
 		public static Vector3 mousePosition
@@ -210,6 +225,8 @@ namespace UnityEngine
 			touches = new Touch[0];
 			touch_frame = -1;
 			mouse_pos = Vector3.zero;
+			input_string = "";
+			input_string_frame = -1;
 		}
 
 		private static Switch get_switch<T>(Dictionary<T, Switch> tbl, T id)

@@ -32,3 +32,90 @@ public class SaveTests
 		Assert.Equal(1, app.scr_hensu[284]);
 	}
 }
+
+public class SaveJobTests
+{
+	static int PlayerX(gameSystem.GameLib app) { return app.gchr_x[app.plyIdx]; }
+	static int PlayerY(gameSystem.GameLib app) { return app.gchr_y[app.plyIdx]; }
+
+	// Save to File 1 from the menu, walk to the town, load File 1 from the menu: back where it
+	// was saved. At the title an empty file is refused; a fresh start continues from file 5.
+	[Fact]
+	public void Save_load_refused_empty_slot_and_continue()
+	{
+		string save = Game.NewSaveFolder();
+		Host host = Game.Field(save);
+		gameSystem.GameLib app = host.game.gameLibWork;
+		host.Wait(140);
+		host.Tap(512, 416);
+		host.Wait(30);
+		Assert.True(System.IO.File.Exists(Binding.mem_path + "savedata5"));
+
+		host.Tap(59, 582);
+		host.Wait(30);
+		host.Tap(300, 730);
+		host.Wait(30);
+		host.Tap(157, 501);
+		host.Wait(30);
+		host.Tap(319, 696);
+		host.Wait(20);
+		host.Tap(320, 402);
+		host.Wait(30);
+		Assert.Contains("Saved to File 1.", host.ScreenText());
+		Assert.Equal(40000, new System.IO.FileInfo(Binding.mem_path + "savedata2").Length);
+		host.Tap(320, 402);
+		host.Wait(30);
+		host.Back();
+		host.Wait(30);
+		host.Tap(320, 416);
+		host.Wait(10);
+		host.Back();
+		host.Wait(30);
+		host.Back();
+		host.Wait(30);
+
+		host.Tap(512, 288);
+		Assert.True(Game.RunUntil(host, () => app.scr_hensu[299] == 1 && host.Phase == 13, 200));
+		host.Wait(30);
+		host.Tap(320, 608);
+		host.Wait(40);
+
+		host.Tap(59, 582);
+		host.Wait(30);
+		host.Tap(300, 730);
+		host.Wait(30);
+		host.Tap(317, 501);
+		host.Wait(30);
+		host.Tap(319, 696);
+		host.Wait(30);
+		host.Tap(320, 402);
+		Assert.True(Game.RunUntil(host, () => app.scr_hensu[299] == 0 && host.Phase == 13, 200));
+		host.Wait(30);
+		Assert.Equal(1088, PlayerX(app));
+		Assert.Equal(1024, PlayerY(app));
+		Assert.Equal(100, (int)Game.Call(host.game, "sint_get", app, app.scr_hensu, 308));
+
+		host = Game.AtTitle(save);
+		host.Tap(300, 660);
+		host.Wait(5);
+		host.Tap(300, 660);
+		Assert.True(Game.RunUntil(host, () => host.Phase == 21, 100));
+		host.Wait(60);
+		host.Tap(600, 550);
+		host.Wait(30);
+		host.Tap(319, 696);
+		host.Wait(30);
+		Assert.Equal(21, host.Phase);
+		Assert.DoesNotContain("Load File", host.ScreenText());
+		Assert.False(System.IO.File.Exists(Binding.mem_path + "savedata4"));
+
+		host = Game.AtTitle(save);
+		host.Tap(300, 495);
+		Assert.True(Game.RunUntil(host, () => host.Phase == 13, 300));
+		host.Wait(30);
+		app = host.game.gameLibWork;
+		Assert.Equal(0, app.scr_hensu[299]);
+		Assert.Equal(1088, PlayerX(app));
+		Assert.Equal(1024, PlayerY(app));
+	}
+}
