@@ -120,28 +120,25 @@ private int[] soubi_idx_tbl =	{
 	1235,
 };
 
+// The item type of each slot of soubi_idx_tbl.
 private int[] soubi_type_tbl =	{
-	0,	//武器ヘンスウ
-	0,	//武器特性ヘンスウ
-	1,	//盾ヘンスウ
-	2,	//兜
-	3,	//鎧
-	4,	//篭手
-	5,	//靴
-	6,	//アクセサリィ
-	7,	//アクセサリィ(封印状態)
+	0,	// weapon
+	1,	// armour
+	1,	// second armour
+	2,	// charm
+	3,	// skill
+	3,
+	3,
+	3,
+	3,
 };
 
+// The item_dat_tbl column 0 bit of each item type (the shops sell bits 1..8 as equipment).
 private int[] item_type_tbl =	{
-	0,	//武器
-	1,	//盾
-	2,	//頭
-	3,	//アーマー
-	4,	//足
-	5,	//手
-	4,	//靴
-	6,	//アクセサリ
-	6,	//アクセサリ(封印状態)
+	1,	// weapon
+	2,	// armour
+	4,	// charm
+	8,	// skill
 };
 
 private short[] wep_str_tbl =	{

@@ -3,6 +3,8 @@ public partial class gameSystem
 	// monster sheets of each map: (image, put data, palette) triples ending in -1
 	short[][] map_mon_png_tbl = {
 		new short[] { -1 },
+		new short[] { -1 },
+		new short[] { -1 },
 		new short[] { -1 }
 	};
 	// battle groups (monster_group_tbl rows) of each encounter area (map_emy_data value)
@@ -10,7 +12,8 @@ public partial class gameSystem
 		new short[] { 0 },
 		new short[] { 1 }
 	};
-	short[][] map_floor_tbl;
+	// floors of each place (map_name_floor_chk): none
+	short[][] map_floor_tbl = { new short[] { 0 }, new short[] { 0 }, new short[] { 0 } };
 	sbyte[][] encount_hosuu_tbl;
 	// world map (low part, high part, encounter step bonus) ranges; none here
 	short[,] world_ptn_enc_tbl = new short[0, 3];

@@ -4,7 +4,8 @@ partial class gameSystem
 {
 
 
-    short[][] map_pos_tbl;
+    // door of each place on the world map (cells), kept as the world return position
+    short[][] map_pos_tbl = { new short[] { 0, 0 }, new short[] { 11, 12 }, new short[] { 11, 16 } };
 
     static int screen_shot_timer;
     static int screen_shot_timer2;

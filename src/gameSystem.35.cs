@@ -15,8 +15,9 @@ public partial class gameSystem{
 	private sbyte[] opt_idx_cnt = { 101, 101, 3, 1, 5, 2, 3 };
 
 	//--------------------
-	// [vehicle 0-3, world]: the scr_flg index of the vehicle's ride flag, -1 = no such vehicle
-	private short[,] world_ride_map_flg_idx_tbl = { { -1 }, { -1 }, { -1 }, { -1 } };
+	// [vehicle 0-3, world]: the scr_flg index of the vehicle's ride flag, -1 = no such vehicle.
+	// Row 0 is the world-map button (sftKeyChg2 5); town B's sage sets flag 1850.
+	private short[,] world_ride_map_flg_idx_tbl = { { 1850 }, { -1 }, { -1 }, { -1 } };
 	private short[,] world_ride_pos_idx_tbl;
 	// draw_title_init picks 3 of each; nothing draws the stored values
 	private short[] title_bg_y_tbl = { 0, 0, 0, 0 };
@@ -24,13 +25,16 @@ public partial class gameSystem{
 	private int[][][] prologue_img_tbl;
 	private short[][] face_pos_tbl;
 	private short[] face_ptn_ofs_tbl;
-	private int[][] mini_map_town_point;
+	// towns (places, map_bit_tbl rows) of each world that the warp list offers
+	private int[][] mini_map_town_point = { new int[] { 0, 1 } };
 
 	// map files of each place (gctrl_map_idx_get): 0 parts, 1 enemy groups, 2 and 5 extra layers,
 	// 3 scroll-stop areas, 4 warps, 7 heights ("" = none)
 	private string[][] map_ptn_file_tbl = {
 		new string[] { "map_000_ptn", "map_000_emy", "", "map_000_stop", "map_000_worp", "", "", "map_000_hgt" },
-		new string[] { "map_001_ptn", "", "", "map_001_stop", "map_001_worp", "", "", "map_001_hgt" }
+		new string[] { "map_001_ptn", "", "", "map_001_stop", "map_001_worp", "", "", "map_001_hgt" },
+		new string[] { "map_002_ptn", "", "", "map_002_stop", "map_002_worp", "", "", "map_002_hgt" },
+		new string[] { "map_003_ptn", "", "", "map_003_stop", "map_003_worp", "", "", "map_003_hgt" }
 	};
 
 	private short[][][] nuru_chk_tbl_base;

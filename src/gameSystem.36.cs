@@ -7,9 +7,12 @@ public partial class gameSystem
 {
 
     private short[]  data_download_tbl;
-    // escape target of each place: map, x, y, place name (map -1 = no escape)
+    // escape target of each place: map, x, y, place name (map -1 = no escape). Places: 0 the
+    // world and town A, 1 town B, 2 the dungeon (out to the world below its door).
     private short[][] map_escape_tbl = {
-        new short[] { -1, 0, 0, -1 }
+        new short[] { -1, 0, 0, -1 },
+        new short[] { -1, 0, 0, -1 },
+        new short[] { 0, 11, 17, 0 }
     };
     private string[] download_file_ext_tbl;
     private string[] gatya_rare_str_tbl;
@@ -622,8 +625,9 @@ public partial class gameSystem
         }
     }
 
-    private static string[] map_str;
-    private static string[] e_map_str;
+    // name of each place in the share text
+    private static string[] map_str = { "CityA", "CityB", "Deep Cave" };
+    private static string[] e_map_str = { "CityA", "CityB", "Deep Cave" };
 
     public IEnumerator coroutine_data_download(GameLib app)
     {

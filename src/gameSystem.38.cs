@@ -6,11 +6,13 @@ public partial class gameSystem
 	// per map picture: attribute file, then the two map images
 	private string[][] map_atr_file_table = {
 		new string[] { "map_000_atr", "map_000_img0", "map_000_img1" },
-		new string[] { "map_001_atr", "map_001_img0", "map_001_img1" }
+		new string[] { "map_001_atr", "map_001_img0", "map_001_img1" },
+		new string[] { "map_002_atr", "map_002_img0", "map_002_img1" },
+		new string[] { "map_003_atr", "map_003_img0", "map_003_img1" }
 	};
 
 	// places (sub-maps) of each map
-	private sbyte[] map_pla_cnt_tbl = { 1, 1 };
+	private sbyte[] map_pla_cnt_tbl = { 1, 1, 1, 1 };
 
 	private short[] worp_data_get_tbl;
 

@@ -8,12 +8,14 @@ public partial class gameSystem {
     // per map: (stop area, pattern) pairs for the ground outside the scroll bounds; none here
     private short[][] map_over_ptn_tbl = {
         new short[] { },
+        new short[] { },
+        new short[] { },
         new short[] { }
     };
     // fade of the walk-target mark, one step every 4 frames (100 - value is drawn)
     private int[] mark_alpha_tbl = { 0, 10, 20, 30, 40, 50, 40, 30, 20, 10 };
     // part drawn for empty ground of each map (-1 = a blank tile)
-    private short[] map_null_parts_idx_tbl = { -1, -1 };
+    private short[] map_null_parts_idx_tbl = { -1, -1, -1, -1 };
     private sbyte[] map_kabuse_start_tbl;
     private static int mini_map_write_flg;
     private static int mini_map_write_flg_cnt;

@@ -8,7 +8,9 @@ public partial class gameSystem {
 	// map_dmg_ptn_tbl, ashiato_pt_tbl
 	private string[][] map_png_name_tbl = {
 		new string[] { "map_000_img0" },
-		new string[] { "map_001_img0" }
+		new string[] { "map_001_img0" },
+		new string[] { "map_002_img0" },
+		new string[] { "map_003_img0" }
 	};
 	private short[][] map_floor_num_tbl;
 	private short[][] map_floor_num_sp_tbl;

@@ -436,7 +436,8 @@ return new string[]{
             else
                 drawString_sub(app, e_nam[i], ofx + 66, ofy + 59, 9);
 
-            sys_key_req(1 + i, ofx, ofy, 136, 110, 1, 2);
+            // Keys 15 and 16: menu_memo_ctrl reads bits 15-16 (98304) and subtracts 1.
+            sys_key_req(KEY_DIR_1 + i, ofx, ofy, 136, 110, 1, 2);
         }
     }
     private void menu_memo_ret(GameLib app)

@@ -18,8 +18,12 @@ public partial class gameSystem {
 		null, null, null,	// 0-2
 		new string[] { "Who will use it?" },	// 3: choose a member
 		new string[] { "Return to the title?" },	// 4: System, back to the title
-		null, null, null, null, null, null, null, null, null, null, null,	// 5-15
-		null, null, null, null, null, null, null, null,	// 16-23
+		new string[] { "Restore HP with healing magic?" },	// 5: heal-all shortcut
+		null, null, null, null, null, null, null, null, null, null,	// 6-15
+		null, null,	// 16-17
+		new string[] { "Buy it?" },	// 18: shop, buy
+		new string[] { "Sell it?" },	// 19: shop, sell
+		null, null, null, null,	// 20-23
 		null, null, null, null, null, null, null, null,	// 24-31
 		null, null, null, null, null, null, null, null,	// 32-39
 		null, null, null, null, null, null, null, null,	// 40-47
@@ -35,8 +39,12 @@ public partial class gameSystem {
 		null, null, null,	// 0-2
 		new string[] { "Who will use it?" },	// 3: choose a member
 		new string[] { "Return to the title?" },	// 4: System, back to the title
-		null, null, null, null, null, null, null, null, null, null, null,	// 5-15
-		null, null, null, null, null, null, null, null,	// 16-23
+		new string[] { "Restore HP with healing magic?" },	// 5: heal-all shortcut
+		null, null, null, null, null, null, null, null, null, null,	// 6-15
+		null, null,	// 16-17
+		new string[] { "Buy it?" },	// 18: shop, buy
+		new string[] { "Sell it?" },	// 19: shop, sell
+		null, null, null, null,	// 20-23
 		null, null, null, null, null, null, null, null,	// 24-31
 		null, null, null, null, null, null, null, null,	// 32-39
 		null, null, null, null, null, null, null, null,	// 40-47

@@ -3,7 +3,7 @@ using UnityEngine;
 public partial class gameSystem
 {
     // music of each map (map 0, the world map, plays 5 or 9 instead)
-    short[] map_bgm_tbl = { 5, 1 };
+    short[] map_bgm_tbl = { 5, 1, 1, 1 };
     
     
     /// <summary>

@@ -11,7 +11,8 @@ public partial class gameSystem {
 
 	// habitats (monster_dat_tbl2 column 5): map point x, y
 	private short[,] seisoku_point_tbl = { { 0, 0 } };
-	private short[][] map_bit_tbl;
+	// visit bits of each place (bit number - 1 at scr_hensu 312; -1 = none): the warp list
+	private short[][] map_bit_tbl = { new short[] { 0, -1 }, new short[] { 1, -1 }, new short[] { -1, -1 } };
 	private int[][] world_point_tbl;
 	private int[,] world_point_str_pos_tbl;
 	private string[] seisoku_point_name = { "フィールド" };

@@ -7,7 +7,8 @@ public partial class gameSystem {
 	private int[] dram_roll_width = new int[3];
 	private int[] dram_roll_height = new int[3];
 	private sbyte[] dram_roll_move_flg = new sbyte[3];
-	private long[] key_def_tbl;
+	// shortcut key of each list row (item_list_ctrl): row n is key 14 + n, so get_sc_key_idx gives n
+	private long[] key_def_tbl = { _KEY_DIR_0, _KEY_DIR_1, _KEY_DIR_2, _KEY_DIR_3, _KEY_DIR_4, _KEY_DIR_5 };
 	private string[] zukan_kasira_str;
 	private string[] e_zukan_kasira_str;
 	private string[] title_str_tbl;

@@ -976,7 +976,8 @@ public partial class gameSystem
         new int[] { 0, 0, 1, 999, 0 }
     };
 
-    private int[] item_heal_hp_add_tbl;
+    // HP an item heals, by effect number - 1 (item_dat_tbl column 2): 1 Potion, 2 Elixir
+    private int[] item_heal_hp_add_tbl = { 30, 999 };
 
     private int[] item_heal_mp_add_tbl;
 

@@ -457,10 +457,10 @@ public partial class gameSystem
 		public int debSklExpFlg;
 		public sbyte def_chr_obj_num;
 		public string diaStr;
-		public string diaSubStr;
+		public string diaSubStr = "";	// as a closed dialog leaves it (drawDialog)
 		public int diaTim;
 		public int dia_str_col_num;
-		public string[] dia_sub_str = new string[2];
+		public string[] dia_sub_str = { "", "" };
 		public int dia_sub_str_col_num;
 		public int dialogFlg;
 		public int dialog_disp_flg;

@@ -492,13 +492,15 @@ public partial class gameSystem
 				{
 					int n = app.menu_idx_start + i;
 					int dest = app.shop_item_list[n];
+					// Each row is tap key 14 + i, which item_list_ctrl reads (key_def_tbl).
 					if (n == app.menu_csr)
 					{
-						draw_win_cur_area(app, 128, 208 + i * 72, 384, 64, 16400, 3, 100, 0L);
+						draw_win_cur_area(app, 128, 208 + i * 72, 384, 64, 16400, 3, 100, 14L + i);
 						__setColor(app, 16776960);
 					}
 					else
 					{
+						draw_win_cur_area(app, 128, 208 + i * 72, 384, 64, KEY_DIR_2, 2, 100, 14L + i);
 						__setColor(app, 16777215);
 					}
 					drawString_sub(app, japan ? mini_map_str[dest] : e_mini_map_str[dest], 320, 208 + i * 72 + 16, 9);

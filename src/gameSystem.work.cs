@@ -147,6 +147,8 @@ public partial class gameSystem
 	// per map picture: (low, high) part ranges that take footprints, -1 = none
 	private int[][] ashiato_pt_tbl = {
 		new int[] { -1 },
+		new int[] { -1 },
+		new int[] { -1 },
 		new int[] { -1 }
 	};
 	// growth-board items each battle group may drop; none
@@ -191,10 +193,39 @@ public partial class gameSystem
 		"Sends play data for analysis.", "", "",
 		"Sets the difficulty.", "", "",
 	};
-	private string[][] e_prologue2_str;
-	private string[] e_quest_name_tbl;
-	private string[][] e_quest_setumei_tbl;
-	private string[] e_rireki_str_tbl;
+	// ending scroll (phase 43): colour index (col_tbl), line
+	private string[][] e_prologue2_str = {
+		new string[] { "0", "The king of the deep is at rest." },
+		new string[] { "0", "" },
+		new string[] { "0", "Thank you for playing." }
+	};
+	// quest names by quest number (quest_narabi_tbl); only quest 70, started in the town, is reached
+	private string[] e_quest_name_tbl = {
+		null, null, null, null, null, null, null, null, null, null,	// 0-9
+		null, null, null, null, null, null, null, null, null, null,	// 10-19
+		null, null, null, null, null, null, null, null, null, null,	// 20-29
+		null, null, null, null, null, null, null, null, null, null,	// 30-39
+		null, null, null, null, null, null, null, null, null, null,	// 40-49
+		null, null, null, null, null, null, null, null, null, null,	// 50-59
+		null, null, null, null, null, null, null, null, null, null,	// 60-69
+		"Bea's Journey"	// 70
+	};
+	// quest descriptions by quest number, one string per line (main quests: every line)
+	private string[][] e_quest_setumei_tbl = {
+		null, null, null, null, null, null, null, null, null, null,	// 0-9
+		null, null, null, null, null, null, null, null, null, null,	// 10-19
+		null, null, null, null, null, null, null, null, null, null,	// 20-29
+		null, null, null, null, null, null, null, null, null, null,	// 30-39
+		null, null, null, null, null, null, null, null, null, null,	// 40-49
+		null, null, null, null, null, null, null, null, null, null,	// 50-59
+		null, null, null, null, null, null, null, null, null, null,	// 60-69
+		new string[] { "Bea wants to see the world.", "Take her along on your travels." }	// 70
+	};
+	// row labels of System > History, one per row of menu_rireki_draw's grp_pattern
+	private string[] e_rireki_str_tbl = {
+		"Monster book", "Arena", "Places reached", "Chests found", "People met",
+		"Days passed", "Endless floors", "Dishes cooked", "Shops", "Discs found"
+	};
 	private string[] e_shokai_msg_str;
 	private string[,] e_skill_add_setumei;
 	// English skill descriptions, as skill_setumei_tbl
@@ -253,10 +284,11 @@ public partial class gameSystem
 	private short[] logo_pha_chg = { 5 };	// phase after each logo: 5 sets up the title
 	// per map picture: first and last damage-floor part and the layer to read (-1 = none); the
 	// town's part 2 is a swamp
-	private int[,] map_dmg_ptn_tbl = { { -1, -1, 0 }, { 2, 2, 0 } };
+	private int[,] map_dmg_ptn_tbl = { { -1, -1, 0 }, { 2, 2, 0 }, { -1, -1, 0 }, { 2, 2, 0 } };
 	private static int[] map_escape_ex_idx_tbl;
 	private static int[][] map_escape_ex_tbl;
-	private int[][] map_jump_pos_tbl;
+	// warp-list landing cell on the world map of each town (place): beside its door
+	private int[][] map_jump_pos_tbl = { new int[] { 20, 15 }, new int[] { 11, 13 } };
 	private int[] metal_point_tbl;
 	// per monster: HP override (-1: none, the record's HP is used)
 	private int[] monster_life_tbl = { -1, -1, -1 };
@@ -288,11 +320,39 @@ public partial class gameSystem
 		"Sets the difficulty.", "", "",
 	};
 	private string[][] pre_response_tbl;
-	private string[][] prologue2_str;
-	private string[] quest_name_tbl;
-	private string[][] quest_setumei_tbl;
+	private string[][] prologue2_str = {
+		new string[] { "0", "The king of the deep is at rest." },
+		new string[] { "0", "" },
+		new string[] { "0", "Thank you for playing." }
+	};
+	// quest names by quest number (quest_narabi_tbl); only quest 70, started in the town, is reached
+	private string[] quest_name_tbl = {
+		null, null, null, null, null, null, null, null, null, null,	// 0-9
+		null, null, null, null, null, null, null, null, null, null,	// 10-19
+		null, null, null, null, null, null, null, null, null, null,	// 20-29
+		null, null, null, null, null, null, null, null, null, null,	// 30-39
+		null, null, null, null, null, null, null, null, null, null,	// 40-49
+		null, null, null, null, null, null, null, null, null, null,	// 50-59
+		null, null, null, null, null, null, null, null, null, null,	// 60-69
+		"Bea's Journey"	// 70
+	};
+	// quest descriptions by quest number, one string per line (main quests: every line)
+	private string[][] quest_setumei_tbl = {
+		null, null, null, null, null, null, null, null, null, null,	// 0-9
+		null, null, null, null, null, null, null, null, null, null,	// 10-19
+		null, null, null, null, null, null, null, null, null, null,	// 20-29
+		null, null, null, null, null, null, null, null, null, null,	// 30-39
+		null, null, null, null, null, null, null, null, null, null,	// 40-49
+		null, null, null, null, null, null, null, null, null, null,	// 50-59
+		null, null, null, null, null, null, null, null, null, null,	// 60-69
+		new string[] { "Bea wants to see the world.", "Take her along on your travels." }	// 70
+	};
 	private int[][] rikka_jump_pos_tbl;
-	private string[] rireki_str_tbl;
+	// row labels of System > History, one per row of menu_rireki_draw's grp_pattern
+	private string[] rireki_str_tbl = {
+		"Monster book", "Arena", "Places reached", "Chests found", "People met",
+		"Days passed", "Endless floors", "Dishes cooked", "Shops", "Discs found"
+	};
 	private int[][] rnd_sel_tbl;
 	private int[][] ship_jump_pos_tbl;
 	private string[] shokai_msg_str;
@@ -337,7 +397,8 @@ public partial class gameSystem
 	private int[][] trophy_tbl;
 	private double[] ueki_syuukaku_time;
 	private static string without_string = "";	// characters a typed name may not hold: none
-	private int[] world_map_img_tbl;
+	// picture of each world for the world-map screen (set_NNN)
+	private int[] world_map_img_tbl = { 40 };
 	private short[] worldmap_ptn;
 
 	// Flags
