@@ -2802,6 +2802,13 @@ public partial class gameSystem
 						app.mnuMax = (short)warp_list_make(app, app.shop_item_list, 0);
 						drag_button_init(0, 1, 200, KEY_DIR_ANA_ALL3, app.mnuMax, 5, 1, 0);
 					}
+					// The escape question opens the same way; no other step leads to it.
+					else if (app.selOdr == 1 && (app.joyTrg & 17408L) != 0L)
+					{
+						snd_req_sub(app, KEY_DIR_9, 1);
+						app.selMnu = 1;
+						app.selAsk = 1;
+					}
 				}
 				else if (app.selMnu == 1)
 				{
@@ -3087,6 +3094,10 @@ public partial class gameSystem
 								app.worpPosY = posY;
 								app.worpMuki = (sbyte)muki;
 								app.worpMap = mapNo;
+								// As every other warp: the player is placed at worpPosX/Y, and the
+								// finished fade is cleared (its flag would hide the field buttons).
+								app.worpFlg = 2;
+								app.efe_draw_flg = 0;
 								app.scr_hensu[6] = 6;
 							}
 							else

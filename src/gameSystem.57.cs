@@ -60,8 +60,9 @@ public partial class gameSystem {
 	private string[] job_str_tbl = { "ファイター", "ファイター+", "ファイター++" };
 	private string[] e_job_str_tbl = { "Fighter", "Fighter+", "Fighter++" };
 
-	private string[] job_setumei_tbl;
-	private string[] e_job_setumei_tbl;
+	// job descriptions, two lines per job (job 0 only)
+	private string[] job_setumei_tbl = { "A warrior who fights up front.", "" };
+	private string[] e_job_setumei_tbl = { "A warrior who fights up front.", "" };
 
 	void ply_job_add(GameLib app, int chr, int job_type)
 	{

@@ -265,7 +265,8 @@ public partial class gameSystem{
 	  new short[]{14, 2, 1, 17, 2, 1, 5, 0, 36, 0, 6, 4, -1, 0},
 	  new short[]{15, 2, 1, 33, 2, 1, 5, 0, 36, 0, 9, 4, -1, 0},
 	  new short[]{16, 2, 1, 15, 2, 1, 5, 0, 36, 0, 13, 4, -1, 0},
-	  new short[]{17, 2, 1, 25, 2, 1, 5, 0, 36, 0, 15, 4, -1, 0},
+	  // row 16 is a heal of the field shortcut (hp_auto_heal): power 100 (% of the user's mind)
+	  new short[]{17, 2, 1, 25, 2, 1, 5, 100, 36, 0, 15, 4, -1, 0},
 	  new short[]{18, 2, 1, 28, 2, 1, 5, 0, 36, 0, 21, 4, -1, 0},
 	  new short[]{19, 2, 1, 34, 2, 1, 5, 0, 36, 0, 25, 4, -1, 0},
 	  new short[]{20, 2, 1, 27, 2, 1, 5, 0, 36, 0, 11, 4, -1, 0},

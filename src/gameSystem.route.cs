@@ -484,6 +484,12 @@ public partial class gameSystem
 				draw_win_cur_area(app, 170, 800, 300, 64, KEY_DIR_2, 2, 100, 14L);
 				drawString_sub(app, japan ? "ワープ先を選ぶ" : "Choose destination", 320, 800 + 16, 9);
 			}
+			else if (app.selMnu == 0 && app.selOdr == 1)
+			{
+				// In a dungeon: the button that asks the escape question (key 14).
+				draw_win_cur_area(app, 170, 800, 300, 64, KEY_DIR_2, 2, 100, 14L);
+				drawString_sub(app, japan ? "脱出する" : "Escape", 320, 800 + 16, 9);
+			}
 			else if (listOn && app.genFlg == 0)
 			{
 				// Five rows from menu_idx_start, the cursor row on menu_csr.
