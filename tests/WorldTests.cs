@@ -1,0 +1,180 @@
+// World map warp, escape, heal-all, the premium shop refused, the share request, the ending; and their rules.
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class WorldTests
+{
+	static int Px(gameSystem.GameLib a) { return a.gchr_x[a.plyIdx]; }
+	static int Py(gameSystem.GameLib a) { return a.gchr_y[a.plyIdx]; }
+	static int Hp(Host h, int c) { var a = h.game.gameLibWork; return (int)Game.Call(h.game, "sint_get2", a, a.scr_hensu, 394 + c, 1115 + c); }
+
+	// Warp between two towns, escape the dungeon, heal the party (and the refusal), the premium
+	// shop refused while the tamper check doesn't pass, the share request, the ending's clear save.
+	[Fact]
+	public void World_job()
+	{
+		string save = Game.NewSaveFolder();
+		Host host = Game.Field(save);
+		var app = host.game.gameLibWork;
+		host.Wait(30);
+		host.Tap(128, 160);
+		Assert.True(Game.RunUntil(host, () => app.scr_hensu[299] == 2 && host.Phase == 13, 200));
+		host.Wait(30);
+		Assert.Equal(1, app.scr_hensu[260]);
+		Assert.Equal(3, app.scr_hensu[312] & 3);
+		host.Tap(224, 288); host.Wait(90);
+		Assert.Contains("I am the sage of this town.", host.ScreenText());
+		host.Tap(320, 600); host.Wait(20); host.Tap(320, 600); host.Wait(20);
+		Assert.Equal(1, app.scr_hensu[3230]);
+		Assert.Equal(1, app.scr_flg[1850]);
+		host.Tap(352, 544);
+		Assert.True(Game.RunUntil(host, () => app.scr_hensu[299] == 0 && host.Phase == 13, 200));
+		host.Wait(30);
+		Assert.Equal(704, Px(app)); Assert.Equal(832, Py(app));
+		host.Tap(59, 493); host.Wait(10); host.Tap(59, 336);
+		Assert.True(Game.RunUntil(host, () => host.Phase == 41, 100));
+		host.Wait(30);
+		Assert.Contains("Choose destination", host.ScreenText());
+		host.Tap(320, 832); host.Wait(10);
+		Assert.Contains("CityA", host.ScreenText());
+		Assert.Contains("CityB", host.ScreenText());
+		Assert.Equal(2, app.mnuMax);
+		host.Tap(320, 240); host.Wait(10);
+		host.Tap(480, 832);
+		Assert.True(Game.RunUntil(host, () => host.Phase == 13, 200));
+		host.Wait(30);
+		Assert.Equal(1280, Px(app)); Assert.Equal(960, Py(app));
+		host.Tap(59, 493); host.Wait(10); host.Tap(59, 336);
+		Assert.True(Game.RunUntil(host, () => host.Phase == 41, 100)); host.Wait(30);
+		host.Tap(320, 832); host.Wait(10); host.Tap(320, 312); host.Wait(5); host.Tap(320, 312); host.Wait(10);
+		host.Tap(480, 832);
+		Assert.True(Game.RunUntil(host, () => host.Phase == 13, 200)); host.Wait(30);
+		Assert.Equal(704, Px(app)); Assert.Equal(832, Py(app));
+		host.Tap(320, 608);
+		Assert.True(Game.RunUntil(host, () => app.scr_hensu[299] == 3 && host.Phase == 13, 200)); host.Wait(30);
+		Assert.Equal(2, app.scr_hensu[260]);
+		int max = Hp(host, 0);
+		host.Tap(320, 480); host.Wait(40);
+		Assert.Equal(max - max * 15 / 100, Hp(host, 0));
+		int sp = app.scr_hensu[410];
+		host.Tap(59, 493); host.Wait(10); host.Tap(59, 418); host.Wait(10);
+		Assert.Contains("Restore HP with healing magic?", host.ScreenText());
+		host.Tap(320, 400); host.Wait(10);
+		Assert.Contains("HP restored!", host.ScreenText());
+		Assert.Equal(max, Hp(host, 0));
+		Assert.Equal(sp - 2 * 17, app.scr_hensu[410]);
+		host.Tap(320, 600); host.Wait(10);
+		host.Tap(59, 493); host.Wait(10); host.Tap(59, 418); host.Wait(10); host.Tap(320, 400); host.Wait(10);
+		Assert.Contains("The party's HP is already full!", host.ScreenText());
+		Assert.Equal(sp - 2 * 17, app.scr_hensu[410]);
+		host.Tap(320, 600); host.Wait(10);
+		host.Tap(59, 493); host.Wait(10); host.Tap(59, 336);
+		Assert.True(Game.RunUntil(host, () => host.Phase == 41, 100)); host.Wait(30);
+		Assert.Equal(1, app.selOdr);
+		Assert.Contains("Escape", host.ScreenText());
+		host.Tap(320, 832); host.Wait(10); host.Tap(480, 832);
+		Assert.True(Game.RunUntil(host, () => app.scr_hensu[299] == 0 && host.Phase == 13, 200)); host.Wait(30);
+		Assert.Equal(704, Px(app)); Assert.Equal(1088, Py(app));
+		Assert.Equal(0, app.scr_hensu[260]);
+		host.Wait(30);
+		host.Tap(59, 580); host.Wait(30);
+		Assert.Contains("Shop", host.ScreenText());
+		host.Tap(488, 707); host.Wait(10); host.Tap(488, 707); host.Wait(30);
+		Assert.Equal(11, app.selMnu);
+		Assert.Equal(32, app.mnuFlg);
+		Assert.Equal(0, Game.Get<int>(host.game, "kakin_req_flg"));
+		host.Tap(320, 802); host.Wait(20);
+		Assert.Contains("Share your adventures with those on Twitter?", host.ScreenText());
+		host.Tap(465, 574); host.Wait(20);
+		Assert.Single(Application.OpenedURLs);
+		Assert.Contains("CityA", Application.OpenedURLs[0]);
+		host.Back(); host.Wait(20);
+		host.Tap(320, 352);
+		Assert.True(Game.RunUntil(host, () => app.scr_hensu[299] == 3 && host.Phase == 13, 200)); host.Wait(30);
+		host.Tap(320, 608); host.Wait(120);
+		Assert.Contains("I am the king of the deep.", host.ScreenText());
+		host.Tap(320, 600); host.Wait(20); host.Tap(320, 600);
+		Assert.True(Game.RunUntil(host, () => host.Phase == 43, 30));
+		bool scrolled = false;
+		Assert.True(Game.RunUntil(host, () => { scrolled |= host.ScreenText().Contains("Thank you for playing."); return host.Phase == 44; }, 600));
+		Assert.True(scrolled);
+		host.Wait(50);
+		Assert.Contains("Saved Clear Data will have a ◆ next to it.", host.ScreenText());
+		host.Tap(320, 480);
+		Assert.True(Game.RunUntil(host, () => host.Phase == 25, 30));
+		Assert.Equal(1, app.clr_save_flg);
+		Assert.Equal(1, app.scr_hensu[90]);
+		Assert.Equal(1, app.sys_save[19]);
+		host.Wait(30);
+		host.Tap(320, 700); host.Wait(30); host.Tap(320, 400); host.Wait(10); host.Tap(320, 400); host.Wait(60);
+		Assert.True(File.Exists(Path.Combine(save, "savedata2")));
+		Assert.Contains("◆", host.ScreenText());
+	}
+
+	// The warp list holds the visited towns, in order, or only the current one.
+	[Fact]
+	public void Warp_list_rules()
+	{
+		Host host = Game.Field();
+		var app = host.game.gameLibWork;
+		short[] list = new short[8];
+		Assert.Equal(1, (int)Game.Call(host.game, "warp_list_make", app, list, 0));
+		Assert.Equal(0, list[0]);
+		Assert.Equal("CityA", app.menu_one_page_data[0]);
+		Game.Call(host.game, "sint_bit_set", app, app.scr_hensu, 312, 3, 2, 1);
+		Assert.Equal(2, (int)Game.Call(host.game, "warp_list_make", app, list, 0));
+		Assert.Equal(1, list[1]);
+		Assert.Equal("CityB", app.menu_one_page_data[1]);
+		Game.Call(host.game, "sint_bit_set", app, app.scr_hensu, 312, 3, 1, 0);
+		app.menu_one_page_data[0] = "x";
+		Assert.Equal(1, (int)Game.Call(host.game, "warp_list_make", app, list, 1));
+		Assert.Equal(1, list[0]);
+		Assert.Equal("x", app.menu_one_page_data[0]);
+	}
+
+	// Heal-all: refused at full HP or without a caster, two casts to full, one when SP runs out;
+	// the damage floor takes 15 % of max HP and leaves at least 1.
+	[Fact]
+	public void Heal_rules()
+	{
+		Host host = Game.Field();
+		var app = host.game.gameLibWork;
+		gameSystem g = host.game;
+		int max = Hp(host, 0);
+		int sp = app.scr_hensu[410];
+		// full HP: 1, nothing spent
+		app.scr_hensu[3230] = 1;
+		Assert.Equal(1, (int)Game.Call(g, "hp_auto_heal", app));
+		Assert.Equal(sp, app.scr_hensu[410]);
+		// HP missing, no heal skill: 2
+		app.scr_hensu[3230] = 0;
+		Game.Call(g, "sint_set2", app, app.scr_hensu, 394, 1115, max - 6);
+		Assert.Equal(2, (int)Game.Call(g, "hp_auto_heal", app));
+		Assert.Equal(max - 6, Hp(host, 0));
+		// HP missing 6, skill 16: two casts of 4 (capped at max), 17 SP each: 0
+		app.scr_hensu[3230] = 1;
+		Assert.Equal(0, (int)Game.Call(g, "hp_auto_heal", app));
+		Assert.Equal(max, Hp(host, 0));
+		Assert.Equal(sp - 34, app.scr_hensu[410]);
+		// SP for one cast only: 3, HP + 4
+		Game.Call(g, "sint_set2", app, app.scr_hensu, 394, 1115, 10);
+		app.scr_hensu[410] = 20;
+		Assert.Equal(3, (int)Game.Call(g, "hp_auto_heal", app));
+		Assert.Equal(14, Hp(host, 0));
+		Assert.Equal(3, app.scr_hensu[410]);
+		// SP below the cost: nobody qualifies: 2
+		Assert.Equal(2, (int)Game.Call(g, "hp_auto_heal", app));
+		Assert.Equal(14, Hp(host, 0));
+		// the per-cast amount: min(limit, power * mind / 100)
+		int mnd = app.scr_hensu[0x1F2] + app.scr_hensu[0x24A] + app.scr_hensu[0x3C0];
+		Assert.Equal(Math.Min(4, 100 * mnd / 100), (int)Game.Call(g, "heel_hp_damage_get", app, mnd, 16, 0));
+		// damage floor: 15% of max HP, never below 1
+		Game.Call(g, "party_dmg", app, -1, 15);
+		Assert.Equal(14 - max * 15 / 100, Hp(host, 0));
+		Game.Call(g, "sint_set2", app, app.scr_hensu, 394, 1115, 2);
+		Game.Call(g, "party_dmg", app, -1, 15);
+		Assert.Equal(1, Hp(host, 0));
+	}
+}
