@@ -96,6 +96,30 @@ static class Game
 		return host;
 	}
 
+	// Plays a script of example/scripts as the example does; at the n-th 'show' calls at_show(n).
+	public static void Play(Host host, string script, Action<int> at_show)
+	{
+		string dir = AppContext.BaseDirectory;
+		while (!File.Exists(Path.Combine(dir, "GameSystem.slnx"))) {
+			dir = Path.GetDirectoryName(dir);
+		}
+		int shows = 0;
+		foreach (string raw in File.ReadAllLines(Path.Combine(dir, "example", "scripts", script))) {
+			int hash = raw.IndexOf('#');
+			string[] w = (hash >= 0 ? raw.Substring(0, hash) : raw).Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+			if (w.Length == 0) {
+				continue;
+			}
+			switch (w[0]) {
+			case "wait": host.Wait(int.Parse(w[1])); break;
+			case "tap": host.Tap(int.Parse(w[1]), int.Parse(w[2])); break;
+			case "back": host.Back(); break;
+			case "show": at_show(shows++); break;
+			default: throw new NotSupportedException(w[0]);
+			}
+		}
+	}
+
 	public static object Call(gameSystem game, string name, params object[] args)
 	{
 		foreach (MethodInfo m in typeof(gameSystem).GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)) {

@@ -1,0 +1,89 @@
+using Xunit;
+
+public class MenuTests
+{
+	static int Hp(Host host, int c)
+	{
+		gameSystem.GameLib app = host.game.gameLibWork;
+		return (int)Game.Call(host.game, "sint_get2", app, app.scr_hensu, 394 + c, 1115 + c);
+	}
+
+	static int Items(Host host, int item)
+	{
+		return (int)Game.Call(host.game, "item_get", host.game.gameLibWork, item);
+	}
+
+	// The main menu from the field: a Potion heals and is counted, refused at full HP; the
+	// formation swaps two members; a tactic is set; the quest, help, job and system screens
+	// show; back closes the menu.
+	[Fact]
+	public void Menu_items_formation_tactics_and_screens()
+	{
+		Host host = Game.Start();
+		gameSystem.GameLib app = null;
+		Game.Play(host, "menu.txt", n => {
+			app = host.game.gameLibWork;
+			string text = host.ScreenText();
+			switch (n) {
+			case 0:
+				Assert.Equal(40, Hp(host, 0));
+				Assert.Equal(34, Hp(host, 1));
+				Assert.Equal(2, Items(host, 1));
+				break;
+			case 1:
+				Assert.Contains("Already at max!", text);
+				Assert.Equal(2, Items(host, 1));
+				break;
+			case 2:
+				Assert.Equal(70, (int)Game.Call(host.game, "get_chr_sp", app, 0));
+				break;
+			case 3:
+				Assert.Equal(1, app.scr_hensu[269]);
+				Assert.Equal(0, app.scr_hensu[270]);
+				break;
+			case 4:
+				Assert.Equal(1, app.scr_hensu[1005]);
+				Assert.Contains("Bea's Journey", text);
+				break;
+			case 5:
+				Assert.Contains("Tap a place to walk there.", text);
+				break;
+			case 6:
+				Assert.Contains("Current job is the same.", text);
+				break;
+			case 9:
+				Assert.Contains("Return to the title?", text);
+				break;
+			case 10:
+				Assert.Equal(0, app.mnuFlg);
+				Assert.Equal(13, host.Phase);
+				break;
+			}
+		});
+		Assert.Equal(13, host.Phase);
+	}
+
+	// Damage floor: every member loses 15 % of max HP, at least 1, and never falls below 1.
+	// SP: skill 64 costs its table value; spending it takes the member's SP down.
+	[Fact]
+	public void Damage_floor_and_sp_cost()
+	{
+		Host host = Game.Field();
+		gameSystem game = host.game;
+		gameSystem.GameLib app = game.gameLibWork;
+		int max = (int)Game.Call(game, "chr_para_get", app, 0, 8);
+		Game.Call(game, "party_dmg", app, -1, 15);
+		Assert.Equal(max - max * 15 / 100, Hp(host, 0));
+		Game.Call(game, "sint_set2", app, app.scr_hensu, 394, 1115, 1);
+		Game.Call(game, "party_dmg", app, -1, 15);
+		Assert.Equal(1, Hp(host, 0));
+
+		short[][] skill = Game.Get<short[][]>(game, "skill_data_tbl");
+		int cost = (int)Game.Call(game, "ace_shouhi_sp_get", app, 0, (int)skill[64][0], 64);
+		int sp = (int)Game.Call(game, "get_chr_sp", app, 0);
+		Assert.Equal(0, (int)Game.Call(game, "skill_use_chk", app, 0, 64, cost, 1));
+		Assert.Equal(1, (int)Game.Call(game, "skill_use_chk", app, 0, 64, cost - 1, 1));
+		Game.Call(game, "add_chr_sp", app, 0, -cost);
+		Assert.Equal(sp - cost, (int)Game.Call(game, "get_chr_sp", app, 0));
+	}
+}
