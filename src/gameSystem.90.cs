@@ -11,7 +11,10 @@ public partial class gameSystem {
     private short[] un_learning_skl_list;
     // monster models drawn mirrored
     private short[] hanten_emy_model_tbl = { };
-    private int[][] soubi_kouka_tbl;
+    // equipment effects by item - 100: effect 1, effect 2, value 1, value 2 (-1 = none); the Club has none
+    private int[][] soubi_kouka_tbl = {
+        new int[] { -1, -1, 0, 0 }
+    };
 
     private void def_action_set(gameSystem.GameLib app) {
         int actno = app.scr_hensu[269 + app.btl_act_que_tbl[0]];
