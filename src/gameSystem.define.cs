@@ -1,5 +1,3 @@
-using System;
-
 /// <summary>
 /// Constants the pieces use and no piece declares. Key indices follow KEY_DIR_n = n + 14 and
 /// their masks _KEY_DIR_n = 1L &lt;&lt; KEY_DIR_n (47.cs:995 masks joyAddTrg with bits 22, 23, 29).

@@ -27,7 +27,7 @@ public partial class gameSystem
 	private GameObject[] efe_work_obj;
 
 	//-----------------------------------------------------------
-	// エフェクト関係の実行ワークのポインタを作る
+	// Makes the effects' work tables
 	//-----------------------------------------------------------
 	private void effect_work_init()
 	{
@@ -55,7 +55,7 @@ public partial class gameSystem
 	}
 
 	//-----------------------------------------------------------
-	// エフェクト要求  target is 1-based (0 none); returns the slot, -1 when none is free
+	// Effect request: target is 1-based (0 none); returns the slot, -1 when none is free
 	//-----------------------------------------------------------
 	private int effect_request(int no, int x, int y, int z, int tag, int wait, float size, Vector3 st_pos, Vector3 ed_pos)
 	{
@@ -85,7 +85,7 @@ public partial class gameSystem
 	}
 
 	//-----------------------------------------------------------
-	// パーティクル生成  the object is named name (callers find it by name) and placed on cam_layer
+	// Particle: the object is named name (callers find it by name) and placed on cam_layer
 	//-----------------------------------------------------------
 	private void efe_particle_set(int no, float x, float y, float z, int ang, float scl_x, float scl_y, float spd, Vector3 gravity, Vector3 rnd, string name)
 	{
@@ -116,7 +116,7 @@ public partial class gameSystem
 	}
 
 	//-----------------------------------------------------------
-	// 毎フレーム: start waits, play time, end
+	// Each frame: start waits, play time, end
 	//-----------------------------------------------------------
 	private void efe_control()
 	{
@@ -143,7 +143,7 @@ public partial class gameSystem
 	}
 
 	//-----------------------------------------------------------
-	// ロック番号(スロット)のエフェクトを止める
+	// Stops the effect of lock number (slot)
 	//-----------------------------------------------------------
 	public static void efe_kill(int idx)
 	{
@@ -186,7 +186,7 @@ public partial class gameSystem
 	}
 
 	//-----------------------------------------------------------
-	// 空きスロット検索 (from shared_data.efe_req_idx_start), -1 when all are busy
+	// A free slot (from shared_data.efe_req_idx_start), -1 when all are busy
 	//-----------------------------------------------------------
 	private int efe_slot_get()
 	{

@@ -7,7 +7,7 @@ using UnityEngine;
 public partial class gameSystem
 {
 	//-----------------------------------------------------------
-	// データファイル読み込み  reads at most max bytes into buf from ofs; returns the count (0 none)
+	// Data file: reads at most max bytes into buf from ofs; returns the count (0 none)
 	//-----------------------------------------------------------
 	private int file_read(string name, sbyte[] buf, int ofs, int max)
 	{
@@ -25,7 +25,7 @@ public partial class gameSystem
 	}
 
 	//-----------------------------------------------------------
-	// セーブ  writes buf[ofs .. ofs+len) as record idx; returns len, -1 on a write error
+	// Save: writes buf[ofs .. ofs+len) as record idx; returns len, -1 on a write error
 	//-----------------------------------------------------------
 	private int data_idx_save(GameLib app, sbyte[] buf, int idx, int ofs, int len)
 	{
@@ -38,7 +38,7 @@ public partial class gameSystem
 	}
 
 	//-----------------------------------------------------------
-	// ロード  reads at most len bytes of record idx into buf; returns the count, -1 without the file
+	// Load: reads at most len bytes of record idx into buf; returns the count, -1 without the file
 	//-----------------------------------------------------------
 	private int data_idx_load(GameLib app, sbyte[] buf, int idx, int len)
 	{
@@ -46,7 +46,7 @@ public partial class gameSystem
 	}
 
 	//-----------------------------------------------------------
-	// short版セーブ  cnt shorts from buf[ofs], low byte first
+	// Save of shorts: cnt shorts from buf[ofs], low byte first
 	//-----------------------------------------------------------
 	private void data_idx_save_short(GameLib app, short[] buf, int idx, int ofs, int cnt)
 	{
@@ -57,7 +57,7 @@ public partial class gameSystem
 	}
 
 	//-----------------------------------------------------------
-	// short版ロード  len is in bytes; buf keeps its values without the file
+	// Load of shorts: len is in bytes; buf keeps its values without the file
 	//-----------------------------------------------------------
 	private void data_idx_load_short(GameLib app, short[] buf, int idx, int len)
 	{
@@ -70,7 +70,7 @@ public partial class gameSystem
 	}
 
 	//-----------------------------------------------------------
-	// レコードストア初期化  makes the save folder; no system record yet is a new store
+	// Record store: makes the save folder; no system record yet is a new store
 	//-----------------------------------------------------------
 	private void _initRecordStore(GameLib app)
 	{
@@ -89,7 +89,7 @@ public partial class gameSystem
 	}
 
 	//-----------------------------------------------------------
-	// モデル読み込み  Resources model name into object slot idx (a blank object when missing)
+	// Model: Resources model name into object slot idx (a blank object when missing)
 	//-----------------------------------------------------------
 	public void fbx_data_read(int idx, string name)
 	{

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /*
  * Help pages, the settings sub-menu of the options and the description windows (SETUMEI).
  */

@@ -264,9 +264,9 @@ public partial class gameSystem
 	}
 
 	/// <summary>
-	/// Text of the script's name command: number 0 to 7 is a player name cut to len, 8 a value the
-	/// flags choose (empty when none), anything higher the arena group name. The message reader uses
-	/// it for its name command too.
+	/// Text of the script's name command, worked out as the message reader's name command does
+	/// (23.cs): number 0 to 7 is a player name cut to len, 8 a value the flags choose (empty when
+	/// none), anything higher the arena group name.
 	/// </summary>
 	string pname_cmd_str_get(GameLib app, int name_no, int len)
 	{

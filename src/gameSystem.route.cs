@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /*
  * Field: scripted character moves, the script view, map tables, the world map picture and the
  * tap-to-move route search.

@@ -1,6 +1,3 @@
-using System;
-using UnityEngine;
-
 // Sound requests: the game keeps what plays (shared_data.bgm_no, the start wait, the jingle)
 // and hands each start and stop on to the sound driver.
 public partial class gameSystem
@@ -14,7 +11,7 @@ public partial class gameSystem
 	private int snd_jingle_time;
 
 	//-----------------------------------------------------------
-	// 効果音・ジングル要求  mode 3 = jingle, else a sound effect
+	// Sound request: mode 3 = jingle, else a sound effect
 	//-----------------------------------------------------------
 	private void snd_req_sub(GameLib app, int no, int mode)
 	{
@@ -45,7 +42,7 @@ public partial class gameSystem
 	}
 
 	//-----------------------------------------------------------
-	// ＢＧＭ要求  9999 stop, 9998 map music, 9997 store last, 9996 play stored
+	// BGM request: 9999 stop, 9998 map music, 9997 store last, 9996 play stored
 	//-----------------------------------------------------------
 	private void bgm_req(GameLib app, int no, int mode, int opt)
 	{
@@ -80,7 +77,7 @@ public partial class gameSystem
 	}
 
 	//-----------------------------------------------------------
-	// 次のＢＧＭ開始をwaitフレーム遅らせる
+	// The next BGM start waits wait frames
 	//-----------------------------------------------------------
 	private void bgm_set_wait(GameLib app, int wait)
 	{
@@ -88,7 +85,7 @@ public partial class gameSystem
 	}
 
 	//-----------------------------------------------------------
-	// 毎フレーム: start wait, jingle end and return from pause start the BGM again
+	// Each frame: start wait, jingle end and return from pause start the BGM again
 	//-----------------------------------------------------------
 	private void jingle_play_chk()
 	{

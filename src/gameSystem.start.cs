@@ -1,5 +1,3 @@
-using UnityEngine;
-
 public partial class gameSystem
 {
 	// Unity calls Start once, before the first frame: the objects nothing else creates, then the

@@ -8,12 +8,6 @@ public static class Binding
 	public static string sdcard_path = "";
 	public static string mem_path = "";
 
-	// Billing state a test may set by assigning these; by default nothing is bought.
-	// Points handed out once by the next user_priritec_point_add_get().
-	public static int test_point_add = 0;
-	// Whether the ad-removal item counts as owned.
-	public static bool test_item_owned = false;
-
 	public static void exe_plugin_init()
 	{
 	}
@@ -84,20 +78,20 @@ public static class Binding
 		return 0;
 	}
 
+	// No points are ever added.
 	public static int user_priritec_point_add_get()
 	{
-		int point = test_point_add;
-		test_point_add = 0;
-		return point;
+		return 0;
 	}
 
 	public static void user_priritec_point_update(int point)
 	{
 	}
 
+	// The ad-removal item is never owned.
 	public static bool priritec_buy_item_chk(string item_id)
 	{
-		return test_item_owned;
+		return false;
 	}
 
 	// Analytics.

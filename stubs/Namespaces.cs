@@ -1,5 +1,5 @@
-// Stand-in for the namespaces of Unity's modules and of plug-ins that the game's `using` lines
-// name but from which it uses nothing. A namespace only exists in a built assembly if it holds
+// Stand-in for the namespaces of Unity's modules that the game's `using` lines name but from
+// which it uses nothing. A namespace only exists in a built assembly if it holds
 // a type, so each holds one internal marker.
 
 namespace UnityEngine.UI { internal static class NamespaceMarker { } }
@@ -9,9 +9,3 @@ namespace UnityEngine.EventSystems { internal static class NamespaceMarker { } }
 namespace UnityEngine.SocialPlatforms { internal static class NamespaceMarker { } }
 namespace UnityEngine.Networking { internal static class NamespaceMarker { } }
 namespace UnityEngine.Events { internal static class NamespaceMarker { } }
-namespace UnityStandardAssets.CrossPlatformInput { internal static class NamespaceMarker { } }
-namespace DG.Tweening { internal static class NamespaceMarker { } }
-namespace GameDataEditor { internal static class NamespaceMarker { } }
-namespace Fungus { internal static class NamespaceMarker { } }
-namespace LitJson { internal static class NamespaceMarker { } }
-namespace MiniJSON { internal static class NamespaceMarker { } }

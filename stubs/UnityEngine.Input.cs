@@ -1,7 +1,7 @@
 // Stand-in for Unity (UnityEngine): input. The host feeds it each frame, after Time.Advance:
-// touches (screen pixels, origin bottom-left as in Unity) and typed text last one frame; keys,
-// mouse buttons, named buttons and axes stay as set until set again. GetXxxDown/Up are true in the frame
-// (Time.frameCount) in which the host changed the state.
+// touches (screen pixels, origin bottom-left as in Unity) and typed text last one frame; keys
+// stay as set until set again. GetKeyDown/Up are true in the frame (Time.frameCount) in which the
+// host changed the state. Mouse buttons, named buttons and axes are never set: never held, 0.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -118,28 +118,6 @@ namespace UnityEngine
 		{
 			input_string = text ?? "";
 			input_string_frame = Time.frameCount;
-		}
-
-		// Host: mouse button 0..2 pressed or released, and the pointer in screen pixels.
-		public static void SetMouseButton(int button, bool held)
-		{
-			set_switch(get_switch(mouse_buttons, button), held);
-		}
-
-		public static void SetMousePosition(Vector3 position)
-		{
-			mouse_pos = position;
-		}
-
-		// Host: a named button or axis of the input settings.
-		public static void SetButton(string name, bool held)
-		{
-			set_switch(get_switch(buttons, name), held);
-		}
-
-		public static void SetAxis(string name, float value)
-		{
-			axes[name] = value;
 		}
 
 		public static int touchCount

@@ -12,8 +12,8 @@ namespace UnityEngine
 		Depth = 3,
 	}
 
-	// A camera looks along its transform's +z. Pixel sizes come from the screen size the host
-	// sets (640x960 by default) times the viewport rect.
+	// A camera looks along its transform's +z. Pixel sizes are the 640x960 screen
+	// times the viewport rect.
 	public class Camera : Behaviour
 	{
 		private static int screen_w = 640;
@@ -31,13 +31,6 @@ namespace UnityEngine
 		public float orthographicSize = 5f;
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
 		public Matrix4x4 worldToCameraMatrix;
-
-		// Host: the screen size in pixels.
-		public static void SetScreenSize(int width, int height)
-		{
-			screen_w = width;
-			screen_h = height;
-		}
 
 		public float nearClipPlane
 		{
