@@ -10,6 +10,7 @@
 //   type TEXT   type TEXT (the rest of the line, inner spaces kept) and Enter, in one frame
 //   idle        run until the phase and the screen's text stay the same for 100 frames (at most 3000)
 //   show        print the screen's text now
+// Each address the game opens is printed ("open: URL"), as the log is.
 // The run ends after a command in which the game called Application.Quit (prints "quit").
 // With no script the game runs --frames frames (default 600). Each time the phase or the text
 // on the screen changes, the frame, the phase and the text (with its position) are printed.
@@ -23,6 +24,7 @@ class Program
 	static Host host;
 	static string last_screen = "";
 	static int last_phase = -2;
+	static int opened_urls = 0;
 
 	static int Main(string[] args)
 	{
@@ -120,6 +122,9 @@ class Program
 	// Prints the phase and the screen's text when either changed; true when something did.
 	static bool Report()
 	{
+		for (; opened_urls < Application.OpenedURLs.Count; opened_urls++) {
+			Console.WriteLine("open: " + Application.OpenedURLs[opened_urls]);
+		}
 		string screen = string.Join("\n", host.Screen().ConvertAll(d => "    " + d));
 		if (host.Phase == last_phase && screen == last_screen) {
 			return false;

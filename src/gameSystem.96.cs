@@ -732,6 +732,8 @@ public partial class gameSystem : MonoBehaviour //: ゲームシステムクラ�
 						} else {
 							japan = false;
 						}
+					} else {
+						game_language_set();	// no system save yet: keep the language of this first start
 					}
 				}
 

@@ -153,6 +153,7 @@ public partial class gameSystem
 		wv_margin[3] = md;
 		wv_page = 0;
 		wv_open_flg = 1;
+		Application.OpenURL(wv_url);
 	}
 
 	public void webViewExit()

@@ -251,8 +251,8 @@ public partial class gameSystem
 		else {
 			gameLibWork.any_buff[KEY_DIR_27] = 1;
 		}
-		data_idx_save(gameLibWork, gameLibWork.sys_save, 0, 0, SYS_KEY_BUTTON_ON);
 		gameLibWork.sys_save[KEY_DIR_27] = gameLibWork.any_buff[KEY_DIR_27];
+		data_idx_save(gameLibWork, gameLibWork.sys_save, 0, 0, SYS_KEY_BUTTON_ON);
 	}
 	
 	private int iphone_game_controller_ctrl()

@@ -1,6 +1,7 @@
 // Stand-in for the native plug-in bridge `Binding` (billing, ads, analytics, push, web pages,
 // device info, tamper check). Billing is unpaid, the tamper check never passes, the device is
-// offline; everything else is accepted and ignored. The host sets mem_path/sdcard_path to a
+// offline; the push setting is kept in a file, web pages go to Application.OpenURL, a contact
+// request is logged; everything else is accepted and ignored. The host sets mem_path/sdcard_path to a
 // writable folder (ending in a separator: the game appends file names directly).
 public static class Binding
 {
@@ -112,12 +113,15 @@ public static class Binding
 	{
 	}
 
+	// The device keeps the push registration: a file in mem_path, so a fresh start sees it too.
 	public static void gcm_add()
 	{
+		System.IO.File.WriteAllText(mem_path + "gcm_on", "1");
 	}
 
 	public static void gcm_delete()
 	{
+		System.IO.File.Delete(mem_path + "gcm_on");
 	}
 
 	public static void gcm_alarm()
@@ -126,17 +130,21 @@ public static class Binding
 
 	public static bool gcm_stat_get()
 	{
-		return false;
+		return System.IO.File.Exists(mem_path + "gcm_on");
 	}
 
 	// Web pages, enquiries, news panel, offline banner.
+	// No app answers url here: the page goes to the browser (Application.OpenURL) at err_url.
 	public static int jump_web_page2(string url, string err_url)
 	{
+		UnityEngine.Application.OpenURL(err_url);
 		return 0;
 	}
 
+	// The contact form has no address of its own here: the request is logged.
 	public static void otoiawase_req(string app_id)
 	{
+		UnityEngine.Debug.Log("contact form requested: " + app_id);
 	}
 
 	public static void news_req(int x, int y)

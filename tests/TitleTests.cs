@@ -4,8 +4,9 @@ using Xunit;
 
 public class TitleTests
 {
-	// Options from the title are kept in the system save and after a fresh start; the terms of
-	// use stand before New Game until accepted; the back key brings the end dialog.
+	// Options, the language and the message setting from the title are kept in the system save
+	// and after a fresh start; the terms of use stand before New Game until accepted and their
+	// button opens the terms page; the back key brings the end dialog.
 	[Fact]
 	public void Title_options_terms_and_end_dialog()
 	{
@@ -19,14 +20,27 @@ public class TitleTests
 		host.Back();
 		Assert.True(Game.RunUntil(host, () => host.Phase == 7, 300));
 		Assert.Equal(49, File.ReadAllBytes(Binding.mem_path + "savedata0")[2]);
+		host.Wait(30);
+		host.Tap(304, 24);
+		Assert.True(Game.RunUntil(host, () => host.ScreenText().Contains("Now: Off"), 100));
+		host.Tap(320, 540);
+		Assert.True(Game.RunUntil(host, () => host.Phase == 7, 300));
 
+		// A second start keeps the first start's language and the message setting.
 		host = Game.AtTitle(save);
 		Assert.Equal(49, host.game.gameLibWork.sys_save[2]);
+		Assert.Contains("New Game", host.ScreenText());
+		host.Tap(304, 24);
+		Assert.True(Game.RunUntil(host, () => host.ScreenText().Contains("Now: On"), 100));
+		host.Tap(320, 540);
+		Assert.True(Game.RunUntil(host, () => host.Phase == 7, 300));
 
 		host.Tap(320, 581);
 		Assert.True(Game.RunUntil(host, () => host.Phase == 113, 100));
 		Assert.Contains("Accept", host.ScreenText());
 		host.Wait(10);
+		host.Tap(320, 555);
+		Assert.StartsWith("http://eula.example/", Application.OpenedURLs[0]);
 		host.Tap(320, 670);
 		Assert.True(Game.RunUntil(host, () => host.Phase == 7, 300));
 		Assert.Equal(0, host.game.gameLibWork.sys_save[199]);
