@@ -15,8 +15,9 @@ public partial class gameSystem
         new short[] { 0, 11, 17, 0 }
     };
     private string[] download_file_ext_tbl;
-    private string[] gatya_rare_str_tbl;
-    private string[] e_gatya_rare_str_tbl;
+    // lottery rarity names, lowest first; item lotteries start at 1 (kakin_menu_draw, twitter_ctrl)
+    private string[] gatya_rare_str_tbl = { "コモン", "ノーマル", "レア", "スーパーレア", "ウルトラレア" };
+    private string[] e_gatya_rare_str_tbl = { "Common", "Normal", "Rare", "Super Rare", "Ultra Rare" };
 
     private void twitter_ctrl(GameLib app)
     {

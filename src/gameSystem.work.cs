@@ -165,14 +165,24 @@ public partial class gameSystem
 	private string[] e_analytics_qes_str;
 	private string[] e_eula_qes_msg_str = { "Please read the Terms of Use.", "Do you accept them?" };
 	private string[] e_eula_qes_str = { "Decline", "Accept" };	// answer 0 declines, 1 accepts
-	private string[] e_gatya_ace_help;
-	private string[] e_gatya_free_help;
-	private string[] e_gatya_help;
+	// lottery rules, one line each, by page category (gatya_category_tbl): 1 ace, 2 free, 0 plain
+	private string[] e_gatya_ace_help = { "Spend LPP to draw items or growth plates." };
+	private string[] e_gatya_free_help = { "Spend a lottery ticket to draw an item." };
+	private string[] e_gatya_help = { "Spend LPP to draw an item." };
 	private string[] e_gcm_qes_msg_str = { "Receive notices from the game?" };
 	private string[] e_gcm_qes_str = { "Yes", "No" };	// answer 0 turns notices on
 	private string[] e_gcm_setting_str = { "Now: Off", "Now: On" };	// by sys_save[81]
-	private string[] e_kakinShopMessageTable;
-	private LayoutItem[][] e_layoutItemButtonKakinPointShop;
+	// premium shop notice until it is accepted: three paragraphs (kakin_menu_draw)
+	private string[] e_kakinShopMessageTable = {
+		"LPP are paid points.",
+		"They buy items and lottery plays.",
+		"Tap OK to open the shop."
+	};
+	// the lottery's point-shop button by mode, 0 left, 1 right (sys_save[149] 0): place, window (key 19), label
+	private LayoutItem[][] e_layoutItemButtonKakinPointShop = {
+		new LayoutItem[] { new LayoutItem(0, 698, 100, 100, 100, 100), new LayoutItem(-1, 0, 0, 72, 76, 100, 100, 19), new LayoutItem("LPP", -99999, -99999, 24, 0xffffff, 0, 9) },
+		new LayoutItem[] { new LayoutItem(568, 698, 100, 100, 100, 100), new LayoutItem(-1, 0, 0, 72, 76, 100, 100, 19), new LayoutItem("LPP", -99999, -99999, 24, 0xffffff, 0, 9) }
+	};
 	private string[][] e_notify_achievement_tbl;
 	private string[][] e_opt_dat_str = {
 		new string[] { },
@@ -255,10 +265,11 @@ public partial class gameSystem
 	private string[] eng_icade_opt_str;
 	private string[] eula_qes_msg_str = { "Please read the Terms of Use.", "Do you accept them?" };
 	private string[] eula_qes_str = { "Decline", "Accept" };
-	private string[] gatya_ace_help;
-	private int[,] gatya_category_tbl;
-	private string[] gatya_free_help;
-	private string[] gatya_help;
+	private string[] gatya_ace_help = { "LPPを使ってアイテムや成長盤を引きます。" };
+	// category of each lottery page (0 LPP, 1 ace, 2 ticket) by [gatya_type][page]; gatya_type is 1
+	private int[,] gatya_category_tbl = { { 0, 1, 2 }, { 0, 1, 2 } };
+	private string[] gatya_free_help = { "ふくびきチケットを使ってアイテムを引きます。" };
+	private string[] gatya_help = { "LPPを使ってアイテムを引きます。" };
 	private string[] gcm_qes_msg_str = { "Receive notices from the game?" };
 	private string[] gcm_qes_str = { "Yes", "No" };
 	private string[] gcm_setting_str = { "Now: Off", "Now: On" };
@@ -277,9 +288,16 @@ public partial class gameSystem
 	private ItemTbxPicChangeTbl[] itemTbxPicChangeTbl;
 	// item list group of each Items tab: tools, weapons, armour, accessories (300-399), valuables (400-480)
 	private int[] item_grp_tbl = { 0, 1, 2, 4, 5 };
-	private string[] kakinShopMessageTable;
+	private string[] kakinShopMessageTable = {
+		"LPPは有料のポイントです。",
+		"アイテムやふくびきに使えます。",
+		"OKを押すとショップを開きます。"
+	};
 	private short[] kumo03_ptn = { 0, 0, 1, 1 };	// pattern 616: x, y, w, h on the 1x1 placeholder set_007
-	private LayoutItem[][] layoutItemButtonKakinPointShop;
+	private LayoutItem[][] layoutItemButtonKakinPointShop = {
+		new LayoutItem[] { new LayoutItem(0, 698, 100, 100, 100, 100), new LayoutItem(-1, 0, 0, 72, 76, 100, 100, 19), new LayoutItem("LPP", -99999, -99999, 24, 0xffffff, 0, 9) },
+		new LayoutItem[] { new LayoutItem(568, 698, 100, 100, 100, 100), new LayoutItem(-1, 0, 0, 72, 76, 100, 100, 19), new LayoutItem("LPP", -99999, -99999, 24, 0xffffff, 0, 9) }
+	};
 	private int[] logo_cnt_tim = { 60 };	// frames each logo shows; phase 3 shows one (logoImages)
 	private short[] logo_pha_chg = { 5 };	// phase after each logo: 5 sets up the title
 	// per map picture: first and last damage-floor part and the layer to read (-1 = none); the
