@@ -13,15 +13,15 @@ public partial class gameSystem
     }
     public void SetJobLevel(GameLib app, int chr, int job, int value)
     {
-        // Job levels sit at 3400 + chr*32 + job, 32 slots per character: chr 2, job 5 is index
-        // 3469. The value is cast to short, so anything outside the short range wraps.
-        app.scr_hensu[3400 + (chr) * 32 + (job)] = (short)(value);
+        // Job levels sit at 3400 + chr*12 + job, 12 slots per character: chr 2, job 5 is index
+        // 3429. The value is cast to short, so anything outside the short range wraps.
+        app.scr_hensu[3400 + (chr) * 12 + (job)] = (short)(value);
     }
     public void AddJobLevel(GameLib app, int chr, int job, int value)
     {
         // The passive skill is granted after the level is stored, because AddPassiveSkill reads
         // the new level to choose the band.
-        app.scr_hensu[3400 + (chr) * 32 + (job)] += (short)(value);
+        app.scr_hensu[3400 + (chr) * 12 + (job)] += (short)(value);
         AddPassiveSkill(app, chr, job);
         //LV10達成時のボーナス
         job_lv_master_chk(app, chr, job);
@@ -109,18 +109,18 @@ public partial class gameSystem
     }
     public int GetSkillLevel(GameLib app, int chr, int id)
     {
-        // Each character owns 18 scr_hensu words from 3229, and each skill id owns three bits in
+        // Each character owns 32 scr_hensu words from 3229, and each skill id owns three bits in
         // them: id*3+1 for LV1, id*3+2 for LV2 and id*3+3 for LV3. For id 4 those are 13, 14 and
         // 15. The highest bit is tested first, so it wins if more than one is set.
-        if (sint_bit_get(app, app.scr_hensu, 3229 + ((chr) * 18), 18, (id * 3) + 2 + 1) == 1)
+        if (sint_bit_get(app, app.scr_hensu, 3229 + ((chr) * 32), 32, (id * 3) + 2 + 1) == 1)
         {
             return 3;
         }
-        else if (sint_bit_get(app, app.scr_hensu, 3229 + ((chr) * 18), 18, (id * 3) + 1 + 1) == 1)
+        else if (sint_bit_get(app, app.scr_hensu, 3229 + ((chr) * 32), 32, (id * 3) + 1 + 1) == 1)
         {
             return 2;
         }
-        else if (sint_bit_get(app, app.scr_hensu, 3229 + ((chr) * 18), 18, (id * 3) + 1) == 1)
+        else if (sint_bit_get(app, app.scr_hensu, 3229 + ((chr) * 32), 32, (id * 3) + 1) == 1)
         {
             return 1;
         }
@@ -138,16 +138,16 @@ public partial class gameSystem
         {
             case 0:
                 //スキル未取得->LV1
-                sint_bit_set(app, app.scr_hensu, 3229 + ((chr) * 18), 18, (id * 3) + 1, 1);
+                sint_bit_set(app, app.scr_hensu, 3229 + ((chr) * 32), 32, (id * 3) + 1, 1);
                 break;
             case 1:
                 //スキルLV1->LV2
-                sint_bit_set(app, app.scr_hensu, 3229 + ((chr) * 18), 18, (id * 3) + 1, 0);
-                sint_bit_set(app, app.scr_hensu, 3229 + ((chr) * 18), 18, (id * 3) + 1 + 1, 1);
+                sint_bit_set(app, app.scr_hensu, 3229 + ((chr) * 32), 32, (id * 3) + 1, 0);
+                sint_bit_set(app, app.scr_hensu, 3229 + ((chr) * 32), 32, (id * 3) + 1 + 1, 1);
                 break;
             case 2:	//スキルLV2->LV3
-                sint_bit_set(app, app.scr_hensu, 3229 + ((chr) * 18), 18, (id * 3) + 1 + 1, 0);
-                sint_bit_set(app, app.scr_hensu, 3229 + ((chr) * 18), 18, (id * 3) + 2 + 1, 1);
+                sint_bit_set(app, app.scr_hensu, 3229 + ((chr) * 32), 32, (id * 3) + 1 + 1, 0);
+                sint_bit_set(app, app.scr_hensu, 3229 + ((chr) * 32), 32, (id * 3) + 2 + 1, 1);
                 break;
         }
     }
