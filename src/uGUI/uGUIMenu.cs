@@ -319,7 +319,7 @@ public class uGUIMenu : MonoBehaviour
 
 	private static string stat_name(int kind)
 	{
-		string[] tbl = { "MaxHP", "MaxMP", "STR", "VIT", "INT", "SPD" };
+		string[] tbl = { "MaxHP", "MaxMP", "STR", "VIT", "MND", "SPD" };
 		return tbl[kind];
 	}
 
@@ -386,7 +386,7 @@ public class uGUIMenu : MonoBehaviour
 		text(str("成長盤", "Growth Board"), 20, 16, COL_TEXT);
 		draw_party_tabs(64);
 		text("EP " + gs.GetEnergy(app, chr) + "  MaxHP " + p[2] + "  MaxMP " + p[4], 20, 120, COL_TEXT);
-		text("STR " + p[7] + "  VIT " + p[8] + "  INT " + p[10] + "  SPD " + p[9], 20, 152, COL_TEXT);
+		text("STR " + p[7] + "  VIT " + p[8] + "  MND " + p[10] + "  SPD " + p[9], 20, 152, COL_TEXT);
 		if (page == 1 && sub_idx < all.Count) {
 			BoardData b = all[sub_idx];
 			GrowthBoardData.LayoutData d = GrowthBoardData.GetLayoutData(b.LayoutID);
