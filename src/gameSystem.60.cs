@@ -197,7 +197,7 @@ public partial class gameSystem {
 	}
 
 	public Texture GetZukanTexture(GameLib app, int index) {
-		monster_set(app, index | 32768, 0);
+		monster_set(app, GetMonIndex(index) | 32768, 0);
 		// No picture is returned until the monster's state is 2.
 		if (monster_zukan_info(app, japan ? mon_zukan_narabi_tbl[index] : e_mon_zukan_narabi_tbl[index]) != 2) return null;
 		var no = monster_dat_tbl2[japan ? mon_zukan_narabi_tbl[index] : e_mon_zukan_narabi_tbl[index]][0];
