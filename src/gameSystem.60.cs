@@ -13,12 +13,15 @@ public partial class gameSystem {
 	private short[,] seisoku_point_tbl = { { 0, 0 } };
 	// visit bits of each place (bit number - 1 at scr_hensu 312; -1 = none): the warp list
 	private short[][] map_bit_tbl = { new short[] { 0, -1 }, new short[] { 1, -1 }, new short[] { -1, -1 } };
-	private int[][] world_point_tbl;
-	private int[,] world_point_str_pos_tbl;
+	// area-map points of the places (rows as mini_map_str): x, y, kind, 1 = named
+	private int[][] world_point_tbl = { new int[] { 20, 15, 0, 1 }, new int[] { 11, 13, 0, 1 } };
+	// offsets of the places' names from their points
+	private int[,] world_point_str_pos_tbl = { { 0, 0 }, { 0, 0 } };
 	private string[] seisoku_point_name = { "フィールド" };
 	private string[] e_seisoku_point_name = { "Field" };
-	private static readonly string[] label;
-	private static readonly string[] e_label;
+	// monster-book headings: a heading row -n of mon_zukan_narabi_tbl reads entry n
+	private static readonly string[] label = { "", "モンスター" };
+	private static readonly string[] e_label = { "", "Monsters" };
 	// monster-book updates queued in a battle, one per enemy slot (4)
 	private static int[] monster_info_req_work = new int[4];
 	private static int[] monster_info_req_dat = new int[4];

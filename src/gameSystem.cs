@@ -33,8 +33,8 @@ public partial class gameSystem
 	private int[] ply_next_lv2;
 	// monster level percent by difficulty (scr_flg[140] 0..2)
 	private int[] slv_late = { 100, 100, 150 };
-	// percent bonuses of each equipped item 100.. (row = item - 100), 8 stats; the Club has none
-	private short[][] equ_up_stat_tbl = { new short[8] };
+	// percent bonuses of each equipped item 100.. (row = item - 100), 8 stats; the Club: VIT +10
+	private short[][] equ_up_stat_tbl = { new short[] { 0, 0, 0, 10, 0, 0, 0, 0 } };
 
 	private void id_drawImageNum(gameSystem.GameLib app, int idx, int x, int y)
 	{

@@ -252,7 +252,7 @@ public partial class gameSystem
 		"", "", "", "", "", "", "", "", "", "",
 		"", "", "", "", "", "", "", "", "", "",
 		"", "", "", "", "", "", "", "", "", "",
-		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "Cuts one foe with a blade of light.", "",
 		"", "", "", "", "", "", "", "", "", "",
 		"", "", "", "", "", "", "", "", "", "",
 		"", "", "", "", "", "", "", "", "", "",
@@ -375,9 +375,9 @@ public partial class gameSystem
 	private int[][] ship_jump_pos_tbl;
 	private string[] shokai_msg_str;
 	private string[,] skill_add_setumei;
-	// skill icon rows (icon, first skill, end skill); none, so no skill has an icon
-	private int[,] skill_icon_idx_tbl = new int[0, 3];
-	// skill descriptions, two lines for each skill_name_tbl entry (95 skills); all empty
+	// skill icons: {icon, first skill, end skill}; Lasixer Saber (64) the weapon icon
+	private int[,] skill_icon_idx_tbl = { { 448, 64, 65 } };
+	// skill descriptions, two lines for each skill_name_tbl entry (95 skills); Lasixer Saber (64) has one
 	private string[] skill_setumei_tbl = {
 		"", "", "", "", "", "", "", "", "", "",
 		"", "", "", "", "", "", "", "", "", "",
@@ -391,7 +391,7 @@ public partial class gameSystem
 		"", "", "", "", "", "", "", "", "", "",
 		"", "", "", "", "", "", "", "", "", "",
 		"", "", "", "", "", "", "", "", "", "",
-		"", "", "", "", "", "", "", "", "", "",
+		"", "", "", "", "", "", "", "", "Cuts one foe with a blade of light.", "",
 		"", "", "", "", "", "", "", "", "", "",
 		"", "", "", "", "", "", "", "", "", "",
 		"", "", "", "", "", "", "", "", "", "",

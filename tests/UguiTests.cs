@@ -4,8 +4,9 @@ using Xunit;
 public class UguiTests
 {
 	// After a won battle: a growth-board point opens (EP spent, STR added), the monster book
-	// shows the Bat's entry, the status screen shows both members, the Club is equipped (ATK
-	// rises); back leaves each screen and the menu.
+	// shows the Bat's entry with its heading and the area's places, the status screen shows each
+	// member's own skills, the equipment list what the Club raises, and the best for all equips it
+	// (ATK rises); back leaves each screen and the menu.
 	[Fact]
 	public void Growth_board_book_status_and_equipment()
 	{
@@ -29,17 +30,28 @@ public class UguiTests
 			case 2:
 				Assert.Contains("HP 40", text);
 				Assert.Contains("Area Field", text);
+				Assert.Contains("Monsters", text);
+				Assert.Contains("Map CityA, CityB", text);
 				break;
 			case 3:
 				Assert.Contains("Bea", text);
 				Assert.Contains("ATK " + host.game.GetParam(app, 0)[5], text);
+				Assert.Contains("Lasixer Saber", text);
+				Assert.Contains("Cuts one foe", text);
+				break;
+			case 4:
+				Assert.DoesNotContain("Lasixer Saber", text);
+				Assert.Contains("Passive  Lv 1", text);
 				break;
 			case 5:
+				Assert.Contains("Club  x1  ATK 4  +VIT", text);
+				break;
+			case 6:
 				Assert.Equal(100, app.scr_hensu[514]);
 				Assert.Equal(0, (int)Game.Call(host.game, "item_get", app, 100));
 				Assert.Contains("Weapon: Club", text);
 				break;
-			case 7:
+			case 8:
 				Assert.False(uGUIMenu.ActiveFlag);
 				Assert.Equal(0, app.mnuFlg);
 				Assert.Equal(13, host.Phase);

@@ -48,6 +48,8 @@ public class uGUIMenu : MonoBehaviour
 	private static int list_top;
 	// The monster-book entries of the monsters beaten, read when the book opens.
 	private static List<ZukanParam> zukan_list;
+	// The book row of each of zukan_list's entries.
+	private static List<int> zukan_rows;
 	private static List<Button> buttons = new List<Button>();
 	// A touch began while the menu was open; its end is a tap.
 	private static bool touch_began;
@@ -239,17 +241,33 @@ public class uGUIMenu : MonoBehaviour
 		}
 	}
 
+	// One member a page: the values, the jobs learned (rank, the job's passive skill and its
+	// level), then the skills learned with their icon and text.
 	private static void draw_status()
 	{
+		int chr = CharaParam[party_idx].ID;
+		int[] p = gs.GetParam(app, chr);
 		text(str("ステータス", "Status"), 20, 16, COL_TEXT);
-		for (int i = 0; i < CharaParam.Count; i++) {
-			int chr = CharaParam[i].ID;
-			int[] p = gs.GetParam(app, chr);
-			int y = 70 + i * 140;
-			text(gs.GetName(app, chr) + "  Lv " + p[0] + "  " + gs.GetJobName(app, chr), 20, y, COL_TEXT);
-			text("HP " + p[1] + "/" + p[2] + "  MP " + p[3] + "/" + p[4], 40, y + 32, COL_TEXT);
-			text("ATK " + p[5] + "  DEF " + p[6] + "  STR " + p[7] + "  VIT " + p[8], 40, y + 64, COL_TEXT);
-			text("INT " + p[10] + "  SPD " + p[9] + "  EP " + p[11], 40, y + 96, COL_TEXT);
+		draw_party_tabs(64);
+		text(gs.GetName(app, chr) + "  Lv " + p[0] + "  " + gs.GetJobName(app, chr), 20, 120, COL_TEXT);
+		text("HP " + p[1] + "/" + p[2] + "  MP " + p[3] + "/" + p[4], 40, 152, COL_TEXT);
+		text("ATK " + p[5] + "  DEF " + p[6] + "  STR " + p[7] + "  VIT " + p[8], 40, 184, COL_TEXT);
+		text("MND " + p[10] + "  SPD " + p[9] + "  EP " + p[11], 40, 216, COL_TEXT);
+		int y = 264;
+		// 12 jobs a member, as GetJobLevel reads them.
+		for (int job = 0; job < 12; job++) {
+			if (gs.JobFlag(app, chr, job)) {
+				int id = gs.GetPassiveSkillID(job);
+				text(gs.GetJobName(gs.GetJobLevel(app, chr, job), job) + str("  ランク ", "  Rank ") + gs.GetJobRank(app, chr, job) + str("  パッシブ ", "  Passive ") + gs.GetSkillName(id) + " Lv " + gs.GetSkillLevel(app, chr, id / 3), 20, y, COL_TEXT);
+				y += ROW;
+			}
+		}
+		foreach (short id in gs.GetItemList(app, chr, 5).ToList()) {
+			// A skill without an icon (the game's -1) reads -448.
+			int icon = gs.GetSKillIconID(id);
+			text((icon >= 0 ? "[" + icon + "] " : "") + gs.GetSkillName(id), 20, y, COL_TEXT);
+			text(gs.GetSkillText(id).Replace('\n', ' '), 60, y + 32, COL_OFF);
+			y += 72;
 		}
 	}
 
@@ -271,9 +289,10 @@ public class uGUIMenu : MonoBehaviour
 		if (id == 9999) {
 			return str("(外す)", "(Remove)");
 		}
-		string s = gs.GetItemName(id) + "  x" + gs.GetItemNum(app, id);
+		string s = "[" + gs.GetItemIconID(id) + "] " + gs.GetItemName(id) + "  x" + gs.GetItemNum(app, id);
 		if (id >= 100 && id < 200) {
-			s += "  ATK " + gs.GetItemParam(id, 0);
+			// The values the weapon raises.
+			s += "  ATK " + gs.GetItemParam(id, 0) + string.Concat(gs.GetItemIcon(id, 0).Select(k => "  +" + stat_name(k)));
 		} else if (id >= 200 && id < 300) {
 			s += "  DEF " + gs.GetItemParam(id, 1);
 		}
@@ -296,6 +315,8 @@ public class uGUIMenu : MonoBehaviour
 				string name = idx >= 0 ? gs.GetItemName(idx) : "-";
 				button(soubi_slot_name(s) + ": " + name, 20, 180 + s * 48, 600, () => { sub_idx = slot; page = 1; list_top = 0; });
 			}
+			button(str("最強装備", "Best"), 20, 400, 280, () => gs.SaikyouSoubi(app, (short)chr));
+			button(str("全員最強装備", "Best for all"), 320, 400, 300, () => gs.SaikyouSoubi(app, CharaParam.Select(c => (short)c.ID).ToArray()));
 			return;
 		}
 		int now = gs.GetEquipIndex(app, chr, sub_idx);
@@ -442,17 +463,27 @@ public class uGUIMenu : MonoBehaviour
 	{
 		if (zukan_list == null) {
 			zukan_list = new List<ZukanParam>();
+			zukan_rows = new List<int>();
 			// Rows below 0 are headings; an entry opens (state 2) once the monster is beaten.
 			for (int i = 0; i < gs.GetZukanMax; i++) {
 				int no = gs.GetMonIndex(i);
 				if (no >= 0 && gs.monster_zukan_info(app, no) == 2) {
 					zukan_list.Add(gs.GetZukanParam(app, i));
+					zukan_rows.Add(i);
 				}
 			}
 		}
 		text(str("モンスター図鑑", "Monster Book"), 20, 16, COL_TEXT);
 		if (page == 1 && sub_idx < zukan_list.Count) {
 			ZukanParam z = zukan_list[sub_idx];
+			// The heading row above the entry.
+			int head = zukan_rows[sub_idx];
+			while (head >= 0 && gs.GetMonIndex(head) >= 0) {
+				head--;
+			}
+			if (head >= 0) {
+				text(gs.GetZukanLabel(head), 20, 48, COL_OFF);
+			}
 			text("No." + z.Number + "  " + z.Name, 20, 80, COL_TEXT);
 			text(str("種別 ", "Type ") + zukan_type_name(z.Type), 40, 130, COL_TEXT);
 			text("HP " + z.HP, 40, 170, COL_TEXT);
@@ -460,6 +491,12 @@ public class uGUIMenu : MonoBehaviour
 			text(str("落とす物 ", "Drop ") + z.Item, 40, 250, COL_TEXT);
 			text(str("まれに ", "Rare ") + z.Item2, 40, 290, COL_TEXT);
 			text(str("生息地 ", "Area ") + z.Area, 40, 330, COL_TEXT);
+			Texture tex = gs.GetZukanTexture(app, zukan_rows[sub_idx]);
+			text(str("絵 ", "Picture ") + (tex != null ? tex.name : "-"), 40, 370, COL_TEXT);
+			// The area map: the places' names, the places visited, the points of the monster's kind.
+			text(str("地図 ", "Map ") + string.Join(", ", gs.GetMapText().Select(t => t.text)), 40, 410, COL_TEXT);
+			text(str("訪れた所 ", "Visited ") + string.Join(", ", gs.GetZukanMapPoint(app).Select(m => m.text)), 40, 450, COL_TEXT);
+			text(str("地点 ", "Points ") + string.Join(" ", gs.GetZukanMapPoint(app, z.Type).Select(v => "(" + v.x + "," + v.y + ")")), 40, 490, COL_TEXT);
 			return;
 		}
 		page = 0;
