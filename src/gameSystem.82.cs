@@ -30,8 +30,7 @@ public partial class gameSystem
         {
             app.btl_chr_alpha[app.btl_act_que_tbl[0]] = 100;
             g3d_col_set_chr(app, (int)app.btl_act_que_tbl[0], (float)app.btl_chr_col[app.btl_act_que_tbl[0], 0], (float)app.btl_chr_col[app.btl_act_que_tbl[0], 1], (float)app.btl_chr_col[app.btl_act_que_tbl[0], 2], 1f, 0);
-            // In the other branch skillIdxSta keeps whatever value it already had, and the
-            // skill-type check below reads it.
+            // Only these items act as their skill (the skill-type check below).
             app.skillIdxSta = item_effect_no_tbl[(int)app.have_item_list[i_idx]][4];
         }
         else
@@ -73,7 +72,7 @@ public partial class gameSystem
         }
         int num2;
         int num3;
-        if (skill_data_tbl[app.skillIdxSta][2] == 2 || skill_data_tbl[app.skillIdxSta][2] == 1)
+        if (mode == 0 && (skill_data_tbl[app.skillIdxSta][2] == 2 || skill_data_tbl[app.skillIdxSta][2] == 1))
         {
             int num4 = skl_atk_num_get(app, app.skillIdxSta, (int)app.btl_chr_hp_write[app.btl_act_que_tbl[0]], (int)get_btl_chr_sp_write(app, (int)app.btl_act_que_tbl[0]), 0, (int)app.btl_act_que_tbl[0]);
             efe_pos_set(app, (int)app.Attack_Target, 0);

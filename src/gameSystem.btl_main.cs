@@ -168,6 +168,8 @@ public partial class gameSystem
 
 		btl_data_ini(app);
 		btl_main_turn_flg = true;
+		// A guard (bit 0, def_action_set) lasts until the member's next turn.
+		app.btl_chr_flg[actor] &= ~1L;
 
 		// Status recovery rolls, one per running status counter.
 		btl_main_stat_recover(app, actor);
@@ -306,6 +308,7 @@ public partial class gameSystem
 		case 4:		// Item
 			snd_req_sub(app, 23, 1);
 			menu_item_init(app);
+			app.selSys = app.have_item_list_max > 0 ? 1 : 0;
 			app.item_show_mode = 1;
 			app.btl_menu_flg = true;
 			break;
