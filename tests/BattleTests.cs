@@ -34,7 +34,8 @@ public class BattleRuleTests
 		Assert.InRange(d2, 27, 33);
 	}
 
-	// Experience past the next level gives a level, the rest to go, and the new level's values.
+	// Experience past the next level gives a level, the rest to go, and the new level's values,
+	// up to the level cap.
 	[Fact]
 	public void Experience_levels_up()
 	{
@@ -50,6 +51,16 @@ public class BattleRuleTests
 		app.scr_hensu[738] = 1;
 		Game.Call(host.game, "lvup_dat_set", app, 0, 1);
 		Assert.Equal(48, (int)Game.Call(host.game, "chr_para_get", app, 0, 8));
+		// Far past level 5: 45 + the next 28 levels' experience gives 29 levels; level 30 and the
+		// cap (98) have their values.
+		app.lvup_cnt[0][0] = 0;
+		Assert.Equal(29, (int)Game.Call(host.game, "exp_dat_set", app, 0, 75745));
+		app.scr_hensu[738] = 30;
+		Game.Call(host.game, "lvup_dat_set", app, 0, 1);
+		Assert.Equal(280, (int)Game.Call(host.game, "chr_para_get", app, 0, 8));
+		app.scr_hensu[738] = 98;
+		Game.Call(host.game, "lvup_dat_set", app, 0, 1);
+		Assert.Equal(824, (int)Game.Call(host.game, "chr_para_get", app, 0, 8));
 	}
 
 	// Fleeing: a fast party gets away; a slow one against fast enemies is cut off.
