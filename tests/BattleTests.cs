@@ -180,6 +180,33 @@ public class BattleJobTests
 		Assert.True(Game.RunUntil(host, () => host.Phase == 7, 300));
 	}
 
+	// Items and the guard in battle: in the sparring partner's battle Bea's Potion heals Alan (hurt
+	// on the swamp) and is counted; Alan's guard holds until his next turn.
+	[Fact]
+	public void Potion_and_guard()
+	{
+		Host host = Game.Field();
+		gameSystem.GameLib app = host.game.gameLibWork;
+		// to the town, Bea (3 Potions), the swamp, the partner: "Shall we spar?" and the battle
+		int[,] walk = { { 512, 416, 30 }, { 512, 288, 90 }, { 630, 352, 90 }, { 320, 600, 20 }, { 320, 600, 20 },
+			{ 480, 288, 30 }, { 480, 608, 40 }, { 544, 736, 90 }, { 544, 480, 60 }, { 320, 600, 20 }, { 320, 600, 0 } };
+		for (int k = 0; k < walk.GetLength(0); k++) { host.Tap(walk[k, 0], walk[k, 1]); host.Wait(walk[k, 2]); }
+		Assert.True(Game.RunUntil(host, () => host.Phase == 34 && app.btl_pha == 2 && app.btl_act_que_tbl[0] == 1, 400));
+		Assert.Equal(34, app.btl_chr_hp[0]);
+		host.Tap(322, 806); host.Wait(10);
+		host.Tap(211, 515); host.Wait(10);
+		host.Tap(190, 730);
+		Assert.Equal(2, (int)Game.Call(host.game, "item_get", app, 1));
+		Assert.True(Game.RunUntil(host, () => app.btl_pha == 2 && app.btl_act_que_tbl[0] == 0, 300));
+		Assert.Equal(40, app.btl_chr_hp[0]);
+		host.Tap(532, 714);
+		Assert.True(Game.RunUntil(host, () => app.btl_pha == 2 && app.btl_act_que_tbl[0] == 1, 300));
+		Assert.Equal(1, app.btl_chr_flg[0] & 1);
+		host.Tap(112, 714); host.Wait(5); host.Tap(190, 730);
+		Assert.True(Game.RunUntil(host, () => app.btl_pha == 2 && app.btl_act_que_tbl[0] == 0, 300));
+		Assert.Equal(0, app.btl_chr_flg[0] & 1);
+	}
+
 	static void GameOverChoice(Host host, int y)
 	{
 		gameSystem.GameLib app = host.game.gameLibWork;
