@@ -16,7 +16,7 @@ public partial class gameSystem {
     private int[][] item_dat_tbl = {
         new int[] { 0, 0, 0, 0 },
         new int[] { 144, 0, 1, 0 },
-        new int[] { 144, 0, 0, 0 },
+        new int[] { 144, 0, 27, 0 },
         new int[] { 144, 0, 2, 0 },
         new int[] { 0, 0, 0, 0 },
         new int[] { 0, 0, 0, 0 },
