@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 public partial class gameSystem {
    // item masks each job may equip: [job, 0] weapons, [job, 1] armour (-1 = all)
-   private sbyte[,] chr_soubi_job_tbl = { { -1, -1 } };
+   private sbyte[,] chr_soubi_job_tbl = { { -1, -1 }, { -1, -1 } };
    // status bits shown as icons, and their icon patterns (parallel); none listed
    private int[] stat_darw_list = { };
    private short[] stat_darw_icon_tbl = { };

@@ -25,6 +25,8 @@ public partial class gameSystem
     };
     // new-game job of characters 0..3
     private sbyte[] ini_job_tbl = { 0, 0, 0, 0 };
+    // new-game second learned job of characters 0..3 (-1 = none)
+    private sbyte[] ini_job_add_tbl = { -1, 1, -1, -1 };
     private string name_str_tbl;
     private static long dialog_trg;
     private static int exp_event_req_flg;
@@ -644,6 +646,10 @@ public partial class gameSystem
                 }
                 this.name_data_set(app, app.ply_name_tbl[loop], loop);
                 this.ply_job_add(app, loop, (int)this.ini_job_tbl[loop]);
+                if (this.ini_job_add_tbl[loop] >= 0)
+                {
+                    this.ply_job_add(app, loop, (int)this.ini_job_add_tbl[loop]);
+                }
                 this.ply_job_chg(app, loop, (int)this.ini_job_tbl[loop], 0);
             }
             app.scr_hensu[1013 + loop] = 2;

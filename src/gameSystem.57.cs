@@ -29,7 +29,9 @@ public partial class gameSystem {
 		null, null, null, null, null, null, null, null,	// 40-47
 		null, null, null, null, null, null, null, null,	// 48-55
 		null, null, null, null, null, null, null, null,	// 56-63
-		null, null, null, null, null, null,	// 64-69
+		null, null, null, null,	// 64-67
+		new string[] { "Change job to {0}?", "" },	// 68: job change, confirm
+		null,	// 69
 		new string[] { "Whose job will change?" },	// 70: job change
 		null,	// 71
 		null	// 72
@@ -50,19 +52,21 @@ public partial class gameSystem {
 		null, null, null, null, null, null, null, null,	// 40-47
 		null, null, null, null, null, null, null, null,	// 48-55
 		null, null, null, null, null, null, null, null,	// 56-63
-		null, null, null, null, null, null,	// 64-69
+		null, null, null, null,	// 64-67
+		new string[] { "Change job to {0}?", "" },	// 68: job change, confirm
+		null,	// 69
 		new string[] { "Whose job will change?" },	// 70: job change
 		null,	// 71
 		null	// 72
 	};
 
-	// job names, three ranks per job (job 0 only)
-	private string[] job_str_tbl = { "ファイター", "ファイター+", "ファイター++" };
-	private string[] e_job_str_tbl = { "Fighter", "Fighter+", "Fighter++" };
+	// job names, three ranks per job (jobs 0 and 1)
+	private string[] job_str_tbl = { "ファイター", "ファイター+", "ファイター++", "メイジ", "メイジ+", "メイジ++" };
+	private string[] e_job_str_tbl = { "Fighter", "Fighter+", "Fighter++", "Mage", "Mage+", "Mage++" };
 
-	// job descriptions, two lines per job (job 0 only)
-	private string[] job_setumei_tbl = { "A warrior who fights up front.", "" };
-	private string[] e_job_setumei_tbl = { "A warrior who fights up front.", "" };
+	// job descriptions, two lines per job (jobs 0 and 1)
+	private string[] job_setumei_tbl = { "A warrior who fights up front.", "", "A caster who heals from the back.", "" };
+	private string[] e_job_setumei_tbl = { "A warrior who fights up front.", "", "A caster who heals from the back.", "" };
 
 	void ply_job_add(GameLib app, int chr, int job_type)
 	{

@@ -120,7 +120,8 @@ public partial class gameSystem
 	};
 	// stat percentages by job (row = job)
 	private short[][] chr_job_hosei = {
-		new short[] { 100, 100, 100, 100, 100, 100 }
+		new short[] { 100, 100, 100, 100, 100, 100 },
+		new short[] { 80, 130, 70, 80, 130, 100 }
 	};
 	// monster level of each encounter area (map_emy_data value)
 	private short[] map_monster_lv_tbl = { 1, 3 };
