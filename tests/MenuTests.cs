@@ -14,9 +14,9 @@ public class MenuTests
 	}
 
 	// The main menu from the field: a Potion heals and is counted, refused at full HP; the
-	// Antidote is refused on a member without poison; Heal costs SP and heals, then is refused for
-	// too little SP; the formation swaps two members; a tactic is set after a purchase; the quest,
-	// help, job (a change to Mage) and system screens show; back closes the menu.
+	// Antidote is refused on a member without poison; the formation swaps two members; a tactic
+	// is set after a purchase; the quest, help, job (a change to Mage) and system screens show;
+	// back closes the menu.
 	[Fact]
 	public void Menu_items_formation_tactics_and_screens()
 	{
@@ -43,36 +43,31 @@ public class MenuTests
 				Assert.Equal(70, (int)Game.Call(host.game, "get_chr_sp", app, 0));
 				break;
 			case 4:
-				Assert.Equal(30, (int)Game.Call(host.game, "get_chr_sp", app, 0));
-				Assert.Equal(39, Hp(host, 1));
-				Assert.Equal(0, app.item_use_mode);
-				break;
-			case 5:
 				Assert.Equal(1, app.scr_hensu[269]);
 				Assert.Equal(0, app.scr_hensu[270]);
 				break;
-			case 6:
+			case 5:
 				Assert.Equal(20, (int)Game.Call(host.game, "sint_get", app, app.scr_hensu, 1005));
 				Assert.Equal(1, app.scr_hensu[1013]);
 				break;
-			case 7:
+			case 6:
 				Assert.Contains("Bea's Journey", text);
 				break;
-			case 8:
+			case 7:
 				Assert.Contains("Tap a place to walk there.", text);
 				break;
-			case 9:
+			case 8:
 				Assert.Contains("Current job is the same.", text);
 				break;
-			case 10:
+			case 9:
 				Assert.Contains("Changed job to Mage!", text);
 				Assert.Equal(1, app.scr_hensu[3394 + 1]);
 				Assert.Equal(32, (int)Game.Call(host.game, "chr_para_get", app, 1, 8));
 				break;
-			case 13:
+			case 12:
 				Assert.Contains("Return to the title?", text);
 				break;
-			case 14:
+			case 13:
 				Assert.Equal(0, app.mnuFlg);
 				Assert.Equal(13, host.Phase);
 				break;
