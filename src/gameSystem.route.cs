@@ -43,6 +43,9 @@ public partial class gameSystem
 	private int route_last_py = -1;
 	private int route_old_tx = -1;
 	private int route_old_ty = -1;
+	// The tapped character (talk target) of the route: the route may end in it, the walk stops
+	// beside it. -1 for none.
+	private int route_talk_chr = -1;
 
 	//----------------------------------------------
 	//	Scripted character moves
@@ -576,6 +579,7 @@ public partial class gameSystem
 		route_path_idx = 0;
 		route_goal_x = -1;
 		route_goal_y = -1;
+		route_talk_chr = -1;
 		if (mode != 0)
 		{
 			route_w = 0;
@@ -654,6 +658,7 @@ public partial class gameSystem
 		}
 		route_last_px = x;
 		route_last_py = y;
+		route_talk_chr = hit;
 		if (!route_buf_set(app) || !route_search(app, sx, sy, gx, gy))
 		{
 			route_ctrl_init(0);
@@ -742,7 +747,8 @@ public partial class gameSystem
 	}
 
 	/// <summary>
-	/// 1 when the 64x64 footprint at grid node (cx, cy) is passable: on foot by land_hit_chk4,
+	/// 1 when the 64x64 footprint at grid node (cx, cy) is passable: no solid character but the
+	/// tapped one on its corners (the walk's chr_hit_chk test), then on foot by land_hit_chk4,
 	/// in a vehicle by the player's map_hit_get rules for each cell it covers.
 	/// </summary>
 	private int route_pass_get(GameLib app, int cx, int cy)
@@ -750,6 +756,15 @@ public partial class gameSystem
 		if (cx < 0 || cy < 0 || cx > app.map_size_x * 2 - 2 || cy > app.map_size_y * 2 - 2)
 		{
 			return 0;
+		}
+		for (int k = 0; k < 4; k++)
+		{
+			int px = cx * ROUTE_CEL + (k & 1) * (app.gchr_atr_size_x[app.plyIdx] - 1);
+			int py = cy * ROUTE_CEL + (k >> 1) * (app.gchr_atr_size_y[app.plyIdx] - 1);
+			if (chr_hit_chk_sub(app, app.plyIdx, (short)px, (short)py, 2, 0, route_talk_chr) >= 0)
+			{
+				return 0;
+			}
 		}
 		if (app.scr_flg[KEY_DIR_23] == 0)
 		{

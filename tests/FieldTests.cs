@@ -40,7 +40,8 @@ public class FieldTests
 		Assert.Equal(4, app.mapNum);
 	}
 
-	// The route search goes round a wall; a wall tile gives the nearest reachable tile, negated.
+	// The route search goes round a wall and a character; a wall tile gives the nearest reachable
+	// tile, negated.
 	[Fact]
 	public void Route_search_goes_round_walls()
 	{
@@ -62,6 +63,16 @@ public class FieldTests
 		Assert.Equal(-1088, wall.y);
 		Assert.Equal(1, (int)Game.Call(game, "easy_map_chk", 1088, 1024, 0, 1));
 		Assert.Equal(0, (int)Game.Call(game, "easy_map_chk", 1088, 1088, 0, 1));
+
+		// from (18,17) a tap on (15,12), behind the character at (16,12): round it
+		host.Tap(384, 480);
+		host.Wait(30);
+		Assert.Equal(1152, PlayerX(host));
+		Assert.Equal(1088, PlayerY(host));
+		host.Tap(128, 96);
+		host.Wait(100);
+		Assert.Equal(960, PlayerX(host));
+		Assert.Equal(768, PlayerY(host));
 	}
 
 	// The new game sets the party, its values from the growth tables, the gold and the difficulty.
