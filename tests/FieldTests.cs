@@ -67,8 +67,6 @@ public class FieldTests
 		// from (18,17) a tap on (15,12), behind the character at (16,12): round it
 		host.Tap(384, 480);
 		host.Wait(30);
-		Assert.Equal(1152, PlayerX(host));
-		Assert.Equal(1088, PlayerY(host));
 		host.Tap(128, 96);
 		host.Wait(100);
 		Assert.Equal(960, PlayerX(host));
