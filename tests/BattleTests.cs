@@ -189,7 +189,7 @@ public class BattleJobTests
 		gameSystem.GameLib app = host.game.gameLibWork;
 		// to the town, Bea (3 Potions), the swamp, the partner: "Shall we spar?" and the battle
 		int[,] walk = { { 512, 416, 30 }, { 512, 288, 90 }, { 630, 352, 90 }, { 320, 600, 20 }, { 320, 600, 20 },
-			{ 480, 288, 30 }, { 480, 608, 40 }, { 544, 736, 90 }, { 544, 480, 60 }, { 320, 600, 20 }, { 320, 600, 0 } };
+			{ 480, 288, 30 }, { 480, 608, 40 }, { 544, 544, 150 }, { 320, 600, 20 }, { 320, 600, 0 } };
 		for (int k = 0; k < walk.GetLength(0); k++) { host.Tap(walk[k, 0], walk[k, 1]); host.Wait(walk[k, 2]); }
 		Assert.True(Game.RunUntil(host, () => host.Phase == 34 && app.btl_pha == 2 && app.btl_act_que_tbl[0] == 1, 400));
 		Assert.Equal(34, app.btl_chr_hp[0]);
