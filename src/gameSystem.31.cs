@@ -29,10 +29,11 @@ public partial class gameSystem
 		0x0000004000000000,	0x0000008000000000,	0x0000010000000000,	0x0000020000000000,	0x0000040000000000,	0x0000080000000000,	0x0000100000000000,	0x0000200000000000,
 	};
 
-	// Soft-key labels by sftKeyChg (indices up to 41). 0 is none; 3 is the return key, and key_ctrl
-	// lets the back key return only while the label reads "BACK". The others are still blank.
+	// Soft-key labels by sftKeyChg (indices up to 41). 0 is none; 3 and 4 (the shop) are the return
+	// key, and key_ctrl lets the back key return only while the label reads "BACK". The others are
+	// still blank.
 	public static string[] sftKeyTbl = {
-		"", "", "", "BACK", "", "", "", "",
+		"", "", "", "BACK", "BACK", "", "", "",
 		"", "", "", "", "", "", "", "",
 		"", "", "", "", "", "", "", "",
 		"", "", "", "", "", "", "", "",

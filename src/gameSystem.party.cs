@@ -595,8 +595,8 @@ public partial class gameSystem
 			}
 			return;
 		}
-		// The point pages draw "No" on key 14 and "Yes" on key 15.
-		if (sel == 1) {
+		// The point pages draw "Yes" on key 14 and "No" on key 15.
+		if (sel == 0) {
 			requestGoKakinPointThread(app, app.selGrp);
 		} else {
 			returnKakinTopMenu(app);

@@ -73,10 +73,10 @@ public static class Binding
 	{
 	}
 
-	// -1 while the purchase dialog is open; it is always closed here.
+	// -1 once the purchase dialog is closed; it is never open here.
 	public static int priritec_point_dialog()
 	{
-		return 0;
+		return -1;
 	}
 
 	// No points are ever added.

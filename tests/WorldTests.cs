@@ -113,6 +113,41 @@ public class WorldTests
 		Assert.Contains("◆", host.ScreenText());
 	}
 
+	// The premium shop from behind the check (a test's own call clears crack_flg): Yes on the
+	// point pages makes the request, billing answers unpaid and the list comes back with the
+	// balance unchanged; No returns to the list; back goes back a level, then closes the shop.
+	[Fact]
+	public void Shop_behind_the_check()
+	{
+		Host host = Game.Field();
+		var app = host.game.gameLibWork;
+		object sd = Game.Get<object>(host.game, "shared_data");
+		sd.GetType().GetField("crack_flg").SetValue(sd, 0);
+		int pts = (int)Game.Call(host.game, "sint_get", app, app.kakin_hensu, 0);
+		host.Tap(59, 580); host.Wait(30); host.Tap(488, 707); host.Wait(10); host.Tap(488, 707); host.Wait(30);
+		Assert.Equal(1, app.kakin_shop_flg);
+		foreach (int[] page in new[] { new[] { 630, 630, 710 }, new[] { 700, 570, 650 } }) {
+			host.Tap(320, page[0]); host.Wait(30);
+			Assert.Contains("Yes", host.ScreenText());
+			host.Tap(320, page[1]);
+			Assert.True(Game.RunUntil(host, () => Game.Get<int>(host.game, "kakin_req_flg") != 0, 60));
+			Assert.True(Game.RunUntil(host, () => Game.Get<int>(host.game, "kakin_req_flg") == 0 && app.selSys == 0, 60));
+			host.Wait(30);
+			Assert.Contains("Buy item", host.ScreenText());
+			Assert.Equal(pts, (int)Game.Call(host.game, "sint_get", app, app.kakin_hensu, 0));
+			host.Tap(320, page[0]); host.Wait(30); host.Tap(320, page[2]); host.Wait(30);
+			Assert.Equal(0, app.selSys);
+			Assert.Equal(0, Game.Get<int>(host.game, "kakin_req_flg"));
+		}
+		host.Tap(320, 630); host.Wait(30); host.Back(); host.Wait(30);
+		Assert.Equal(0, app.selSys);
+		Assert.Equal(1, app.kakin_shop_flg);
+		host.Back(); host.Wait(30);
+		Assert.Equal(0, app.kakin_shop_flg);
+		Assert.Contains("Tweet", host.ScreenText());
+		Assert.DoesNotContain("Return to title?", host.ScreenText());
+	}
+
 	// The warp list holds the visited towns, in order, or only the current one.
 	[Fact]
 	public void Warp_list_rules()
