@@ -748,8 +748,9 @@ public partial class gameSystem
 
 	/// <summary>
 	/// 1 when the 64x64 footprint at grid node (cx, cy) is passable: no solid character but the
-	/// tapped one on its corners (the walk's chr_hit_chk test), then on foot by land_hit_chk4,
-	/// in a vehicle by the player's map_hit_get rules for each cell it covers.
+	/// tapped one on its corners (the walk's chr_hit_chk test), no warp but at the goal node
+	/// (worp_hit_chk), then on foot by land_hit_chk4, in a vehicle by the player's map_hit_get
+	/// rules for each cell it covers.
 	/// </summary>
 	private int route_pass_get(GameLib app, int cx, int cy)
 	{
@@ -765,6 +766,10 @@ public partial class gameSystem
 			{
 				return 0;
 			}
+		}
+		if ((cx != route_goal_x || cy != route_goal_y) && worp_hit_chk(app, app.plyIdx, (short)(cx * ROUTE_CEL), (short)(cy * ROUTE_CEL), 0) >= 0)
+		{
+			return 0;
 		}
 		if (app.scr_flg[KEY_DIR_23] == 0)
 		{
@@ -841,6 +846,8 @@ public partial class gameSystem
 		sy = view_scrl_clamp(sy, 0, route_h - 1);
 		gx = view_scrl_clamp(gx, 0, route_w - 1);
 		gy = view_scrl_clamp(gy, 0, route_h - 1);
+		route_goal_x = gx;
+		route_goal_y = gy;
 		for (k = 0; k < n; k++)
 		{
 			route_dist[k] = -1;

@@ -40,12 +40,20 @@ public class FieldTests
 		Assert.Equal(4, app.mapNum);
 	}
 
-	// The route search goes round a wall and a character; a wall tile gives the nearest reachable
-	// tile, negated.
+	// The route search goes round a wall, an exit and a character; a wall tile gives the nearest
+	// reachable tile, negated.
 	[Fact]
 	public void Route_search_goes_round_walls()
 	{
 		Host host = Game.Field();
+		// from (14,16) a tap on (14,20), behind the wall below: round the exit at (11,16), on map 0
+		host.Tap(320, 672);
+		host.Wait(60);
+		Assert.Equal(0, host.game.gameLibWork.scr_hensu[299]);
+		Assert.Equal(896, PlayerX(host));
+		Assert.Equal(1280, PlayerY(host));
+		host.Tap(320, 160);
+		host.Wait(60);
 		host.Tap(512, 416);
 		host.Wait(30);
 		gameSystem game = host.game;
