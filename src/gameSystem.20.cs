@@ -1,7 +1,8 @@
 public partial class gameSystem
 {
-    // weapon types each job can use, three columns (job 0 only: type 0)
+    // weapon types each job can use, three columns (jobs 0 and 1: type 0)
     private sbyte[][] chr_soubi_wep_tbl = {
+        new sbyte[] { 0, -1, -1 },
         new sbyte[] { 0, -1, -1 }
     };
     /// <summary>

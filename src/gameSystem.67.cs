@@ -5,8 +5,8 @@ using UnityEngine.UI;
 
 public partial class gameSystem{
 
-	// brain type (0..2) of each job (job 0 only)
-	private int[]     chr_brain_idx_tbl = { 0 };
+	// brain type (0..2) of each job (jobs 0 and 1)
+	private int[]     chr_brain_idx_tbl = { 0, 0 };
 	// auto-battle brains, row = tactics pattern (0..10) * 3 + brain type: 7 (weight, action) pairs;
 	// every brain attacks (action 0)
 	private sbyte[,]  job_brain_tbl_sub = {

@@ -16,7 +16,7 @@ public class MenuTests
 	// The main menu from the field: a Potion heals and is counted, refused at full HP; the
 	// Antidote is refused on a member without poison; the formation swaps two members; a tactic
 	// is set after a purchase; the quest, help, job (a change to Mage) and system screens show;
-	// back closes the menu.
+	// back closes the menu. With Bea a Mage, the sparring partner's battle is won by hand and on Auto.
 	[Fact]
 	public void Menu_items_formation_tactics_and_screens()
 	{
@@ -70,6 +70,11 @@ public class MenuTests
 			case 13:
 				Assert.Equal(0, app.mnuFlg);
 				Assert.Equal(13, host.Phase);
+				break;
+			case 14:
+			case 15:
+				Assert.Contains("Victory!", text);
+				Assert.Equal(n == 15, app.btl_auto_flg);
 				break;
 			}
 		});
