@@ -761,6 +761,7 @@ public partial class gameSystem
 	{
 		btl_main_turn_flg = false;
 		app.btl_end_flg = true;
+		app.battle_flg = false;
 		app.gamPha = 47;
 	}
 

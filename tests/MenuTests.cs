@@ -16,7 +16,8 @@ public class MenuTests
 	// The main menu from the field: a Potion heals and is counted, refused at full HP; the
 	// Antidote is refused on a member without poison; the formation swaps two members; a tactic
 	// is set after a purchase; the quest, help, job (a change to Mage) and system screens show;
-	// back closes the menu. With Bea a Mage, the sparring partner's battle is won by hand and on Auto.
+	// back closes the menu. With Bea a Mage, the sparring partner's battle is won by hand and on Auto,
+	// and the field is out of battle again.
 	[Fact]
 	public void Menu_items_formation_tactics_and_screens()
 	{
@@ -79,6 +80,7 @@ public class MenuTests
 			}
 		});
 		Assert.Equal(13, host.Phase);
+		Assert.False(app.battle_flg);
 	}
 
 	// Damage floor: every member loses 15 % of max HP, at least 1, and never falls below 1.
