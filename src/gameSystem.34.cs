@@ -36,7 +36,7 @@ public partial class gameSystem{
         { { 100, 50, 2000 }, { 100, 80, 2500 }, { 100, 150, 2000 } },
     };
 
-	private short[] gatya_price_tbl = new short[2] { 300, 4000 };		// ガチャの料金
+	private short[] gatya_price_tbl = new short[4] { 300, 4000, 4000, 300 };		// ガチャの料金 ([selOpt] item lotteries, [3] the seed lottery)
 	private short[] gatya_10_price_tbl = new short[3] { 750, 3, 12 };		// ガチャの料金[0]=10連ガチャ金額 [1]=10連ガチャ課金ポイント [2]=種10連ガチャ課金ポイント
 	/// <summary>
 	/// [0] holds item-draw weights per rank and [3] seed-draw weights. Each row lists weights in

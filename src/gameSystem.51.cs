@@ -100,7 +100,7 @@ public partial class gameSystem{
 				for (int i = 0; i < this.gatya_seed_item_tbl[mode][j].Length;++i)
 				{
 					// Each row is a flat list of (id, amount) pairs, hence the step of 2.
-					for (int k = 0; k < this.gatya_seed_item_tbl[mode][j][i].Length;k += 2)
+					for (int k = 0; k + 1 < this.gatya_seed_item_tbl[mode][j][i].Length;k += 2)
 					{
 						for (int l = 0; l < array.GetLength(0);++l)
 						{

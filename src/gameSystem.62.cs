@@ -4,7 +4,8 @@ public partial class gameSystem
     private short[] menu_bup_start_tbl;
     private int[] mon_zoku_icon_tbl;
 
-    private static short[,] kakin_item_para;
+    // items of the LPP shop: price in LPP, (unused), item number, items per purchase, most held
+    private static short[,] kakin_item_para = { { 100, 0, 1, 1, 99 }, { 100, 0, 2, 1, 99 }, { 300, 0, 3, 1, 99 } };
 
     /// <summary>
     /// Draws one page of list entries, or two side by side while menu_pos_add_x holds a swipe

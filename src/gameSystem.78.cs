@@ -3,7 +3,9 @@ using UnityEngine;
 public partial class gameSystem {
 	// priority of each anime_name_tbl entry; the highest one playing is shown
 	private short[] anime_layer_tbl = { 0, 2, 1, 2, 1, 2, 2, 2, 3, 1, 3, 2, 2 };
-	private int[][] anime_link_tbl;
+	// 2D shows by number - 5100 (the lottery's draw: rarity, + 2 unless kakin_gatya_flg is 1):
+	// (effect, frames before it) pairs ending at -1
+	private int[][] anime_link_tbl = { new int[] { 0, 30, -1 }, new int[] { 0, 30, -1 }, new int[] { 0, 30, -1 }, new int[] { 0, 30, -1 }, new int[] { 0, 30, -1 }, new int[] { 0, 30, -1 } };
 
 	private void btl_ply_tex_chk(GameLib app) {
 		int i, j, max;

@@ -705,7 +705,7 @@ public partial class gameSystem
 		public sbyte[][] hako_nose_chr = new sbyte[2][];	// 50.cs:368
 		public int hako_nose_cnt;
 		public int have_hokaku_tbl_idx;
-		public short[] have_item_list = new short[401];	// up to 401 entries (16.cs:589)
+		public short[] have_item_list = new short[700];	// 16.cs:589 fills up to 401; the lottery's prize list takes 7 a prize (kakin_menu_draw)
 		public short have_item_list_max;
 		public int heal_auto_pha;
 		public int height;

@@ -470,12 +470,14 @@ public partial class gameSystem
 	/// <summary>
 	/// Per-frame shop control: waits out a purchase request, starts the purchase once the save
 	/// notice is done, reads the result (the balance rising is the only proof of a purchase),
-	/// then moves through the shop's top menu, the point pages and the review page.
+	/// then moves through the shop's top menu, the Buy item and lottery pages, the point pages and
+	/// the review page.
 	/// </summary>
 	void kakin_chk_ctrl(GameLib app)
 	{
 		int sel;
 		long key;
+		int i, j, k, n;
 
 		// The store plug-in owns the frame while a request is open.
 		if (kakin_req_flg != 0) {
@@ -494,6 +496,11 @@ public partial class gameSystem
 			isCheckKakinPoint = false;
 		}
 		if (app.dialogFlg != 0 || isWaitGoKakinPointThread()) {
+			return;
+		}
+		if (app.selGrp == 0 && app.selItm == 2 && app.selSys == 1) {
+			// The Buy item page's item shop runs the shop's own control, its back key included.
+			select_shop_item(app, 9);
 			return;
 		}
 		// Called as the menu's return function: the back key was pressed.
@@ -545,6 +552,11 @@ public partial class gameSystem
 			snd_req_sub(app, 23, 1);
 			app.selAsk = 0;
 			app.selItm = 0;
+			// The lottery starts on its first kind, its prizes of weapon type selOdr and rank selOpt
+			// (+ 1 for LPP, gatya_play); selOdr 0 is also the item shop's list cursor.
+			app.itemIdxSta = 0;
+			app.selOpt = 0;
+			app.selOdr = 0;
 			if (sel == 2 || sel == 3) {
 				app.selSys = 1;
 				app.selGrp = sel;
@@ -566,7 +578,125 @@ public partial class gameSystem
 			}
 			return;
 		}
-		if (app.selGrp != 2 && app.selGrp != 3 && app.selGrp != 5) {
+		if (app.selGrp == 1) {
+			// The lottery: 0 its page (itemIdxSta the kind), 3 the rules, 4 the prizes (selEqu the
+			// kind, itemIdxSta the rarity), 9 the question, 5 the results (genCnt 0 the show, 1 a
+			// prize, 2 play again?), 6 the bag is full.
+			if ((app.selItm == 0 || app.selItm == 4) && (key & (_KEY_DIR_SC_UP | _KEY_DIR_SC_DN)) != 0L) {
+				i = app.selItm == 0 ? gatya_category_tbl.GetLength(1) : app.mnuMax;
+				app.itemIdxSta = (app.itemIdxSta + ((key & _KEY_DIR_SC_UP) != 0L ? i - 1 : 1)) % i;
+				snd_req_sub(app, KEY_DIR_8, 1);
+				return;
+			}
+			i = gatya_category_tbl[1, app.selItm == 4 ? app.selEqu : app.itemIdxSta];
+			if (app.selItm == 5 && app.genCnt == 1) {
+				// The prize shown: the one play's, or draw gatya_renzoku_idx of the run.
+				if (app.gatya_renzoku_flg != 0) {
+					j = app.gatya_renzoku_idx - 1;
+					app.gatya_rare = app.renzoku_wep_rare_save[j];
+					app.generate_data[0] = (short)(app.kakin_gatya_mode == 0 ? 1 : app.renzoku_wep_idx_save[j]);
+					for (k = 0; k < app.generate_data[0]; k++) {
+						app.generate_data[2 + k * 2] = app.renzoku_item_no_save[j, k];
+					}
+				}
+				for (k = 0; k < app.generate_data[0]; k++) {
+					app.code_put_work_str[k] = japan ? item_nam_tbl[app.generate_data[2 + k * 2]] : e_item_nam_tbl[app.generate_data[2 + k * 2]];
+				}
+			}
+			sel = -1;
+			if (app.selItm == 0 && (key & 65536L) != 0L) {
+				// Rules (key 16)
+				app.selItm = 3;
+			} else if (app.selItm == 0 && (key & 131072L) != 0L) {
+				// List (key 17): the kind's prizes by rarity, a count each in shop_price_list and 7
+				// entries a prize in have_item_list, the prize first.
+				app.selEqu = app.itemIdxSta;
+				app.itemIdxSta = 0;
+				app.selItm = 4;
+				app.mnuMax = (short)(i == 1 ? gatya_seed_item_tbl[app.selOpt].Length : gatya_item_tbl[app.selOpt][0].Length);
+				n = 0;
+				for (j = 0; j < app.mnuMax; j++) {
+					app.shop_price_list[j] = i == 1 ? gatya_seed_item_tbl[app.selOpt][j].Length : gatya_item_tbl[app.selOpt][0][j].Length;
+					for (k = 0; k < app.shop_price_list[j]; k++) {
+						app.have_item_list[n++ * 7] = i == 1 ? gatya_seed_item_tbl[app.selOpt][j][k][0] : gatya_item_tbl[app.selOpt][0][j][k];
+					}
+				}
+			} else if (app.selItm == 0 && (key & 49152L) != 0L) {
+				// One play (key 14) or the run of eleven (key 15); the ace kind draws seeds.
+				app.gatya_renzoku_flg = get_sc_key_idx(key & 49152L);
+				app.kakin_gatya_mode = i == 1 ? 1 : 0;
+				sel = 2;
+			} else if ((app.selItm == 9 || app.selItm == 5 && app.genCnt == 2) && (key & 49152L) != 0L) {
+				// The questions draw "Play" on key 15 and "Stop" on key 14.
+				sel = get_sc_key_idx(key & 49152L);
+				if (sel == 0) {
+					app.selItm = 0;
+				}
+			} else if (app.selItm == 5 && app.genCnt == 0) {
+				// The show lasts until its 2D requests have fired; Skip (key 18) ends it at once.
+				for (j = 0; j < 10 && app.draw_2d_req_efe_tbl[j][0] == -1; j++) {
+				}
+				if ((key & 262144L) != 0L) {
+					draw_2d_req_init(app);
+					j = 10;
+				}
+				if (j == 10) {
+					app.genCnt = 1;
+				}
+				return;
+			} else if ((app.selItm == 5 && app.genCnt == 1 || app.selItm == 6) && (key & 16384L) != 0L) {
+				// The whole screen is key 14: the next prize of the run, then the question; the
+				// full bag's message goes back to the page.
+				if (app.selItm == 6) {
+					app.selItm = 0;
+				} else if (app.gatya_renzoku_flg != 0 && app.gatya_renzoku_idx < 11) {
+					app.gatya_renzoku_idx++;
+				} else {
+					app.genCnt = 2;
+					app.selPos = 0;
+				}
+			} else {
+				return;
+			}
+			snd_req_sub(app, 23, 1);
+			if (sel < 1) {
+				return;
+			}
+			// A play button (2) or Play (1): the price first, in tickets (item 479) on the ticket
+			// kind, else in LPP (one play is free with a premium ticket or in the event).
+			j = i == 2 ? get_have_item_num(app, 479, 0, 0) : sint_get(app, app.kakin_hensu, 0);
+			if (i == 2) {
+				k = app.gatya_renzoku_flg != 0 ? gatya_10_price_tbl[0] : 1;
+			} else if (app.gatya_renzoku_flg != 0) {
+				k = gatya_10_price_tbl[1 + app.kakin_gatya_mode];
+			} else {
+				k = GetTicket(app) > 0 || app.gatya_event_flg != 0 ? 0 : gatya_price_tbl[app.kakin_gatya_mode == 0 ? app.selOpt : 3];
+			}
+			if (j < k) {
+				app.selItm = 0;
+				app.dialogFlg = 2;
+				if (japan) {
+					dialog(app, i == 2 ? "所持しているふくびきチケットが足りません！" : "所持しているLPPが足りません！");
+				} else {
+					dialog(app, i == 2 ? "Insufficient Tickets!" : "Insufficient LPP!");
+				}
+				return;
+			}
+			if (sel == 2) {
+				app.selItm = 9;
+				return;
+			}
+			k = app.gatya_renzoku_flg != 0 ? 11 : 1;
+			if ((app.kakin_gatya_mode == 0 ? get_have_equ_max(app, app.selOpt, k) : get_have_seed_max(app, app.selOpt, k)) != 0) {
+				app.selItm = 6;
+				return;
+			}
+			app.gatya_rare = gatya_play(app, (byte)(i == 2 ? 1 : 0), out j, false);
+			app.genCnt = 0;
+			app.selItm = 5;
+			return;
+		}
+		if (app.selGrp == 4) {
 			return;
 		}
 		sel = -1;
@@ -583,6 +713,19 @@ public partial class gameSystem
 			return;
 		}
 		snd_req_sub(app, 23, 1);
+		if (app.selGrp == 0) {
+			// Buy item: 0 the notice, 1 buy items (0) or quit, 5 save (0) or not, 6 not saved.
+			if (app.selItm == 1 && sel == 0) {
+				shop_menu_make(app, 9, 0);
+				changePhaseItemShop(app);
+			} else if (app.selItm == 5 && sel == 0) {
+				kakin_menu_save_init(app, 3);
+			} else {
+				app.selItm = app.selItm == 1 ? 5 : app.selItm == 5 ? 6 : 1;
+				sel_ctrl_init(app, 0, 0, 2);
+			}
+			return;
+		}
 		if (app.selGrp == 5) {
 			// 0 writes a review, 1 returns.
 			if (sel == 0) {

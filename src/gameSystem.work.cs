@@ -122,7 +122,8 @@ public partial class gameSystem
 	// Tables of game data and text (contents come with the job that reads them)
 	private string[] achievement_id_tbl;
 	private int[][] air_ship_jump_pos_tbl;
-	private int[][] analytics_item_send_idx_tbl;
+	// per kakin_item_para row: analytics entry and 1 = counted; -1 ends the table
+	private int[][] analytics_item_send_idx_tbl = { new int[] { 1, 1 }, new int[] { 2, 1 }, new int[] { 3, 1 }, new int[] { -1, 0 } };
 	private string analytics_privacy_url;
 	private string[] analytics_qes_msg_str;
 	private string[] analytics_qes_str;

@@ -115,15 +115,21 @@ public class WorldTests
 
 	// The premium shop from behind the check (a test's own call clears crack_flg): Yes on the
 	// point pages makes the request, billing answers unpaid and the list comes back with the
-	// balance unchanged; No returns to the list; back goes back a level, then closes the shop.
+	// balance unchanged; No returns to the list; Buy item: refused with too few LPP, a Potion
+	// with LPP the test sets, quit without and with the save; the lottery: its kinds, Rules, List,
+	// refused with too few LPP, one play and the run of eleven (from a seed the test sets), the
+	// full bag; back goes back a level, then closes the shop.
 	[Fact]
 	public void Shop_behind_the_check()
 	{
-		Host host = Game.Field();
+		string save = Game.NewSaveFolder();
+		Host host = Game.Field(save);
 		var app = host.game.gameLibWork;
 		object sd = Game.Get<object>(host.game, "shared_data");
 		sd.GetType().GetField("crack_flg").SetValue(sd, 0);
 		int pts = (int)Game.Call(host.game, "sint_get", app, app.kakin_hensu, 0);
+		Action<int> set_pts = v => Game.Call(host.game, "sint_set", app, app.kakin_hensu, 0, v);
+		Func<int, int> items = n => (int)Game.Call(host.game, "item_get", app, n);
 		host.Tap(59, 580); host.Wait(30); host.Tap(488, 707); host.Wait(10); host.Tap(488, 707); host.Wait(30);
 		Assert.Equal(1, app.kakin_shop_flg);
 		foreach (int[] page in new[] { new[] { 630, 630, 710 }, new[] { 700, 570, 650 } }) {
@@ -139,6 +145,58 @@ public class WorldTests
 			Assert.Equal(0, app.selSys);
 			Assert.Equal(0, Game.Get<int>(host.game, "kakin_req_flg"));
 		}
+		int potions = items(1);
+		host.Tap(320, 480); host.Wait(20); host.Tap(480, 360); host.Wait(20); host.Tap(480, 300); host.Wait(20);
+		host.Tap(200, 520); host.Wait(20);
+		Assert.Equal(0, app.shop_sel_flg);
+		set_pts(1000);
+		host.Tap(200, 520); host.Wait(20); host.Tap(320, 272); host.Wait(20); host.Tap(320, 246); host.Wait(20);
+		Assert.Contains("Made the purchase!", host.ScreenText());
+		Assert.Equal(potions + 1, items(1));
+		Assert.Equal(900, (int)Game.Call(host.game, "sint_get", app, app.kakin_hensu, 0));
+		host.Tap(320, 600); host.Wait(20); host.Back(); host.Wait(30);
+		host.Tap(320, 480); host.Wait(20); host.Tap(480, 360); host.Wait(20); host.Tap(480, 390); host.Wait(20);
+		Assert.Contains("Save the current game data?", host.ScreenText());
+		host.Tap(480, 490); host.Wait(20);
+		Assert.Contains("Item purchase canceled.", host.ScreenText());
+		host.Tap(480, 460); host.Wait(20); host.Tap(480, 390); host.Wait(20); host.Tap(480, 400); host.Wait(20);
+		host.Tap(319, 696); host.Wait(20); host.Tap(320, 402); host.Wait(30);
+		Assert.Contains("Used File 1 as save space.", host.ScreenText());
+		Assert.True(File.Exists(Path.Combine(save, "savedata2")));
+		host.Tap(320, 402); host.Wait(30);
+		Assert.Equal(0, app.selSys);
+		host.Tap(320, 550); host.Wait(20); host.Tap(40, 540); host.Wait(10);
+		Assert.Contains("Use 1 Ticket to play once!", host.ScreenText());
+		host.Tap(590, 540); host.Wait(10); host.Tap(200, 720); host.Wait(10);
+		Assert.Contains("Spend LPP to draw an item.", host.ScreenText());
+		host.Back(); host.Wait(20); host.Tap(320, 550); host.Wait(20); host.Tap(430, 720); host.Wait(10);
+		Assert.Contains("NormalRate: 【96％】", host.ScreenText());
+		host.Tap(590, 540); host.Wait(10);
+		Assert.Contains("RareRate: 【3％】", host.ScreenText());
+		host.Back(); host.Wait(20); host.Tap(320, 550); host.Wait(20);
+		set_pts(299);
+		host.Tap(320, 555); host.Wait(10);
+		Assert.Contains("Insufficient LPP!", host.ScreenText());
+		host.Tap(320, 480); host.Wait(10);
+		set_pts(1000);
+		Game.Call(host.game, "set_seed", app, 1, 3);
+		host.Tap(320, 555); host.Wait(10); host.Tap(320, 400); host.Wait(40);
+		Assert.Contains(" received!", host.ScreenText());
+		Assert.Equal(potions + 2, items(1));
+		Assert.Equal(700, (int)Game.Call(host.game, "sint_get", app, app.kakin_hensu, 0));
+		host.Tap(320, 480); host.Wait(10); host.Tap(320, 470); host.Wait(10);
+		int elixirs = items(3);
+		host.Tap(320, 625); host.Wait(10); host.Tap(320, 400); host.Wait(5); host.Tap(320, 697); host.Wait(5);
+		Assert.Equal(elixirs + 2, items(3));
+		Assert.Equal(697, (int)Game.Call(host.game, "sint_get", app, app.kakin_hensu, 0));
+		for (int i = 0; i < 11; i++) {
+			Assert.Contains(" received!", host.ScreenText());
+			host.Tap(320, 480); host.Wait(5);
+		}
+		Assert.Contains("Continue playing?", host.ScreenText());
+		host.Tap(320, 470); host.Wait(10); host.Tap(590, 540); host.Wait(10); host.Tap(320, 555); host.Wait(10); host.Tap(320, 400); host.Wait(10);
+		Assert.Contains("Carrying too many items to continue.", host.ScreenText());
+		host.Tap(320, 480); host.Wait(10); host.Back(); host.Wait(30);
 		host.Tap(320, 630); host.Wait(30); host.Back(); host.Wait(30);
 		Assert.Equal(0, app.selSys);
 		Assert.Equal(1, app.kakin_shop_flg);
