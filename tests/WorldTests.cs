@@ -194,6 +194,22 @@ public class WorldTests
 			host.Tap(320, 480); host.Wait(5);
 		}
 		Assert.Contains("Continue playing?", host.ScreenText());
+		// prizes past the filled tables: 606 (seed 23's one play), 212, an armour, and 606 (seed 1's run)
+		host.Tap(320, 470); host.Wait(10);
+		set_pts(1000);
+		Game.Call(host.game, "set_seed", app, 1, 23);
+		host.Tap(320, 555); host.Wait(10); host.Tap(320, 400); host.Wait(40);
+		Assert.Contains(" received!", host.ScreenText());
+		host.Tap(320, 480); host.Wait(10); host.Tap(320, 470); host.Wait(10);
+		Game.Call(host.game, "set_seed", app, 1, 1);
+		int armours = items(212);
+		host.Tap(320, 625); host.Wait(10); host.Tap(320, 400); host.Wait(5); host.Tap(320, 697); host.Wait(5);
+		for (int i = 0; i < 11; i++) {
+			Assert.Contains(" received!", host.ScreenText());
+			host.Tap(320, 480); host.Wait(5);
+		}
+		Assert.Equal(armours + 2, items(212));
+		Assert.Contains("Continue playing?", host.ScreenText());
 		host.Tap(320, 470); host.Wait(10); host.Tap(590, 540); host.Wait(10); host.Tap(320, 555); host.Wait(10); host.Tap(320, 400); host.Wait(10);
 		Assert.Contains("Carrying too many items to continue.", host.ScreenText());
 		host.Tap(320, 480); host.Wait(10); host.Back(); host.Wait(30);
@@ -204,6 +220,19 @@ public class WorldTests
 		Assert.Equal(0, app.kakin_shop_flg);
 		Assert.Contains("Tweet", host.ScreenText());
 		Assert.DoesNotContain("Return to title?", host.ScreenText());
+		// the armour in the Armor tab, Equip's Armor slot, Best and Best for all, the town shop's Sell
+		host.Tap(59, 582); host.Wait(10); host.Tap(148, 365); host.Wait(10); host.Tap(477, 501); host.Wait(10);
+		Assert.Equal(212, app.have_item_list[0]);
+		host.Back(); host.Wait(10); host.Back(); host.Wait(10);
+		host.Tap(488, 365); host.Wait(10); host.Tap(100, 232); host.Wait(10);
+		Assert.Contains("Armor: -", host.ScreenText());
+		host.Back(); host.Wait(10); host.Tap(150, 404); host.Wait(10); host.Tap(330, 404); host.Wait(10);
+		Assert.Contains("Best for all", host.ScreenText());
+		host.Back(); host.Wait(10); host.Back(); host.Wait(30);
+		host.Tap(512, 416); host.Wait(30); host.Tap(512, 288); host.Wait(90); host.Tap(512, 480); host.Wait(150);
+		host.Tap(320, 600); host.Wait(20); host.Tap(320, 600); host.Wait(20); host.Tap(320, 472); host.Wait(20); host.Tap(320, 472); host.Wait(50);
+		Assert.Equal(1, app.shop_mode);
+		Assert.Equal(-1, app.shop_price_list[Array.IndexOf(app.shop_item_list, (short)212)]);
 	}
 
 	// The warp list holds the visited towns, in order, or only the current one.
