@@ -168,9 +168,9 @@ public partial class gameSystem
 						}
 					}else if (item_type == 1) {	/* アイコン表示 */
 						if (key_add == 0) {
-							sys_key_req(key_start+i,x+38,y+sel_btn_pos_tbl[idx,0]+i*sel_btn_pos_tbl[idx,2],sel_btn_pos_tbl[idx,1],90,1,2);
+							sys_key_req(key_start+i,x+sel_btn_pos_tbl[idx,0]+i*sel_btn_pos_tbl[idx,2],y+124,sel_btn_pos_tbl[idx,1],90,1,2);
 						}else {
-							sys_key_req(key_start-i,x+38,y+sel_btn_pos_tbl[idx,0]+i*sel_btn_pos_tbl[idx,2],sel_btn_pos_tbl[idx,1],90,1,2);
+							sys_key_req(key_start-i,x+sel_btn_pos_tbl[idx,0]+i*sel_btn_pos_tbl[idx,2],y+124,sel_btn_pos_tbl[idx,1],90,1,2);
 						}
 					}else {
 						if (key_add == 0) {

@@ -9,7 +9,7 @@ public partial class gameSystem
 	private void kakin_menu_draw(gameSystem.GameLib app, int flg)
 	{
 		int jump_ofs = 0;
-		int[] menu_icon_tbl = new int[9]
+		int[] menu_icon_tbl = new int[10]
 		{
 			-1,
 			-1,
@@ -19,6 +19,7 @@ public partial class gameSystem
 			-1,
 			-1,
 			-1,
+			481,
 			481
 		};
 		// page_dir and page_cnt start as "one page, forward". They switch to two pages and

@@ -1046,7 +1046,7 @@ public partial class gameSystem
                             menu_stat_skill_init(app);
                         }
                     }
-                    else if (app.selOptSta == 0 || action == 2)
+                    else if (app.selOptSta == 0 && action != 4 || action == 2)
                     {
                         // Focus areas form a cycle: 0 is the party row, 2 the top icon row, 1 the
                         // slot list. Key 1 from the party row jumps to slot 8, and key 8 goes to

@@ -73,8 +73,8 @@ public partial class gameSystem {
 				base_x = x + ohd_ofs % x_line * xwh;
 				base_y = y + ohd_ofs / x_line * wht;
 			}else{
-				base_x = x + ohd_ofs * xwh;
-				base_y = y + ohd_ofs * wht;
+				base_x = x + ohd_ofs % x_line * xwh;
+				base_y = y + ohd_ofs / x_line * wht;
 			}
 			
 			h = 100;
