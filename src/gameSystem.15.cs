@@ -2025,7 +2025,7 @@ void		item_soubi_sub(GameLib app, int mode, int item_no, int soubi_chr,int ini_s
 	if(list_mode == 0){
 		if(item_soubi >= 0)
 			item_add(app,item_soubi,1);
-		if(ini_soubi < 0 && soubi_set != 9999)
+		if(ini_soubi < 0 && soubi_set >= 0)
 			item_add(app,soubi_set,-1);
 	}
 }

@@ -594,8 +594,8 @@ public partial class gameSystem {
       int i2 = 0;
       int number3 = this.item_type_tbl[this.soubi_type_tbl[mode]];
       app.have_item_list_max = (short) 0;
-      int number1 = (int) this.chr_soubi_job_tbl[(int) app.scr_hensu[3394 + soubi_chr], 0];
-      int number2 = (int) this.chr_soubi_job_tbl[(int) app.scr_hensu[3394 + soubi_chr], 1];
+      int number1 = soubi_chr == -1 ? 0 : (int) this.chr_soubi_job_tbl[(int) app.scr_hensu[3394 + soubi_chr], 0];
+      int number2 = soubi_chr == -1 ? 0 : (int) this.chr_soubi_job_tbl[(int) app.scr_hensu[3394 + soubi_chr], 1];
       if(soubi_chr == -1) {
       } else if(app.scr_hensu[this.soubi_idx_tbl[mode] + soubi_chr] != -1) {
          app.have_item_list[app.have_item_list_max++] = (short) 9999;

@@ -1270,7 +1270,7 @@ public partial class gameSystem
 	/// </summary>
 	void have_item_list_add(GameLib app, int item_no)
 	{
-		if (app.scr_hensu[1302] >= 700)
+		if (app.scr_hensu[1302] >= 400)
 			return;
 
 		int pos = app.scr_hensu[1302];

@@ -128,6 +128,7 @@ public partial class gameSystem
 			if (soubi_status_chk(app, app.plyIdx, 53248) == 0)
 			{
 				work0 = 0;
+				app.spike_time = work0;
 			}
 			else
 			{

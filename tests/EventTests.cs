@@ -254,6 +254,16 @@ public class EventTests
 		Assert.Equal(0, Count(host, 1));
 		Assert.False(InList(host, 1));
 		Assert.Equal(0, app.scr_flg[2]);
+		// Used up without a list rebuild (item_add, as a skill's cost does) and picked up again,
+		// the item is listed once more each time; the list stops at its 400 entries.
+		short next = app.scr_hensu[1703];
+		for (int i = 0; i < 401; i++) {
+			app.item_chk_cnt = 1;
+			Game.Call(game, "item_chk", app, 1, 1);
+			Game.Call(game, "item_add", app, 1, -1);
+		}
+		Assert.Equal(400, app.scr_hensu[1302]);
+		Assert.Equal(next, app.scr_hensu[1703]);
 	}
 
 	// shop_menu_make (22.cs): buy list from item_shop_tbl bit 0 with item_price_tbl; sell list
