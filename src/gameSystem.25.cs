@@ -411,6 +411,7 @@ public partial class gameSystem
 								work = val;
 								if (work > 3)
 								{
+									work -= 4;
 									work %= 3;
 								}
 								app.face_type[work] = 0;

@@ -1041,8 +1041,8 @@ public partial class gameSystem {
 		
 		for (int i=st; i<=ed; i++) {
 			if (app.scr_flg[i] == 1) {
-				num = (int)(srnd(app)%num)+100;
-				app.scr_flg[i] = (sbyte)num;
+				int rnd = (int)(srnd(app)%num)+100;
+				app.scr_flg[i] = (sbyte)rnd;
 			}
 		}
 	}

@@ -195,7 +195,7 @@ public partial class gameSystem {
 				app.kepp_btl_pha = app.btl_pha;
 				app.btl_pha = 38;
 				app.btl_chart_draw_cnt = 5;
-				app.scr_flg[chart_chk_tbl[chk_no][0]] = 1;
+				app.scr_flg[chart_chk_tbl[chk_no][0]] = 0;
 				image_ptn_set_name_png( app, "set1", 30, null ,-1, chart_chk_tbl[chk_no][2], 120);
 				flg = 1;
 			}
