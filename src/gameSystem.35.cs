@@ -712,8 +712,8 @@ public partial class gameSystem{
 	/// <param name="app">App.</param>
 	private int hp_auto_heal(GameLib app) {
 		// Returns 1 when no member is missing HP, and 2 when HP is missing but no member qualifies
-		// to cast. Returns 0 when all missing HP was restored, and 3 when every caster ran out of
-		// SP first.
+		// to cast. Returns 0 when the members above 0 HP are restored in full, and 3 when every
+		// caster ran out of SP first.
 		int k, kk, l, m, n, o, p, q, qq;
 		int na_btl_idx;
 		int result = 3;
@@ -828,11 +828,11 @@ public partial class gameSystem{
 		do {
 			tmp = 0;
 			na_btl_idx = -1;
-			// Missing HP is recounted before every cast. The first member still missing HP is the
-			// row-0 target.
+			// Missing HP of the members above 0 HP is recounted before every cast. The first of
+			// them still missing HP is the row-0 target.
 			for (k = 0; k < 6; k++) {
 				l = app.scr_hensu[0x10D + k];
-				if (l == -1) {
+				if (l == -1 || sint_get2(app, app.scr_hensu, 394 + l, 1115 + l) <= 0) {
 					continue;
 				}
 				o = chr_para_get(app, l, 8) - sint_get2(app, app.scr_hensu, 394 + l, 1115 + l);

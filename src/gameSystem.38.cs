@@ -283,8 +283,8 @@ public partial class gameSystem
 		}
 		int num = ptn * 4;
 		// zoom is a percentage and the division is integer. 200 halves the source rectangle, while
-		// 150 leaves it as at 100.
-		int zoomRate = zoom / 100;
+		// 150 leaves it as at 100, and so does any zoom below 100.
+		int zoomRate = System.Math.Max(1, zoom / 100);
 		int num2 = app.all_ptn[num] / zoomRate;
 		int num3 = app.all_ptn[num + 1] / zoomRate;
 		int num4 = app.all_ptn[num + 2] / zoomRate;

@@ -781,6 +781,7 @@ public partial class gameSystem {
 			a = 255;
 			num -= num2;
 		}
+		this.__setColor(app, a);
 		this.draw_kazu_str_sub(app, num, 1, x, y, size, mode, ofx);
 	}
 	private void menu_bup_draw_sub2(gameSystem.GameLib app, int x, int y, int chr, int mode, int f_hyoujyou, int m_hyoujyou, int gray_flg, int ofs_w, int sin) {

@@ -743,9 +743,9 @@ public partial class gameSystem {
             for (int i = 0; i < app.btl_ply_max; i++) {
                 if (app.btl_chr_alpha[i] != 0) {
                     if ((app.btl_chr_flg[i] & 524288) == 0) {
-                        this.g3d_col_set_chr(app, (int)app.btl_act_que_tbl[0], app.btl_chr_col[(int)app.btl_act_que_tbl[0], 0], app.btl_chr_col[(int)app.btl_act_que_tbl[0], 1], 1f, 1f, 0);
+                        this.g3d_col_set_chr(app, i, app.btl_chr_col[i, 0], app.btl_chr_col[i, 1], app.btl_chr_col[i, 2], 1f, 0);
                     } else {
-                        this.g3d_col_set_chr(app, (int)app.btl_act_que_tbl[0], app.btl_chr_col[(int)app.btl_act_que_tbl[0], 0], app.btl_chr_col[(int)app.btl_act_que_tbl[0], 1], 0f, 1f, 0);
+                        this.g3d_col_set_chr(app, i, app.btl_chr_col[i, 0], app.btl_chr_col[i, 1], app.btl_chr_col[i, 2], 0f, 0);
                     }
                     if ((app.btl_chr_flg[i] & 16777216) == 0) {
                         this.btl_chr_pos_reset(app, i, 1, (float)app.btl_chr_pos[i] * -0.21f, app.btl_chr_scale[i, 0], app.btl_chr_scale[i, 1], app.btl_chr_scale[i, 2]);

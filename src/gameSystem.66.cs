@@ -36,7 +36,7 @@ public partial class gameSystem
 		btl_target_reset( app );
 		hpArea = 5;
 		short targ = -1;
-		zok_ipm = -1;
+		zok_ipm = 0;
 		use_zoku_set( app, selAct, 2 );
 		for( int i = 0; i < app.use_zoku_max; i++ )
 		{

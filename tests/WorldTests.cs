@@ -256,8 +256,8 @@ public class WorldTests
 		Assert.Equal("x", app.menu_one_page_data[0]);
 	}
 
-	// Heal-all: refused at full HP or without a caster, two casts to full, one when SP runs out;
-	// the damage floor takes 15 % of max HP and leaves at least 1.
+	// Heal-all: refused at full HP or without a caster, two casts to full, one when SP runs out,
+	// a knocked-out member passed over; the damage floor takes 15 % of max HP and leaves at least 1.
 	[Fact]
 	public void Heal_rules()
 	{
@@ -298,5 +298,14 @@ public class WorldTests
 		Game.Call(g, "sint_set2", app, app.scr_hensu, 394, 1115, 2);
 		Game.Call(g, "party_dmg", app, -1, 15);
 		Assert.Equal(1, Hp(host, 0));
+		// a knocked-out member at the head of the party is passed over: the caster heals itself
+		app.scr_hensu[269] = 1;
+		app.scr_hensu[270] = 0;
+		Game.Call(g, "sint_set2", app, app.scr_hensu, 395, 1116, 0);
+		Game.Call(g, "sint_set2", app, app.scr_hensu, 394, 1115, max - 6);
+		app.scr_hensu[410] = (short)sp;
+		Assert.Equal(0, (int)Game.Call(g, "hp_auto_heal", app));
+		Assert.Equal(max, Hp(host, 0));
+		Assert.Equal(0, Hp(host, 1));
 	}
 }
