@@ -277,11 +277,11 @@ public partial class gameSystem
 						// sprite.
 						sys_key_req(10, posX, posY, (get_sys_image_size(0, 0) + 40) * keyScale / 100, (get_sys_image_size(0, 1) + 40) * keyScale / 100, 1, 2);
 					}
-					app.cock_draw_alpha = 100;
 					// Modes above 2 draw the remaining items opaque, whatever the fade.
 					if (app.sys_save[28] > 2)
 					{
 						alpha = 100;
+						app.cock_draw_alpha = 100;
 					}
 					if (app.sys_save[70] != 0 && !ad_disable_chk())
 					{

@@ -230,6 +230,7 @@ public partial class gameSystem
 				movesize = (short)(speed = 0);
 
 			code = app.gchr_old_move[num];
+			code_org = code;
 		}
 		app.gchr_spd[num] = (short)speed;
 		app.gchr_move_muki[num] = (sbyte)(code & KEY_DIR_1);

@@ -1335,11 +1335,11 @@ public partial class gameSystem
         }
         for (int i = 0; mini_map_png_data_tbl[i][0] != -1; i++)
         {
-            // The first row with a matching map number wins. Column 1 selects the size from
+            // The first row with a matching map number wins. Column 5 selects the size from
             // mini_map_png_size_tbl, and columns 2 and 3 are the marker origin.
             if (mini_map_png_data_tbl[i][0] == mapNum)
             {
-                int idx = mini_map_png_data_tbl[i][1];
+                int idx = mini_map_png_data_tbl[i][5];
                 app.mini_map_png_px = mini_map_png_data_tbl[i][2];
                 app.mini_map_png_py = mini_map_png_data_tbl[i][3];
                 app.mini_map_png_w = (short)Iget_image_width(shared_data.all_img[1]);
@@ -1623,7 +1623,7 @@ public partial class gameSystem
         1
     },
     new short[]{
-        0,
+        -1,
         0,
         0,
         0,

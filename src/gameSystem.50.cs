@@ -44,7 +44,7 @@ public partial class gameSystem {
 				for (int a = 0; this.mini_map_png_data_tbl[a][0] != -1; a++) {
 					if ((int)this.mini_map_png_data_tbl[a][0] == mapNum) {
 						int b, c, d, e, f, g;
-						int h = (int)this.mini_map_png_data_tbl[a][1];
+						int h = (int)this.mini_map_png_data_tbl[a][5];
 						int i = (int)this.mini_map_png_size_tbl[h];
 						f = (int)this.mini_map_png_data_tbl[a][2];
 						g = (int)this.mini_map_png_data_tbl[a][3];

@@ -6,7 +6,8 @@ public class FieldTests
 	static int PlayerX(Host host) { gameSystem.GameLib app = host.game.gameLibWork; return app.gchr_x[app.plyIdx]; }
 	static int PlayerY(Host host) { gameSystem.GameLib app = host.game.gameLibWork; return app.gchr_y[app.plyIdx]; }
 
-	// New game, a walk by tapping and by the direction keys, a wall, a talk, the exit to map 1.
+	// New game, a walk by tapping (the overlay fades) and by the direction keys, a wall, a talk, the
+	// exit to map 1.
 	[Fact]
 	public void New_game_walks_talks_and_leaves_the_first_map()
 	{
@@ -17,7 +18,10 @@ public class FieldTests
 		Assert.Equal(1024, PlayerY(host));
 
 		host.Tap(512, 416);
-		host.Wait(30);
+		host.Wait(10);
+		// the cockpit overlay fades to its floor while the hero walks
+		Assert.Equal(40, app.cock_draw_alpha);
+		host.Wait(20);
 		Assert.Equal(1088, PlayerX(host));
 		Assert.Equal(1024, PlayerY(host));
 		host.Press(KeyCode.DownArrow, 30);
