@@ -298,7 +298,7 @@ public partial class gameSystem {
 			// The box is the text width plus 32, 40 high and centred horizontally. map_name_pos_y
 			// records its bottom edge.
 			int e = (this.screen_width - g) / 2;
-			int f = this.cock_draw_alpha - 100;
+			int f = app.cock_draw_alpha - 100;
 			this.map_name_pos_y = f + h;
 			this.fillRectRGB(e, f, g, h, -2145378272, -1, 1);
 			int i = 0;

@@ -504,7 +504,6 @@ public partial class gameSystem
 	private int cntPlayMoveStop;
 	private int cntTimeHideScrWindow;
 	private int cobweb_ctrl_cnt;
-	private int cock_draw_alpha;
 	private int code_trophy_num;
 	private int coroutine_make_flg;
 	private int coroutine_pha;
