@@ -986,9 +986,9 @@ public partial class gameSystem
         // Walks from the last live slot toward the front, shifting entries back while idx has the
         // greater btl_act_que_time_cnt, so larger counts sit earlier. The walk stops at now_pos,
         // so idx never lands ahead of its old slot.
-        for (i = app.btl_chr_max - app.btl_chr_death - 1; i > 0; i--)
+        for (i = app.btl_chr_max - app.btl_chr_death - 1; i >= 0; i--)
         {
-            if (app.btl_act_que_time_cnt[idx] > app.btl_act_que_time_cnt[app.btl_act_que_tbl[i - 1]] && i != now_pos)
+            if (i > 0 && app.btl_act_que_time_cnt[idx] > app.btl_act_que_time_cnt[app.btl_act_que_tbl[i - 1]] && i != now_pos)
             {
                 app.btl_act_que_tbl[i] = app.btl_act_que_tbl[i - 1];
             }

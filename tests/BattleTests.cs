@@ -34,6 +34,27 @@ public class BattleRuleTests
 		Assert.InRange(d2, 27, 33);
 	}
 
+	// Re-sorting the fighter at the front with the largest time count keeps it at the front and
+	// every other fighter once.
+	[Fact]
+	public void Queue_resort_keeps_the_front_fighter()
+	{
+		Host host = AtCommand();
+		gameSystem.GameLib app = host.game.gameLibWork;
+		int live = app.btl_chr_max - app.btl_chr_death;
+		Assert.True(live >= 2);
+		short[] before = (short[])app.btl_act_que_tbl.Clone();
+		int idx = before[0];
+		for (int i = 0; i < live; i++) {
+			app.btl_act_que_time_cnt[before[i]] = 10;
+		}
+		app.btl_act_que_time_cnt[idx] = 100;
+		Game.Call(host.game, "btl_que_chr_sort", app, idx);
+		for (int i = 0; i < live; i++) {
+			Assert.Equal(before[i], app.btl_act_que_tbl[i]);
+		}
+	}
+
 	// Experience past the next level gives a level, the rest to go, and the new level's values,
 	// up to the level cap.
 	[Fact]
