@@ -17,8 +17,9 @@ public partial class gameSystem
         {
             app.btl_item_use_cnt = 4;
         }
-        // When the last non-key item (id below 100) is used up, the list is rebuilt. Every later
-        // read of have_item_list[i_idx] in this method sees the rebuilt list.
+        // When the last non-key item (id below 100) is used up, the owned-item list in scr_hensu is
+        // rebuilt. have_item_list is left as it is, so later reads of have_item_list[i_idx] in this
+        // method still see the used item.
         item_add(app, app.have_item_list[i_idx], -1);
         if (item_get(app, app.have_item_list[i_idx]) == 0 && app.have_item_list[i_idx] < (short)100)
         {
