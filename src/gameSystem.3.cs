@@ -1288,8 +1288,8 @@ public partial class gameSystem
 			break;
 		case 100:
 			news_window_release();
-			app.gamPha = 102;
-			goto case 102;
+			app.gamPha = 101;
+			goto case 101;
 		case 101:
 		{
 			clip_enable_flg = false;

@@ -1060,7 +1060,7 @@ public partial class gameSystem {
 				hp_dat = app.scr_hensu[418+i] + app.scr_hensu[554+i] + app.scr_hensu[730+i];
 				app.scr_hensu[410+i] = (short)hp_dat;
 
-				app.scr_hensu[1040+i] &= unchecked((sbyte)0x4000);
+				app.scr_hensu[1040+i] &= 0x4000;
 				app.scr_hensu[800+i] = app.scr_hensu[792+i];
 			}
 		}

@@ -1694,6 +1694,7 @@ public partial class gameSystem
 									{
 										if (app.scr_hensu[800 + slot] > 0)
 										{
+											app.scr_hensu[800 + slot]--;
 											app.cptDrw |= 2;
 											snd_req_sub(app, KEY_DIR_17, 1);
 

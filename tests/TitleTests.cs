@@ -6,7 +6,8 @@ public class TitleTests
 {
 	// Options, the language and the message setting from the title are kept in the system save
 	// and after a fresh start; the terms of use stand before New Game until accepted and their
-	// button opens the terms page; the back key brings the end dialog.
+	// button opens the terms page; the social page is confirmed first; the back key brings the
+	// end dialog.
 	[Fact]
 	public void Title_options_terms_and_end_dialog()
 	{
@@ -52,6 +53,15 @@ public class TitleTests
 		Assert.Equal(1, host.game.gameLibWork.sys_save[199]);
 		host.Wait(30);
 		host.Back();
+		Assert.True(Game.RunUntil(host, () => host.Phase == 7, 300));
+
+		// The social icon shows its confirm page first; the Go button opens the page.
+		host.Wait(30);
+		host.Tap(94, 27);
+		Assert.True(Game.RunUntil(host, () => host.Phase == 101, 100));
+		Assert.Single(Application.OpenedURLs);
+		host.Tap(320, 810);
+		Assert.Equal("http://www.facebook.com/priritec.global", Application.OpenedURLs[1]);
 		Assert.True(Game.RunUntil(host, () => host.Phase == 7, 300));
 
 		host.Wait(30);

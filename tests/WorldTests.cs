@@ -257,7 +257,8 @@ public class WorldTests
 	}
 
 	// Heal-all: refused at full HP or without a caster, two casts to full, one when SP runs out,
-	// a knocked-out member passed over; the damage floor takes 15 % of max HP and leaves at least 1.
+	// a knocked-out member passed over; the damage floor takes 15 % of max HP and leaves at least 1;
+	// the full restore keeps only the float bit.
 	[Fact]
 	public void Heal_rules()
 	{
@@ -307,5 +308,9 @@ public class WorldTests
 		Assert.Equal(0, (int)Game.Call(g, "hp_auto_heal", app));
 		Assert.Equal(max, Hp(host, 0));
 		Assert.Equal(0, Hp(host, 1));
+		// the full restore cures poison and keeps float
+		app.scr_hensu[1040] = 16384 | 512;
+		Game.Call(g, "all_ply_kaifuku", app);
+		Assert.Equal(16384, app.scr_hensu[1040]);
 	}
 }
