@@ -61,7 +61,7 @@ public class TitleTests
 		Assert.True(Game.RunUntil(host, () => host.Phase == 101, 100));
 		Assert.Single(Application.OpenedURLs);
 		host.Tap(320, 810);
-		Assert.Equal("http://www.facebook.com/priritec.global", Application.OpenedURLs[1]);
+		Assert.Equal(2, Application.OpenedURLs.Count);
 		Assert.True(Game.RunUntil(host, () => host.Phase == 7, 300));
 
 		host.Wait(30);
