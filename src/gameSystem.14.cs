@@ -477,10 +477,10 @@ public partial class gameSystem {
 		case 13:
 		case 14:
 			if(app.efe_draw_flg == KEY_DIR_SC_DN) {
-				ii = 255 / app.efe_draw_st_time * app.efe_draw_time;
+				ii = 255 * app.efe_draw_time / app.efe_draw_st_time;
 			} else {
 				jj = app.efe_draw_st_time - app.efe_draw_time;
-				ii = (255 / app.efe_draw_st_time) * jj;
+				ii = (255 * jj) / app.efe_draw_st_time;
 				if(ii > 255) {
 					ii = 255;
 				}
@@ -496,10 +496,10 @@ public partial class gameSystem {
 		case 15:
 		case 16:
 			if(app.efe_draw_flg == KEY_DIR_1) {
-				ii = 255 / app.efe_draw_st_time * app.efe_draw_time;
+				ii = 255 * app.efe_draw_time / app.efe_draw_st_time;
 			} else {
 				jj = app.efe_draw_st_time - app.efe_draw_time;
-				ii = (255 / app.efe_draw_st_time) * jj;
+				ii = (255 * jj) / app.efe_draw_st_time;
 				if(ii > 255) {
 					ii = 255;
 				}
@@ -514,7 +514,7 @@ public partial class gameSystem {
 			break;
 		case 17:
 		case 18:
-			ii = (180 / app.efe_draw_st_time) * (app.efe_draw_st_time - app.efe_draw_time);
+			ii = (180 * (app.efe_draw_st_time - app.efe_draw_time)) / app.efe_draw_st_time;
 			ii = (app.efe_draw_spd * sin_get(ii)) / 65536;
 			if(app.efe_draw_flg == KEY_DIR_3) {
 				shared_data.alpha_mode = 2;

@@ -390,7 +390,7 @@ public partial class gameSystem{
 				if(!gchr_chk_life(app,i))continue;
 				if(flomax == app.flo_idx_max)continue;
 				//保存位置から床の座標情報を取り出す
-				idx = app.flo_start_idx +flo_thk_tbl[app.gchr_think_val[i]][1];
+				idx = (app.flo_start_idx +flo_thk_tbl[app.gchr_think_val[i]][1])*3;
 				if(app.scr_hensu[3737+idx] != app.gchr_x[i] || 
 					app.scr_hensu[3738+idx] != app.gchr_y[i] || 
 					app.scr_hensu[3739+idx] != (short)((app.gchr_spd[i] <<8)|app.gchr_move_muki[i]))return 1;
@@ -427,7 +427,7 @@ public partial class gameSystem{
 				if(!gchr_chk_life(app,i))continue;
 				if(flomax == app.flo_idx_max)continue;
 				//床の座標情報を保存位置から取り出す
-				idx = app.flo_start_idx +flo_thk_tbl[app.gchr_think_val[i]][1];
+				idx = (app.flo_start_idx +flo_thk_tbl[app.gchr_think_val[i]][1])*3;
 				app.scr_hensu[3737+idx] = app.gchr_x[i];
 				app.scr_hensu[3738+idx] = app.gchr_y[i];
 				// Speed goes in the high byte and direction in the low byte; speed 2 with muki 3
@@ -620,7 +620,7 @@ public partial class gameSystem{
 				//位置指定
 				tmpl = flo_thk_tbl[i][4]*USER_KEY_BUTTON_MAX;
 				//保存先から床の位置情報を取得
-				semax = app.flo_start_idx+app.flo_idx_max;
+				semax = (app.flo_start_idx+app.flo_idx_max)*3;
 				end = ((app.scr_hensu[3739+semax])>>8)&0xff;
 				// Saved data counts as absent when x is -1 or the saved speed byte is 0. In that
 				// case the current position is recorded instead, so a floor saved while stopped

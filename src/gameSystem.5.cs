@@ -67,7 +67,7 @@ public partial class gameSystem {
 					// Fills only when a left margin actually exists; w is zero or negative once
 					// the map reaches the screen edge.
 					if (w > 0){
-						_fillRect(0, x, w, 240);
+						_fillRect(0, x, w, 960);
 					}
 				}
 			}

@@ -6,8 +6,8 @@ public class FieldTests
 	static int PlayerX(Host host) { gameSystem.GameLib app = host.game.gameLibWork; return app.gchr_x[app.plyIdx]; }
 	static int PlayerY(Host host) { gameSystem.GameLib app = host.game.gameLibWork; return app.gchr_y[app.plyIdx]; }
 
-	// New game, a walk by tapping (the overlay fades) and by the direction keys, a wall, a talk, the
-	// exit to map 1.
+	// New game, a fade and a flash, a walk by tapping (the overlay fades) and by the direction keys,
+	// a wall, a talk, the exit to map 1 and its blackout when stopped at the left bound.
 	[Fact]
 	public void New_game_walks_talks_and_leaves_the_first_map()
 	{
@@ -16,6 +16,17 @@ public class FieldTests
 		Assert.Equal(0, app.scr_hensu[299]);
 		Assert.Equal(896, PlayerX(host));
 		Assert.Equal(1024, PlayerY(host));
+
+		// effects of 150 frames half run: the fade is half dark, the flash at its peak
+		int[][] half = { new[] { 14, 0, 127 }, new[] { 17, 255, 255 } };
+		foreach (int[] e in half) {
+			Game.Call(host.game, "efe_set", app, e[0], 150, e[1], 0, 0);
+			app.efe_draw_time = 150;
+			int req = Game.Get<int>(host.game, "req_cnt");
+			Game.Call(host.game, "efe_draw_sub", app);
+			Assert.Equal(e[2], (int)(Game.Get<Color[][]>(host.game, "req_col")[req][0].a * 255 + 0.5f));
+			app.efe_draw_flg = 0;
+		}
 
 		host.Tap(512, 416);
 		host.Wait(10);
@@ -42,6 +53,18 @@ public class FieldTests
 		host.Tap(512, 544);
 		Assert.True(Game.RunUntil(host, () => app.scr_hensu[299] == 1 && host.Phase == 13, 200));
 		Assert.Equal(4, app.mapNum);
+
+		// stopped at the map's left bound with a left margin: the margin is black down the screen
+		app.scr_stop_cnt = 1;
+		app.map_rewrite_flg = 0;
+		app.v2_old_scr_x[0] = app.v2_scr_min_x[0];
+		app.v2_scr_ofs_x[0] += 64;
+		int from = Game.Get<int>(host.game, "req_cnt");
+		Game.Call(host.game, "v2_ctrl_draw", app);
+		Vector3[] fill = Game.Get<Vector3[][]>(host.game, "req_vert")[from];
+		Assert.Equal(from + 1, Game.Get<int>(host.game, "req_cnt"));
+		Assert.Equal(64f, fill[2].x - fill[0].x);
+		Assert.Equal(960f, fill[2].y - fill[0].y);
 	}
 
 	// The route search goes round a wall, an exit and a character; a wall tile gives the nearest

@@ -39,7 +39,8 @@ public class SaveJobTests
 	static int PlayerY(gameSystem.GameLib app) { return app.gchr_y[app.plyIdx]; }
 
 	// Save to File 1 from the menu, walk to the town, load File 1 from the menu: back where it
-	// was saved. At the title an empty file is refused; a fresh start continues from file 5.
+	// was saved. At the title an empty file is refused; a fresh start continues from file 5; the
+	// menu's save keeps two moving floors apart.
 	[Fact]
 	public void Save_load_refused_empty_slot_and_continue()
 	{
@@ -117,5 +118,20 @@ public class SaveJobTests
 		Assert.Equal(0, app.scr_hensu[299]);
 		Assert.Equal(1088, PlayerX(app));
 		Assert.Equal(1024, PlayerY(app));
+
+		// the menu's save of two moving floors keeps each floor's x, y and speed apart
+		app.eveChrCnt = 4;
+		app.flo_start_idx = 0;
+		app.flo_idx_max = 2;
+		app.scr_hensu[3736] = 0;
+		for (int i = 2; i < 4; i++) {
+			app.gchr_move_type[i] = 5;
+			app.gchr_flg[i] = 1;
+			app.gchr_think_val[i] = (short)(i + 1);
+			app.gchr_y[i] = (short)(128 * i);
+		}
+		Game.Call(host.game, "sp_chr_save", app, 0, 0);
+		Assert.Equal(256, app.scr_hensu[3738]);
+		Assert.Equal(0, (int)Game.Call(host.game, "sp_chr_save_chk", app));
 	}
 }
