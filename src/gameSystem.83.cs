@@ -450,6 +450,7 @@ public partial class gameSystem{
 	void	monster_set(GameLib app, int tbl_idx, int spc=0)
 	{
 		int idx;
+		int emy_idx;
 		int mon_no;
 		if(app.monster_all_data == null) return;
 				int	mem_cnt;
@@ -486,7 +487,7 @@ public partial class gameSystem{
 					use_mon_grp_tbl = app.now_monster_group_tbl;
 					use_mon_cnt = 4;
 				}
-				idx=0;
+				emy_idx=0;
 				for(idx2=0; idx2<use_mon_cnt; idx2++) {
 
 					mon_no =  use_mon_grp_tbl[idx2]; 
@@ -495,7 +496,7 @@ public partial class gameSystem{
 					if(z_mon_flg != 0 || tbl_idx == -1) {
 						btl_emy_ptr_tbl = app.zukan_monster_dat_tbl;
 					} else {
-						btl_emy_ptr_tbl = app.monster_dat_tbl[idx]; 
+						btl_emy_ptr_tbl = app.monster_dat_tbl[emy_idx]; 
 					}
 					if(spc == 0){
 						for(num=0;num<=5;num++) {
@@ -507,9 +508,9 @@ public partial class gameSystem{
 					if(just_mon_flg == 0)
 					{ 
 						if(tbl_idx != -1 && (tbl_idx & 0x8000) != 0) {
-							app.btl_emy_lv[idx] = monster_dat_tbl2[mon_no][3];
+							app.btl_emy_lv[emy_idx] = monster_dat_tbl2[mon_no][3];
 						} else {
-							app.btl_emy_lv[idx] = (short)monster_lv_hosei(app,monster_dat_tbl2[mon_no][3]);
+							app.btl_emy_lv[emy_idx] = (short)monster_lv_hosei(app,monster_dat_tbl2[mon_no][3]);
 						}
 					}
 					if(spc != 0){
@@ -568,7 +569,7 @@ public partial class gameSystem{
 
 					}
 					}
-					idx++;
+					emy_idx++;
 				}
 	}
 	private void	btl_msg_set(GameLib app, int sp_idx, int time)

@@ -49,8 +49,12 @@ public partial class gameSystem
         }
     };
 
-    // backdrop layouts (bt_map_kousei_dat rows) of each battle field
+    // backdrop layouts (bt_map_kousei_dat rows) of each battle field, up to field 5 (scr_flg[37])
     sbyte[][] bt_map_kousei_dat_sub = {
+        new sbyte[] { 0 },
+        new sbyte[] { 0 },
+        new sbyte[] { 0 },
+        new sbyte[] { 0 },
         new sbyte[] { 0 },
         new sbyte[] { 0 }
     };

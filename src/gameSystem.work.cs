@@ -154,8 +154,15 @@ public partial class gameSystem
 	};
 	// growth-board items each battle group may drop; none
 	private int[][] board_drop_mon_tbl = { };
-	// light colour (r, g, b, a) on the fighters of each battle field
+	// light colour (r, g, b, a) on the fighters of each battle field, up to field 8 (scr_flg[37])
 	private float[][] btl_chr_amb_light_col_tbl = {
+		new float[] { 1f, 1f, 1f, 1f },
+		new float[] { 1f, 1f, 1f, 1f },
+		new float[] { 1f, 1f, 1f, 1f },
+		new float[] { 1f, 1f, 1f, 1f },
+		new float[] { 1f, 1f, 1f, 1f },
+		new float[] { 1f, 1f, 1f, 1f },
+		new float[] { 1f, 1f, 1f, 1f },
 		new float[] { 1f, 1f, 1f, 1f },
 		new float[] { 1f, 1f, 1f, 1f }
 	};

@@ -123,7 +123,7 @@ public class BattleJobTests
 	}
 
 	// An encounter won with an attack and a skill (experience, gold, a level), one fled, one
-	// lost: game over, the retry, and the title.
+	// lost: game over, the retry, and the title; a battle with two monsters.
 	[Fact]
 	public void Win_flee_lose_retry()
 	{
@@ -199,6 +199,19 @@ public class BattleJobTests
 		host.Wait(100);
 		GameOverChoice(host, 525);
 		Assert.True(Game.RunUntil(host, () => host.Phase == 7, 300));
+
+		// A group of two on the world map while scr_flg[37] forces field 5: both monsters are made.
+		host = Game.Field();
+		app = host.game.gameLibWork;
+		short[] grp = Game.Get<short[][]>(host.game, "monster_group_tbl")[0];
+		grp[4] = grp[5] = 2;
+		app.scr_flg[37] = 1;
+		app.scr_hensu[317] = 0;
+		app.gamPha = 32;
+		UntilCommand(host);
+		Assert.Equal(5, app.keep_btl_field);
+		Assert.Equal(app.btl_ply_max + 2, app.btl_chr_max);
+		Assert.Equal(Game.Get<short[][]>(host.game, "monster_dat_tbl2")[app.now_monster_group_tbl[1]][0], app.monster_dat_tbl[1][0]);
 	}
 
 	// Items and the guard in battle: in the sparring partner's battle Bea's Potion heals Alan (hurt
