@@ -732,9 +732,9 @@ public partial class gameSystem
 				break;
 				
 			case LayoutItem.TYPE_STR:
-				col = getRGBColorCalc(col, rgb);
-				cols = getRGBColorCalc(cols, rgb);
-				drawLayoutStr(app, li, lir, ref rect, sca, col, cols, dtype);
+				// The item's own colours stand in for the defaults before rgb scales them; col and
+				// cols stay as given for the items after it.
+				drawLayoutStr(app, li, lir, ref rect, sca, getRGBColorCalc(( col != 0xffffff )? col : li.col, rgb), getRGBColorCalc(( cols != 0 ) ? cols : li.cols, rgb), dtype);
 				break;
 				
 			case LayoutItem.TYPE_WIN:

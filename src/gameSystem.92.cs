@@ -273,7 +273,7 @@ byte[] buf = new byte[len];
 		int e=0;
 		try {
 			ofs = new System.IO.FileStream(mem_path + filename,
-				System.IO.FileMode.OpenOrCreate,
+				System.IO.FileMode.Create,
 				System.IO.FileAccess.Write);
 
 			ofs.Write(buf,0,len);
@@ -361,7 +361,7 @@ private int setRecord(GameLib app, int num, sbyte[] data, int len) {
 		int e = 0;
 		try {
 			ofs = new System.IO.FileStream(mem_path + filename,
-				System.IO.FileMode.OpenOrCreate,
+				System.IO.FileMode.Create,
 				System.IO.FileAccess.Write);
 
 

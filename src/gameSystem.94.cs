@@ -1155,6 +1155,8 @@ public partial class gameSystem{
 		if( len > loadBuff.Length ){
 			len = loadBuff.Length;
 		}
+		// A file cut short reads as zeros past its end.
+		System.Array.Resize(ref loadBuff, KEY_DIR_2);
 		Buffer.BlockCopy(loadBuff, 0, game_center_save, 0, 8);
 		Buffer.BlockCopy(loadBuff, 8, game_center_save_trans, 0, 8);
 

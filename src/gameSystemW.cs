@@ -292,7 +292,7 @@ public partial class gameSystem
 	private int[] flick_start_y = new int[4];
 	private int[] flick_time = new int[4];
 
-	private static string[] ama_key = new string[12];
+	private static string[] ama_key = new string[13];
 
 	bool Input_GetButton(int no)
 	{

@@ -10,4 +10,20 @@ public class BootTests
 		string text = host.ScreenText();
 		Assert.Contains("New Game", text);
 	}
+
+	// A Game Center file cut short (the app killed while saving) is read as far as it goes, and
+	// a float rectangle is drawn as its four lines.
+	[Fact]
+	public void Short_game_center_file_and_float_rectangle()
+	{
+		string save = Game.NewSaveFolder();
+		System.IO.Directory.CreateDirectory(save);
+		System.IO.File.WriteAllBytes(System.IO.Path.Combine(save, "gc_save"), new byte[] { 1, 2, 3, 4, 5 });
+		Host host = Game.AtTitle(save);
+		Assert.Equal(new sbyte[] { 1, 2, 3, 4, 5, 0, 0, 0 }, Game.Get<sbyte[]>(host.game, "game_center_save"));
+
+		int reqs = Game.Get<int>(host.game, "req_cnt");
+		typeof(gameSystem).GetMethod("drawRect", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new[] { typeof(float), typeof(float), typeof(float), typeof(float) }, null).Invoke(host.game, new object[] { 10f, 20f, 30f, 40f });
+		Assert.Equal(reqs + 4, Game.Get<int>(host.game, "req_cnt"));
+	}
 }

@@ -266,6 +266,28 @@ public class EventTests
 		Assert.Equal(next, app.scr_hensu[1703]);
 	}
 
+	// The point button of the shop (drawLayoutItem): a string item keeps its own colour when the
+	// default is passed, and the given colour is scaled once for each string item.
+	[Fact]
+	public void Shop_button_text_colours()
+	{
+		Host host = Game.AtTitle();
+		gameSystem.GameLib app = host.game.gameLibWork;
+		object sd = Game.Get<object>(host.game, "shared_data");
+		Func<int> now_col = () => (int)sd.GetType().GetField("now_col").GetValue(sd) & 0xffffff;
+		Array button = Game.Get<Array[]>(host.game, "layoutItemButtonKakinPointShop")[0];
+		object str = button.GetValue(2);
+		str.GetType().GetField("col").SetValue(str, 0x00ff00);
+		Game.Call(host.game, "drawLayoutItem", app, button, true, 100, 100, 100, 0xffffff, 0, 0);
+		Assert.Equal(0x00ff00, now_col());
+		Array two = Array.CreateInstance(str.GetType(), 3);
+		two.SetValue(button.GetValue(0), 0);
+		two.SetValue(str, 1);
+		two.SetValue(str, 2);
+		Game.Call(host.game, "drawLayoutItem", app, two, true, 100, 100, 50, 0x808080, 0, 0);
+		Assert.Equal(0x404040, now_col());
+	}
+
 	// shop_menu_make (22.cs): buy list from item_shop_tbl bit 0 with item_price_tbl; sell list
 	// from the bag at half price. hen_gold_add (20.cs) moves gold within 0..99999999.
 	[Fact]

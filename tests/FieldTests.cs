@@ -39,6 +39,13 @@ public class FieldTests
 		host.Wait(10);
 		Assert.Equal(1088, PlayerX(host));
 		Assert.Equal(1088, PlayerY(host));
+		// On a pad (Android) the buttons go by name, up to 12 as on the keyboard.
+		Application.platform = RuntimePlatform.Android;
+		try {
+			Assert.False((bool)Game.Call(host.game, "Input_GetButton", 12));
+		} finally {
+			Application.platform = RuntimePlatform.WindowsPlayer;
+		}
 
 		host.Tap(256, 96);
 		host.Wait(90);

@@ -30,6 +30,9 @@ public class SaveTests
 		Assert.Equal(flags[1000], app.scr_flg[1000]);
 		Assert.Equal(flags[6998], app.scr_flg[6998]);
 		Assert.Equal(1, app.scr_hensu[284]);
+		// A shorter record written over it leaves none of its old bytes behind.
+		Game.Call(host.game, "data_idx_save", app, new sbyte[4], 3, 0, 4);
+		Assert.Equal(4, (int)Game.Call(host.game, "data_idx_load", app, new sbyte[40000], 3, 40000));
 	}
 }
 

@@ -688,6 +688,7 @@ using Object = UnityEngine.Object;
 				int out_size;
 				byte[] dat_ptr = sysFile.fread_buff(name, out out_size, japan);
 				tex_tbl[no].LoadImage(dat_ptr);
+				cobj_tex_del_flg[no] = false;
 				ret_no = no;
 			}
 			catch (Exception e)
