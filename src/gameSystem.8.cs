@@ -97,7 +97,7 @@ public partial class gameSystem
 			ret = 1;
 		}
 
-		return 0;
+		return ret;
 	}
 
 	/// <summary>

@@ -767,7 +767,12 @@ public partial class gameSystem
 		int num3 = this.monster_group_get(app, num, num2);
 		if (num3 >= 0 || app.scr_flg[gameSystem.KEY_DIR_23] == 1)
 		{
-			// num3 is a group from map_emy_data and must index inside the pair table.
+			// num3 is a group from map_emy_data and must index inside the pair table; on the ship
+			// a cell without one takes the sea group.
+			if (num3 < 0)
+			{
+				num3 = this.sea_monster_group_get(app, num, num2);
+			}
 			sbyte num4 = array[num3 * 2];
 			result = (int)num4;
 			app.emy_takara_num = (int)array[num3 * 2 + 1];
@@ -898,7 +903,11 @@ public partial class gameSystem
 		if (num3 >= 0 || app.scr_flg[gameSystem.KEY_DIR_23] == 1)
 		{
 			// Same pairs and drop-off as the treasure version, but the group comes straight from
-			// map_emy_data.
+			// map_emy_data (on the ship, the sea group where it has none).
+			if (num3 < 0)
+			{
+				num3 = this.sea_monster_group_get(app, num, num2);
+			}
 			sbyte num4 = array[num3 * 2];
 			result = (int)num4;
 			app.emy_iwa_num = (int)array[num3 * 2 + 1];

@@ -889,7 +889,7 @@ public partial class gameSystem
 			else if (mode != 99)
 			{
 				app.worp_ret = -1;
-				if (mode == 0 || (((int)app.map_data[num19][num20] & 4095 & 8192) != 0))
+				if (mode == 0 || (((int)app.map_data[num19][num20] & 8192) != 0))
 				{
 					int num26 = this.gctrl_chr_idx_search(app, num, (short)num17, (short)num18, 128 | num2 | mode);
 					if (num26 != -1)

@@ -32,6 +32,13 @@ public class BattleRuleTests
 		app.btl_chr_pos[0] = 1;
 		int d2 = (int)Game.Call(host.game, "btl_damage_get", app, 0, 1, 0);
 		Assert.InRange(d2, 27, 33);
+		// treasure and rock placement on the ship, the hero's cell without a group: the sea
+		// group's pair (2, 1)
+		app.scr_flg[37] = 1;
+		Assert.InRange((int)Game.Call(host.game, "haichi_kibako_idx", app), 0, 2);
+		Assert.InRange((int)Game.Call(host.game, "haichi_iwa_idx", app), 0, 2);
+		Assert.Equal(1, app.emy_takara_num);
+		Assert.Equal(1, app.emy_iwa_num);
 	}
 
 	// Re-sorting the fighter at the front with the largest time count keeps it at the front and

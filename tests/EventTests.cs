@@ -86,6 +86,13 @@ public class EventTests
 		host.Wait(90);
 		Assert.Equal("Hello, traveler.", app.scr_msg[0]);
 		Close(host);
+		// a move of the character: up 8 on the spot, then down 8; the second step waits for the first
+		Game.Call(host.game, "_code_drawString", app, "%m3(za8,zs1)+(za-8,zs-1)", 0, 0, 0, 0, 0, 65534, 0, 0, 0);
+		host.Wait(5);
+		Assert.True(app.gchr_z[3] > 0 && app.gchr_add_z[3] > 0, "still rising: " + app.gchr_add_z[3]);
+		host.Wait(20);
+		Assert.Equal(-1, (int)Game.Call(host.game, "move_chr_chk", app, 3));
+		Assert.Equal(0, app.gchr_z[3]);
 		host.Tap(512, 544);
 		Assert.True(Game.RunUntil(host, () => app.scr_hensu[299] == 1 && host.Phase == 13, 200));
 		host.Wait(10);

@@ -75,7 +75,7 @@ public class FieldTests
 	}
 
 	// The route search goes round a wall, an exit and a character; a wall tile gives the nearest
-	// reachable tile, negated.
+	// reachable tile, negated. Then that character's talk check and its carry to the hero.
 	[Fact]
 	public void Route_search_goes_round_walls()
 	{
@@ -113,6 +113,19 @@ public class FieldTests
 		host.Wait(100);
 		Assert.Equal(960, PlayerX(host));
 		Assert.Equal(768, PlayerY(host));
+
+		// that character's talk check to its left, the hero's tile carrying the character flag
+		// 8192: the character search finds the hero
+		gameSystem.GameLib app = game.gameLibWork;
+		app.map_data[15][12] |= 8192;
+		Assert.Equal(0, (int)Game.Call(game, "talk_chk", app, 3, app.gchr_x[3], app.gchr_y[3], (sbyte)2, 1));
+		// carried to the hero from 12 tiles to the right, its step down rounding to 0: it arrives
+		app.gchr_x[3] = app.gchr_object_x[3] = 1728;
+		Game.Call(game, "ply_act_init", app, 3, 3);
+		for (int i = 0; i < 100 && app.ply_act_flg == 3; i++) {
+			Game.Call(game, "ply_act_go", app, 3);
+		}
+		Assert.Equal(-1, app.ply_act_flg);
 	}
 
 	// The new game sets the party, its values from the growth tables, the gold and the difficulty.
