@@ -125,7 +125,9 @@ public partial class gameSystem
 	};
 	// monster level of each encounter area (map_emy_data value)
 	private short[] map_monster_lv_tbl = { 1, 3 };
-	private int[] ply_next_lv2;
+	// experience to the next step from the level cap (98) on, by hundred levels past 99; the
+	// last ply_next_lv entry, as exp_dat_set adds there
+	private int[] ply_next_lv2 = { 19000 };
 	// monster level percent by difficulty (scr_flg[140] 0..2)
 	private int[] slv_late = { 100, 100, 150 };
 	// percent bonuses of each equipped item 100.. (row = item - 100), 8 stats; the Club: VIT +10
@@ -221,7 +223,7 @@ public partial class gameSystem
 				return;
 			}
 		}
-		else if ((int)app.scr_hensu[738 + idx] < 98)
+		else
 		{
 			int num2 = ((int)app.scr_hensu[738 + idx] - 99) / 100;
 			if (num2 < 0)
@@ -1151,14 +1153,15 @@ public partial class gameSystem
 		int num5 = col2 >> 8 & 255;
 		int num6 = col2 & 255;
 		int num7 = y1 + sy;
-		// Band height is sy / dankai, at least 1: sy 100 and dankai 10 give 10-pixel bands.
+		// Band height is sy / dankai, at least 1: sy 100 and dankai 10 give 10-pixel bands, the
+		// last at offset 90. A one-row rectangle has no colour span (sy - 1) and draws nothing.
 		int num8 = sy / dankai;
 		if (num8 < 1)
 		{
 			num8 = 1;
 		}
 		int num9 = 0;
-		while (y1 < num7 - num8)
+		while (y1 <= num7 - num8 && sy > 1)
 		{
 			// Colour steps by offset / (sy - 1); the band at offset 50 of 100 gets col + (col2 -
 			// col) * 50 / 99.

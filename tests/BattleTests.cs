@@ -89,6 +89,9 @@ public class BattleRuleTests
 		app.scr_hensu[738] = 98;
 		Game.Call(host.game, "lvup_dat_set", app, 0, 1);
 		Assert.Equal(824, (int)Game.Call(host.game, "chr_para_get", app, 0, 8));
+		// set to the cap, the next target is set too
+		Game.Call(host.game, "lvup_dat_set", app, 0, 2);
+		Assert.Equal(19000, (app.scr_hensu[746] & 0xffff) | (app.scr_hensu[747] << 16));
 	}
 
 	// Fleeing: a fast party gets away; a slow one against fast enemies is cut off.

@@ -11,8 +11,8 @@ public class BootTests
 		Assert.Contains("New Game", text);
 	}
 
-	// A Game Center file cut short (the app killed while saving) is read as far as it goes, and
-	// a float rectangle is drawn as its four lines.
+	// A Game Center file cut short (the app killed while saving) is read as far as it goes, a
+	// float rectangle is drawn as its four lines and a gradient in all its bands.
 	[Fact]
 	public void Short_game_center_file_and_float_rectangle()
 	{
@@ -25,5 +25,8 @@ public class BootTests
 		int reqs = Game.Get<int>(host.game, "req_cnt");
 		typeof(gameSystem).GetMethod("drawRect", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new[] { typeof(float), typeof(float), typeof(float), typeof(float) }, null).Invoke(host.game, new object[] { 10f, 20f, 30f, 40f });
 		Assert.Equal(reqs + 4, Game.Get<int>(host.game, "req_cnt"));
+		// a gradient 100 high in 10 steps is ten bands, down to the bottom edge
+		Game.Call(host.game, "fillRectGradationY", host.game.gameLibWork, 0, 100, 50, 100, 16711680, 255, 10);
+		Assert.Equal(reqs + 14, Game.Get<int>(host.game, "req_cnt"));
 	}
 }
