@@ -366,7 +366,7 @@ public partial class gameSystem
 		div = (angle_max - fast_angle) / 20f;
 		
 		angle = fast_angle;
-		for (i = 0; angle <= angle_max; )
+		for (i = 0; i <= 20 && angle <= angle_max; )
 		{
 			angle2 = angle + div;
 			if (angle2 > angle_max)

@@ -1004,8 +1004,10 @@ public partial class gameSystem
 			}
 		}
 		else {
-			x += (int)draw_ofx;
-			y += (int)draw_ofy;
+			if(x != -1 || y != -1 || szx != -1 || szy != -1) {		// all -1 releases the key: not shifted
+				x += (int)draw_ofx;
+				y += (int)draw_ofy;
+			}
 			x1 = x; y1 = y;
 			loop_s = key_dir;
 			loop_e = key_dir+1;

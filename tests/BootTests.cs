@@ -12,7 +12,8 @@ public class BootTests
 	}
 
 	// A Game Center file cut short (the app killed while saving) is read as far as it goes, a
-	// float rectangle is drawn as its four lines and a gradient in all its bands.
+	// float rectangle is drawn as its four lines, a gradient in all its bands, and an empty fan
+	// gauge (start = end angle) ends.
 	[Fact]
 	public void Short_game_center_file_and_float_rectangle()
 	{
@@ -28,5 +29,7 @@ public class BootTests
 		// a gradient 100 high in 10 steps is ten bands, down to the bottom edge
 		Game.Call(host.game, "fillRectGradationY", host.game.gameLibWork, 0, 100, 50, 100, 16711680, 255, 10);
 		Assert.Equal(reqs + 14, Game.Get<int>(host.game, "req_cnt"));
+		Game.Call(host.game, "fillCirclePoly2", 40, 40, 320, 480, 0, 0xFF0000, 0x0000FF, 90f, 90f, 1);
+		Assert.Equal(reqs + 14 + 21, Game.Get<int>(host.game, "req_cnt"));
 	}
 }

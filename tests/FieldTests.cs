@@ -46,6 +46,13 @@ public class FieldTests
 		} finally {
 			Application.platform = RuntimePlatform.WindowsPlayer;
 		}
+		// On a tall screen (draw offset 0, 88) a key is placed 88 lower, and all -1 releases it.
+		Game.Call(host.game, "set_draw_ofs", 0f, 88f);
+		Game.Call(host.game, "sys_key_req", 40, 100, 100, 80, 80, 0, 0);
+		Assert.Equal(188L, gameSystem.sys_button_key[40, 1]);
+		Game.Call(host.game, "sys_key_req", 40, -1, -1, -1, -1, 0, 0);
+		Game.Call(host.game, "set_draw_ofs", 0f, 0f);
+		Assert.Equal(-1L, gameSystem.sys_button_key[40, 1]);
 
 		host.Tap(256, 96);
 		host.Wait(90);
