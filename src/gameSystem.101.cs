@@ -218,7 +218,11 @@ public partial class gameSystem
             {
                 this.sys_menu_csr_select_idx = (num19 = this.check_key_dim_tbl[this.check_dim_key_csr_x][this.check_dim_key_csr_y]);
                 // Simulates a press at the stored top-left corner of the button under the cursor.
-                this.sys_key_chk((int)gameSystem.sys_button_key[num19, 0], (int)gameSystem.sys_button_key[num19, 1], 1);
+                // An empty (-1) cell, left under the cursor when the grid shrank, presses nothing.
+                if (num19 != -1)
+                {
+                    this.sys_key_chk((int)gameSystem.sys_button_key[num19, 0], (int)gameSystem.sys_button_key[num19, 1], 1);
+                }
             }
             else
             {
@@ -238,7 +242,7 @@ public partial class gameSystem
         {
             this.sys_key_flg = 0;
             this.sys_menu_csr_select = 0;
-            if (num != 0)
+            if (num != 0 && this.sys_menu_csr_select_idx != -1)
             {
                 this.sys_key_chk((int)gameSystem.sys_button_key[this.sys_menu_csr_select_idx, 0], (int)gameSystem.sys_button_key[this.sys_menu_csr_select_idx, 1], 2);
             }
@@ -539,6 +543,11 @@ public partial class gameSystem
         {
             // Column wrap uses the fixed width of 10, not check_key_dim_x_max.
             this.check_dim_key_csr_x += 10;
+        }
+        // Moving right past the last of the 10 columns goes to column 0.
+        while (this.check_dim_key_csr_x >= 10)
+        {
+            this.check_dim_key_csr_x = 0;
         }
         int num3;
         int num5;

@@ -97,4 +97,29 @@ public class TitleTests
 		Assert.Equal(2, sys_save[6]);
 		Assert.Equal(4, sys_save[28]);
 	}
+
+	// The pad cursor on the title's grid: moving right from the last column of a full row of ten
+	// wraps to column 0, and a confirm press and release on an empty cell (a grid that shrank under
+	// the cursor) press nothing.
+	[Fact]
+	public void Pad_cursor_wraps_a_full_row_and_presses_no_empty_cell()
+	{
+		Host host = Game.AtTitle();
+		System.Action<string, int> set = (name, v) => typeof(gameSystem).GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(host.game, v);
+		int[][] tbl = Game.Get<int[][]>(host.game, "check_key_dim_tbl");
+		for (int x = 0; x < 10; x++) {
+			tbl[x][0] = 10;
+		}
+		set("check_dim_key_csr_x", 9);
+		Game.Call(host.game, "dim_key_csr_move", 1, 0);
+		Assert.Equal(0, Game.Get<int>(host.game, "check_dim_key_csr_x"));
+
+		// The next frame builds the title's row again: four buttons, then empty cells.
+		set("check_dim_key_csr_x", 5);
+		set("sys_menu_csr_select", 1);
+		host.Frame();
+		set("sys_menu_csr_select", -1);
+		host.Frame();
+		Assert.Equal(7, host.Phase);
+	}
 }
