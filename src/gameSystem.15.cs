@@ -1875,6 +1875,15 @@ void	calc_eve_field_map_tbl(GameLib app, int idx, ref int itemMax, ref int [] pa
 				eve_field_map_tbl[mapNum][i][j] = (short)data;
 			}
 			j++;
+			// A variable or item condition keeps its compare value in the next word.
+			if((data & 0x4e00) != 0) {
+				idx += 2;
+				item_no = getScrShortData(app, idx);
+				if(mapNum != -1) {
+					eve_field_map_tbl[mapNum][i][j] = (short)item_no;
+				}
+				j++;
+			}
 		}
 	}
 

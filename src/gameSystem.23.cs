@@ -199,8 +199,7 @@ public partial class gameSystem
                     app.kaiwa_time = 0;
                     // The three-digit value is divided by 10 and capped at KEY_DIR_16. For
                     // example, "150" gives 15.
-                    app.kaiwa_time_add = (sbyte) int.Parse(this.sjis_to_unicode(app.scr_data, app.scr_msg_idx + 1, 3));
-                    app.kaiwa_time_add /= 10;
+                    app.kaiwa_time_add = (sbyte) (int.Parse(this.sjis_to_unicode(app.scr_data, app.scr_msg_idx + 1, 3)) / 10);
                     if (app.kaiwa_time_add > KEY_DIR_16)
                       app.kaiwa_time_add = KEY_DIR_16;
                     app.scr_msg_idx += 4;

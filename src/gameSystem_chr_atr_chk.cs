@@ -1113,7 +1113,7 @@ public partial class gameSystem
 			}
 			// No bounds check is done here, so every corner must lie on the map.
 			int num5 = (int)app.map_data[i2 / 64][i3 / 64] & 4095;
-			if ((num5 >= (int)app.atrWlk[21] && num5 <= (int)app.atrWlk[7]) || ((int)app.atrWlk[7] == 0 && num5 >= (int)app.atrWlk[21] && num5 <= (int)app.atrWlk[3]))
+			if ((num5 >= (int)app.atrWlk[21] && num5 <= (int)app.atrWlk[7]) || ((int)app.atrWlk[7] == 0 && num5 >= (int)app.atrWlk[21] && num5 <= (int)app.atrWlk[5]))
 			{
 				if (num5 <= (int)app.atrWlk[3])
 				{

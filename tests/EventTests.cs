@@ -223,6 +223,34 @@ public class EventTests
 		Assert.Equal(1024, app.gchr_y[app.plyIdx]);
 	}
 
+	// A message's wait code \T150 sets the talk timer step to 15. A field event table (15.cs)
+	// keeps a variable condition's compare value of 512 or more as its own word for chk_event.
+	[Fact]
+	public void Wait_code_and_field_event_conditions()
+	{
+		Host host = Game.Field();
+		gameSystem game = host.game;
+		gameSystem.GameLib app = game.gameLibWork;
+		byte[] msg = { 92, 84, 49, 53, 48, 72, 105, 255, 252 };
+		for (int i = 0; i < msg.Length; i++) {
+			app.scr_data[100100 + i] = (sbyte)msg[i];
+		}
+		app.scr_msg_idx = 100100;
+		Game.Call(game, "scr_go_sub", app, 1);
+		Assert.Equal(15, app.kaiwa_time_add);
+		// event 1 if variable 5 >= 1000, else event 2
+		int[] tbl = { 1, 0x0200, 5, 1000, 0xA5A5, 2, 0xA5A5, 0xFCFF };
+		for (int i = 0; i < tbl.Length; i++) {
+			app.scr_data[100000 + i * 2] = (sbyte)tbl[i];
+			app.scr_data[100001 + i * 2] = (sbyte)(tbl[i] >> 8);
+		}
+		Game.Call(game, "make_eve_field_map_tbl", app, 100000);
+		app.scr_hensu[5] = 1000;
+		Assert.Equal(1, (short)Game.Call(game, "chk_event", app, 4, 0));
+		app.scr_hensu[5] = 999;
+		Assert.Equal(2, (short)Game.Call(game, "chk_event", app, 4, 0));
+	}
+
 	// item_chk (14.cs): mode 1 adds item_chk_cnt up to 99 and lists the item; mode 0 takes it
 	// away and drops it from the list at 0; modes 2 and 3 only check.
 	[Fact]

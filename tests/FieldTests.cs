@@ -133,6 +133,14 @@ public class FieldTests
 			Game.Call(game, "ply_act_go", app, 3);
 		}
 		Assert.Equal(-1, app.ply_act_flg);
+
+		// on a map without band 7, the hero's tile a stair (band 5): flag 1 reports the stairs
+		app.atrWlk[21] = 1;
+		app.atrWlk[3] = 2;
+		app.atrWlk[5] = 3;
+		app.atrWlk[7] = 0;
+		app.map_data[15][12] = 3;
+		Assert.Equal(1, (int)Game.Call(game, "map_floor_chk", app, (int)app.plyIdx, 960, 768, 0, 1));
 	}
 
 	// The new game sets the party, its values from the growth tables, the gold and the difficulty.
