@@ -101,7 +101,7 @@ public partial class gameSystem
         }
         for (idx = 0; idx < 3; idx++)
         {
-            if (chr_soubi_wep_tbl[chr][idx] == type)
+            if (chr_soubi_wep_tbl[app.scr_hensu[3394 + chr]][idx] == type)
             {
                 break;
             }

@@ -1026,6 +1026,12 @@ public partial class gameSystem
                         app.show_chr = (sbyte)idx;
                         action = 2;
                     }
+                    // The focus goes to the slot list. Key 8 to the top icons leaves selEqu at 0, no
+                    // slot, so the list then starts at slot 3 as key 8 from the top icons does.
+                    if (app.selEqu < 3)
+                    {
+                        app.selEqu = 3;
+                    }
                     app.selOptSta = 1;
                     app.selUse = 0;
                 }

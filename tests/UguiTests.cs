@@ -61,7 +61,9 @@ public class UguiTests
 	}
 
 	// Equipping moves the item from the bag to the slot and adds its attack; emptying the slot
-	// gives it back. An item the slot can't hold is never listed.
+	// gives it back. An item the slot can't hold is never listed. Carl's weapon column is found
+	// in his job's row. On the equip screen, key 8 to the top icons, a tap on the shown
+	// member's portrait and confirm open slot 3.
 	[Fact]
 	public void Equip_moves_the_item_and_its_attack()
 	{
@@ -83,6 +85,16 @@ public class UguiTests
 		Assert.Equal(-1, app.scr_hensu[514]);
 		Assert.Equal(1, (int)Game.Call(game, "item_get", app, 100));
 		Assert.Equal(atk, game.GetParam(app, 0)[5]);
+		Assert.Equal(0, (int)Game.Call(game, "get_wep_type_tbl_idx", app, 2, -1));
+
+		Game.Call(game, "skill_soubi_chk", app, 0);
+		app.selOptSta = 0;
+		foreach (long key in new long[] { 8, 0x1000000, 1024 }) {
+			app.joyTrg = key;
+			Game.Call(game, "menu_skill_soubi_ctrl", app);
+		}
+		Assert.Equal(3, app.selEqu);
+		Assert.Equal(1, app.selUse);
 	}
 
 	// The growth-board save block holds every board and reads back the same boards.
