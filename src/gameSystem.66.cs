@@ -889,6 +889,10 @@ public partial class gameSystem
 					for ( int j = 0; j < heel_skill_tbl[ i ].Length; j++ )
 					{
 						itm = have_item_list_idx_get( app, heel_skill_tbl[ i ][ j ] );
+						if ( itm != -1 )
+						{
+							break;
+						}
 					}
 					if ( itm == -1 && heel_skill_tbl[ i ][ 0 ] != -1 )
 					{

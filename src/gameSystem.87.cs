@@ -752,6 +752,9 @@ public partial class gameSystem
 			{
 				if (app.fuiuchi_flg)
 				{
+					// Opens the ambush window, zero on a retry, and puts roll inside it so the
+					// earlier ambush repeats.
+					fuiuchi_per = 2;
 					roll = sensei_per + 1;
 				}
 			}

@@ -1364,6 +1364,21 @@ public partial class gameSystem
 															stat_add_set(app, slot, 0, add_val, 1);
 															skip++;
 														}
+
+														// Effect 77 also raises EN.
+														if (effect_no == 77)
+														{
+															if (get_stat(app, slot, 1, 0) < stat_max &&
+																get_stat(app, slot, 1, 2) < stat_max)
+															{
+																stat_add_set(app, slot, 1, en_add, 1);
+																skip += 10;
+															}
+															else if (get_stat(app, slot, 1, 2) >= stat_max)
+															{
+																max_cnt++;
+															}
+														}
 													}
 
 													if (skip != 0)
@@ -1371,7 +1386,8 @@ public partial class gameSystem
 														use_cnt++;
 
 														// The three totals are decoded from skip, which adds
-														// 1 for the HP raise and 100 for each stat raise.
+														// 1 for the HP raise, 10 for the EN raise and 100 for
+														// each stat raise.
 														// For example, one HP raise plus four stat raises
 														// gives 401: 401 % 10 = 1 adds to inc_hp, 401 / 10 =
 														// 40 adds to inc_en, and 401 / 100 = 4 adds to

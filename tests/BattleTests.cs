@@ -224,6 +224,24 @@ public class BattleJobTests
 		Assert.Equal(Game.Get<short[][]>(host.game, "monster_dat_tbl2")[app.now_monster_group_tbl[1]][0], app.monster_dat_tbl[1][0]);
 	}
 
+	// A retry of a battle that began with the party (three members) caught off guard begins
+	// with the ambush again (btl_moji_flg 8: the enemies act first).
+	[Fact]
+	public void Retry_repeats_an_ambush()
+	{
+		Host host = Game.Field();
+		gameSystem.GameLib app = host.game.gameLibWork;
+		app.scr_hensu[270] = 1;
+		app.scr_hensu[271] = 2;
+		app.scr_hensu[317] = 0;
+		app.gamPha = 32;
+		UntilCommand(host);
+		app.sensei_flg = false;
+		app.fuiuchi_flg = true;
+		Game.Call(host.game, "btl_retry", app);
+		Assert.True(Game.RunUntil(host, () => (app.btl_moji_flg & 8) != 0, 300));
+	}
+
 	// Items and the guard in battle: in the sparring partner's battle Bea's Potion heals Alan (hurt
 	// on the swamp) and is counted; Alan's guard holds until his next turn.
 	[Fact]

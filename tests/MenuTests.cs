@@ -106,4 +106,24 @@ public class MenuTests
 		Game.Call(game, "add_chr_sp", app, 0, -cost);
 		Assert.Equal(sp - cost, (int)Game.Call(game, "get_chr_sp", app, 0));
 	}
+
+	// An item of effect 77 used from the menu raises Alan's max HP by 10 and his EN by 5, and
+	// says so.
+	[Fact]
+	public void Max_hp_and_en_item()
+	{
+		Host host = Game.Field();
+		gameSystem game = host.game;
+		gameSystem.GameLib app = game.gameLibWork;
+		Game.Get<int[][]>(game, "item_dat_tbl")[1][2] = 77;
+		app.item_chk_cnt = 1;
+		Game.Call(game, "item_chk", app, 1, 1);
+		int hp = (int)Game.Call(game, "get_stat", app, 0, 0, 0);
+		int en = (int)Game.Call(game, "get_stat", app, 0, 1, 0);
+		int[,] taps = { { 59, 582 }, { 148, 365 }, { 157, 501 }, { 211, 522 }, { 185, 601 } };
+		for (int k = 0; k < taps.GetLength(0); k++) { host.Tap(taps[k, 0], taps[k, 1]); host.Wait(10); }
+		Assert.Contains("Max HP & EN increased by 10 & 5!", host.ScreenText());
+		Assert.Equal(hp + 10, (int)Game.Call(game, "get_stat", app, 0, 0, 0));
+		Assert.Equal(en + 5, (int)Game.Call(game, "get_stat", app, 0, 1, 0));
+	}
 }
